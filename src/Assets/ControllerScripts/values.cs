@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class values : MonoBehaviour
+{
+    public int rspeed;
+    public int lspeed;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using System.Security.Cryptography;
+using SimpleJSON;
+using SimpleFileBrowser;
+using UnityEngine.Networking;
+
+public class testgltf : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+    public void onclick()
+    {
+        
+    }
+}
