@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using RendaVel.Runtime.Drawing;
+using Color = UnityEngine.Color;
 
 public class iseditor : MonoBehaviour {
 	public static int changed;

@@ -8,7 +8,6 @@ using TMPro;
 using XenStudio.UI;
 using UnityEngine.Events;
 using UnityEngine.Networking;
-using UnityEngine.Windows;
 
 public partial class talsaromain : MonoBehaviour
 {

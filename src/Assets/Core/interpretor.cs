@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using AOT;
 using System.Globalization;
 using System.Threading;
 

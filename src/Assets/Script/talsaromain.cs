@@ -3,7 +3,6 @@ using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using AltSpace;
 
 public partial class talsaromain : MonoBehaviour {
 

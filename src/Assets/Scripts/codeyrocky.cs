@@ -7,8 +7,6 @@ using PythonSharp.Language;
 using PythonSharp.Exceptions;
 
 using VolumetricLines;
-using AltSerialLib;
-using AltInput;
 
 using UnityEngine.Networking;
 using UnityEngine.UI;

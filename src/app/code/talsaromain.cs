@@ -11,7 +11,6 @@ using System.Net.Mime;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-using AltSDKUnity;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Security.Cryptography;
-using SimpleJSON;
 using SimpleFileBrowser;
 using UnityEngine.Networking;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using RLD;
 using System.Collections.Generic;
-using Unity.Collections;
 using System;
 using System.Globalization;
 using UnityEngine.Networking;

@@ -9,7 +9,6 @@ using RendaVel.Runtime;
 
 using RendaVel.Runtime.IGUI;
 using RendaVel.Runtime.Interaction;
-using RendaVel.Runtime.Interaction.Timer;
 using RendaVel.Runtime.Drawing;
 using RendaVel.Runtime.Drawing.Drawing2D;
 using Color = RendaVel.Runtime.Drawing.Color;

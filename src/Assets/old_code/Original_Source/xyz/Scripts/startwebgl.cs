@@ -3,12 +3,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Security.Cryptography;
-using SimpleJSON;
 using SimpleFileBrowser;
 
 using UnityEngine.Networking;
 using RendaVel.Runtime.PCL;
-using TMPro.Examples;
 
 public class startwebgl : MonoBehaviour
 {
