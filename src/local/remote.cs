@@ -18,6 +18,7 @@ public class remote: MonoBehaviour {
     static public int lastTSdelta = 0;
     int waitingfor = 0;
     public uint wssessionid = 0;
+    static public string remoteserver = "127.0.0.1";
     public bool sessionopened = false;
     public bool sessionopening = false;
     public bool clientsessionopened = false;
@@ -217,6 +218,7 @@ public class remote: MonoBehaviour {
     }
     void Start() {
     }
-    void Update() {
+    public void Update() {
+        if (websocket != null) websocket.DispatchMessageQueue();
     }
 }

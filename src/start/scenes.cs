@@ -8,6 +8,10 @@ public static partial class scenebuilders
     {
         Host.RegisterScene(0, "startwebgl", scene0);
         Host.RegisterScene(1, "login", scene1);
+        Host.RegisterScene(2, "talsaromainmenu", scene2);
+        Host.RegisterScene(5, "setup", scene5);
+        Host.RegisterScene(6, "mainscript", scene6);
+        Host.RegisterScene(7, "mainscriptgrps", scene7);
     }
 
     // Language choice

@@ -10,7 +10,7 @@ namespace SimpleFileBrowser
 {
     public static class FileBrowserHelpers
     {
-        // Mode 1: the cloud lists below (name, date, owner, id); Mode 0: local files.
+        // Mode 1: the cloud lists below (name, date, owner: "0" for a global, read-only entry, id); Mode 0: local files.
         public static int Mode;
         public static List<string> cloudfiles = new List<string>(), cloudfilesdates = new List<string>(), cloudfilesid = new List<string>(), cloudfilesowner = new List<string>();
     }
@@ -65,7 +65,7 @@ namespace SimpleFileBrowser
                     if (exist)
                     {
                         string owner = i < FileBrowserHelpers.cloudfilesowner.Count ? FileBrowserHelpers.cloudfilesowner[i] : "";
-                        ro = owner != "" && owner != "0";
+                        ro = owner == "0"; // a global entry (owner 0) is read-only; the user's own ones are not
                         if (i < FileBrowserHelpers.cloudfilesid.Count) int.TryParse(FileBrowserHelpers.cloudfilesid[i], out id);
                     }
                 }

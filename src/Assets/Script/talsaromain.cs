@@ -32,7 +32,7 @@ public partial class talsaromain : MonoBehaviour {
 	private byte[] loadbuffer;
 	private int customdevicesidspos, mediasidspos, lastdynamicrefreshtime;
 	remote Remote;
-	public GameObject webicon, webiconclient, playeronlyloadbutton;
+	public GameObject webicon, webiconclient, playeronlyloadbutton, mailpanel;
 	private int lasttimeremotemaster, lasttimeremoteclient;
 	msystem[] remoteclientms; string[] remoteclientmsdisplayname; int[] remotemsclientstatus, remotemsclientsclient;
 	string remoteclientslot; int remoteclientslotnum; string remoteclientserver = remote.remoteserver, remoteclientwssession;

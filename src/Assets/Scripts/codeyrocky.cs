@@ -572,6 +572,9 @@ public class codeyrocky : MonoBehaviour,IFunction
 
         INTER=gameObject.GetComponent<interpretor>();
         M=gameObject.GetComponent<msystem>();
+        ledmat=GetComponentInChildren<ledmatrix>();
+        psensor=GetComponentInChildren<processsensor>();
+        val=GetComponentInChildren<values>();
         if(M)
         {
             M.externprogmodechanged+=new msystem.is_externprogmodechanged(ip_externprogmodechanged);

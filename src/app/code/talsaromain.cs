@@ -13,6 +13,7 @@ using System.Xml.Serialization;
 
 
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
 using UnityEngine.SceneManagement;
@@ -31,6 +32,7 @@ public partial class talsaromain : MonoBehaviour
 			offsettick = System.Environment.TickCount;
 			notfirst = true;
 		}
+		if (Remote != null) Remote.Update();
 		
 		if (multiuserclientconnected > 0)
 		{
@@ -305,7 +307,7 @@ public partial class talsaromain : MonoBehaviour
 							loadbuffer[i>>1] = val;
 						}
 						
-						int projecterror = bytestoproject(loadbuffer,ref customdevicesids,ref mediasids,sessionmode:true);
+						int projecterror = bytestoproject(loadbuffer,ref customdevicesids,ref mediasids,onlygetdependancies:true);
 						if (projecterror != 0)
 						{
 							loadbuffer = new byte[0];

@@ -306,7 +306,7 @@ public partial class talsaromain : MonoBehaviour
                 enablesceneinteract();
                 return;
             }
-            string text = language.gettranslation("Supprimer") + " " + this.tolanguagespecific2(path) + "?";
+            string text = language.gettranslation("Supprimer") + " " + tolanguagespecific2(path) + "?";
             EasyMessageBox.Show(text, null, null, null, false, null, language.gettranslation("Oui"), delegate()
             {
                 inloaddlg = false;
@@ -363,7 +363,7 @@ public partial class talsaromain : MonoBehaviour
                 enablesceneinteract();
                 return;
             }
-            string text = language.gettranslation("Supprimer") + " " + this.tolanguagespecific2(path) + "?";
+            string text = language.gettranslation("Supprimer") + " " + tolanguagespecific2(path) + "?";
             EasyMessageBox.Show(text, null, null, null, false, null, language.gettranslation("Oui"), delegate()
             {
                 inloaddlg = false;
@@ -465,7 +465,7 @@ public partial class talsaromain : MonoBehaviour
                 if (gameObject != null)
                 {
                     msystem = gameObject.GetComponent<msystem>();
-                    array = this.programtobytes(gameObject);
+                    array = programtobytes(gameObject);
                 }
                 else
                 {
@@ -510,7 +510,7 @@ public partial class talsaromain : MonoBehaviour
             if (gameObject != null)
             {
                 msystem = gameObject.GetComponent<msystem>();
-                array = this.programtobytes(gameObject);
+                array = programtobytes(gameObject);
             }
             else
             {
@@ -607,7 +607,7 @@ public partial class talsaromain : MonoBehaviour
             if (gameObject != null)
             {
                 msystem = gameObject.GetComponent<msystem>();
-                array2 = this.programtobytes(gameObject);
+                array2 = programtobytes(gameObject);
             }
             else
             {
@@ -885,7 +885,7 @@ public partial class talsaromain : MonoBehaviour
 
     private void showmsg(GameObject themsg, float duration, string infos = "")
     {
-        infos = this.tolanguagespecific2(infos);
+        infos = tolanguagespecific2(infos);
         if (msg)
         {
             pleaseshowmsg = themsg;

@@ -349,7 +349,7 @@ namespace AdvancedMergerToolkit
 
                 if (lodObject != null)
                 {
-                    Renderer[] renderers = lodObject.GetComponentsInChildren<Renderer>();
+                    Renderer[] renderers = lodObject.GetComponentsInChildren<Renderer>(true);
                     lodArray[i] = new LOD(lods[i].lodPercentage / 100f, renderers);
                 }
             }
@@ -515,7 +515,7 @@ namespace AdvancedMergerToolkit
                 specificObject.transform.SetParent(lodRoot.transform);
             }
 
-            LODGroup[] lodGroups = lodRoot.GetComponentsInChildren<LODGroup>();
+            LODGroup[] lodGroups = lodRoot.GetComponentsInChildren<LODGroup>(true);
             MergerFunctions.DestroyObjectDelegate destroyObject = MergerFunctions.GetDestroyObjectFunction();
             foreach (LODGroup lodGroup in lodGroups)
             {

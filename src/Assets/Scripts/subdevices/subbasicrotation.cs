@@ -15,21 +15,21 @@ public class subbasicrotation : MonoBehaviour, IFunction
     public msubsystem               mbs;
     public GameObject               root;
     public msystem                  M;
-    private prop[] props = {
-new prop() { type=typeof(misubdevice), propertyname="subdevicename", name_fr="Nom", name_en="Name", prefabindex=3, linkedpropindex =-1},
-new prop() { type=typeof(msubsystem), propertyname="visibility", name_fr="Visible", name_en="Visible", prefabindex=2, special=0, linkedpropindex =0},
-new prop() { type=typeof(UnityEngine.Transform), propertyname="localPosition", name_fr="Position (m)", name_en="Position (m)", prefabindex=0, linkedpropindex =-1},
-new prop() { type=typeof(UnityEngine.Transform), propertyname="localRotation", name_fr="Rotation (degrés)", name_en="Rotation (degrees)", prefabindex=0, linkedpropindex =-1},
-new prop() { type=typeof(UnityEngine.Transform), propertyname="localScale", name_fr="Echelle", name_en="Scale", prefabindex=0, special=1, linkedpropindex =3},
-new prop() { type=typeof(UnityEngine.Transform), propertyname="localScale", name_fr="Dimension (m)", name_en="Size (m)", prefabindex=0, special=3, linkedpropindex =2},
-new prop() { type=typeof(UnityEngine.Rigidbody), propertyname="mass", name_fr="Masse (kg)", name_en="Mass (kg)", prefabindex=1, special=0, linkedpropindex =-1},
-new prop() { type=typeof(subbasicrotation), propertyname="usespring", name_fr="Motorisé", name_en="Use motor", prefabindex=2, linkedpropindex =-1},
-new prop() { type=typeof(subbasicrotation), propertyname="damper", name_fr="Amortissement", name_en="Damping", prefabindex=1, linkedpropindex =-1},
-new prop() { type=typeof(subbasicrotation), propertyname="spring", name_fr="Couple net global (N)", name_en="Torque (N)", prefabindex=1, linkedpropindex =-1},
-new prop() { type=typeof(subbasicrotation), propertyname="targetposition", name_fr="Angle", name_en="Angle", prefabindex=1, linkedpropindex =-1}
+    private props.prop[] props = {
+new props.prop() { type=typeof(misubdevice), propertyname="subdevicename", name_fr="Nom", name_en="Name", prefabindex=3, linkedpropindex =-1},
+new props.prop() { type=typeof(msubsystem), propertyname="visibility", name_fr="Visible", name_en="Visible", prefabindex=2, special=0, linkedpropindex =0},
+new props.prop() { type=typeof(UnityEngine.Transform), propertyname="localPosition", name_fr="Position (m)", name_en="Position (m)", prefabindex=0, linkedpropindex =-1},
+new props.prop() { type=typeof(UnityEngine.Transform), propertyname="localRotation", name_fr="Rotation (degrés)", name_en="Rotation (degrees)", prefabindex=0, linkedpropindex =-1},
+new props.prop() { type=typeof(UnityEngine.Transform), propertyname="localScale", name_fr="Echelle", name_en="Scale", prefabindex=0, special=1, linkedpropindex =3},
+new props.prop() { type=typeof(UnityEngine.Transform), propertyname="localScale", name_fr="Dimension (m)", name_en="Size (m)", prefabindex=0, special=3, linkedpropindex =2},
+new props.prop() { type=typeof(UnityEngine.Rigidbody), propertyname="mass", name_fr="Masse (kg)", name_en="Mass (kg)", prefabindex=1, special=0, linkedpropindex =-1},
+new props.prop() { type=typeof(subbasicrotation), propertyname="usespring", name_fr="Motorisé", name_en="Use motor", prefabindex=2, linkedpropindex =-1},
+new props.prop() { type=typeof(subbasicrotation), propertyname="damper", name_fr="Amortissement", name_en="Damping", prefabindex=1, linkedpropindex =-1},
+new props.prop() { type=typeof(subbasicrotation), propertyname="spring", name_fr="Couple net global (N)", name_en="Torque (N)", prefabindex=1, linkedpropindex =-1},
+new props.prop() { type=typeof(subbasicrotation), propertyname="targetposition", name_fr="Angle", name_en="Angle", prefabindex=1, linkedpropindex =-1}
 };
 
-    private prop[]  getprops()
+    private props.prop[]  getprops()
     {
         return props;
     }

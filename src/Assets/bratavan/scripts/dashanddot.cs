@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using iscratch;
+using static iscratch;
 using PythonSharp.Exceptions;
 using PythonSharp.Language;
 

@@ -339,8 +339,8 @@ public class substub : MonoBehaviour , IFunction {
 					for(int i=gs.Count-1;i>=0;i--){
 						if(IsDestroyed(gs[i])){gs.RemoveAt(i);}
 					}
-					for(int i=0;i<gs.Count;i++){if(gs[i] && !IsDestroyed(gs[i])){msubsystem _msubsystem=gs[i].GetComponent<msubsystem>();
-								if(_msubsystem){_msubsystem.initialize();}
+					for(int i=0;i<gs.Count;i++){if(gs[i] && !IsDestroyed(gs[i])){msubsystem _msubsystem2=gs[i].GetComponent<msubsystem>();
+								if(_msubsystem2){_msubsystem2.initialize();}
 							}
 					}
 

@@ -128,6 +128,14 @@ public class iscratch : MonoBehaviour
         public const int forever = 7;
         public const int loop = 8;
     }
+
+    public static class c
+    { // constantes de l'interface
+        public static class t
+        { // types des éléments d'interface (_iUi.type)
+            public const int button = 1;
+        }
+    }
     public static int curpalette = -1;
     public static int drawruncount = 0;
 

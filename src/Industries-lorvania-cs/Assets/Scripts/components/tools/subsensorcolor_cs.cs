@@ -275,8 +275,8 @@ public class subsensorcolor : MonoBehaviour, IFunction
     //addpfunctions  function is called to automatically generate the linked python function to the scratch blocks and produce the correct full function name strings "names" to be both added to the machine using "SetValue"  (see below) and also stored in fname vector in this farm and "formated" using fname2, to build the correct full function name for "getrkeywords".
     string[] fname;
     string[] fname2;
-    Machine machine;
-    private void addpfunctions(ref Machine _machine, string devicename)
+    PythonSharp.Machine machine;
+    private void addpfunctions(ref PythonSharp.Machine _machine, string devicename)
     {
         //form the function names fname and fname2
         fname = new string[3];

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PythonSharp.Language;
 using PythonSharp.Exceptions;
-using iscratch;
+using static iscratch;
 public class subsensorproximity : MonoBehaviour , PythonSharp.Language.IFunction
 {
 

@@ -1,0 +1,5 @@
+// Index des scènes chargées par SceneManager.LoadScene
+public enum scenes
+{
+	scenetalsaroaccounts = 5
+}

@@ -1,0 +1,139 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// Scenes 2 (main menu), 5 (setup), 6 (sub-users) and 7 (groups)
+public static partial class scenebuilders
+{
+    // Main menu
+    static void scene2()
+    {
+        GameObject c = build.canvas("Canvas");
+        language l = c.AddComponent<language>();
+        xyz x = c.AddComponent<xyz>();
+        talsaromainmenu m = c.AddComponent<talsaromainmenu>();
+        m.xyz = x;
+        m.licenceinfos = build.text(c, "licenceinfos", "");
+        m.sceneeditorpanel = build.panel(c, "sceneeditorpanel", null, true);
+        build.button(m.sceneeditorpanel, "onleveleditor", m.onleveleditor, "Editeur de scènes");
+        GameObject play = build.ui(c, "playerpanel");
+        m.muif = build.input(play, "muif", "Code de session multi-utilisateurs");
+        m.mualiasif = build.input(play, "mualiasif", "Alias");
+        build.button(play, "onplay", m.onplay, "Jouer");
+        m.deviceeditorpanel = build.panel(c, "deviceeditorpanel", null, true);
+        build.button(m.deviceeditorpanel, "ondeviceeditor", m.ondeviceeditor, "Editeur de systèmes");
+        m.setupbutton = build.button(c, "setup", m.setup, "Configuration").gameObject;
+        build.button(c, "onfullscreenmode", m.onfullscreenmode);
+        build.button(c, "onquit", m.onquit, "Quitter");
+        m.startingpanel = build.panel(c, "startingpanel", "Chargement...");
+        build.fill(l);
+        build.fill(x);
+        build.fill(m);
+    }
+
+    // Setup: sub-users, groups, scene sharing
+    static void scene5()
+    {
+        GameObject c = build.canvas("Canvas");
+        language l = c.AddComponent<language>();
+        xyz x = c.AddComponent<xyz>();
+        setup s = c.AddComponent<setup>();
+        s.xyz = x;
+        build.button(c, "setusers", s.setusers, "Utilisateurs");
+        build.button(c, "setgroups", s.setgroups, "Groupes");
+        build.button(c, "sharout", s.sharout, "Partager une scène");
+        build.button(c, "sharin", s.sharin, "Importer une scène partagée");
+        build.button(c, "home", s.home, "Retour");
+        build.fill(l);
+        build.fill(x);
+    }
+
+    // Sub-users
+    static void scene6()
+    {
+        GameObject c = build.canvas("Canvas");
+        language l = c.AddComponent<language>();
+        xyz x = c.AddComponent<xyz>();
+        mainscript m = c.AddComponent<mainscript>();
+        m.xyz = x;
+        m.subuserscode = build.input(c, "subuserscode");
+        m.subuserscode.readOnly = true;
+        m.filter = build.input(c, "filter", "Filtre");
+        m.filter.onEndEdit.AddListener(v => m.refresh());
+        build.button(c, "refresh", m.refresh, "Rafraîchir");
+        build.button(c, "onimport", m.onimport, "Importer");
+        build.button(c, "onexport", m.onexport, "Exporter");
+        build.button(c, "ondeleteall", m.ondeleteall, "Tout effacer");
+        build.button(c, "quit", m.quit, "Retour");
+        m.Immporting = build.text(c, "Immporting", "");
+        m.Immporting.gameObject.SetActive(false);
+        m.loading = build.panel(c, "loading", "Chargement...");
+        m.colcontent = build.ui(c, "colcontent");
+        m.content = build.ui(c, "content");
+        m.colnamemodel = build.input(c, "colnamemodel").gameObject;
+        m.colnamemodel.SetActive(false);
+        m.linemodel = linemodel(c);
+        m.ifmodel = cellmodel(build.input(c, "ifmodel").gameObject);
+        m.buttonsemodel = butsmodel(c, "buttonsemodel", true);
+        m.buttonsemodel2 = butsmodel(c, "buttonsemodel2", false);
+        build.fill(l);
+        build.fill(x);
+        build.fill(m);
+    }
+
+    // Groups
+    static void scene7()
+    {
+        GameObject c = build.canvas("Canvas");
+        language l = c.AddComponent<language>();
+        xyz x = c.AddComponent<xyz>();
+        mainscriptgrps m = c.AddComponent<mainscriptgrps>();
+        m.xyz = x;
+        m.subuserscode = build.input(c, "subuserscode");
+        m.subuserscode.readOnly = true;
+        build.button(c, "refresh", m.refresh, "Rafraîchir");
+        build.button(c, "onimport", m.onimport, "Importer");
+        build.button(c, "quit", m.quit, "Retour");
+        m.Immporting = build.text(c, "Immporting", "");
+        m.Immporting.gameObject.SetActive(false);
+        m.loading = build.panel(c, "loading", "Chargement...");
+        m.colcontent = build.ui(c, "colcontent");
+        m.content = build.ui(c, "content");
+        m.colnamemodel = build.input(c, "colnamemodel").gameObject;
+        m.colnamemodel.SetActive(false);
+        m.linemodel = linemodel(c);
+        m.ifmodel = cellmodel(build.input(c, "ifmodel").gameObject);
+        m.togglemodel = cellmodel(build.toggle(c, "togglemodel", false).gameObject);
+        m.buttonsemodel = butsmodel(c, "buttonsemodel", true);
+        m.buttonsemodel2 = butsmodel(c, "buttonsemodel2", false);
+        build.fill(l);
+        build.fill(x);
+        build.fill(m);
+    }
+
+    // The list's models, hidden: a line, a cell (input or toggle) and a line's buttons (val and, for an editable line, del)
+    static GameObject linemodel(GameObject c)
+    {
+        GameObject g = build.ui(c, "linemodel");
+        g.AddComponent<HorizontalLayoutGroup>();
+        g.SetActive(false);
+        return g;
+    }
+
+    static GameObject cellmodel(GameObject g)
+    {
+        g.AddComponent<dataref>();
+        g.AddComponent<LayoutElement>();
+        g.SetActive(false);
+        return g;
+    }
+
+    static GameObject butsmodel(GameObject c, string name, bool del)
+    {
+        GameObject g = cellmodel(build.ui(c, name));
+        buts b = g.AddComponent<buts>();
+        b.val = build.button(g, "val", null, "Valider").gameObject;
+        if (del)
+            b.del = build.button(g, "del", null, "Supprimer").gameObject;
+        return g;
+    }
+}

@@ -1,0 +1,467 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// Scenes 2, 5, 6, 7 (issue 3): main menu, setup and sharing, sub-users, groups
+public class accountstests
+{
+    // Signed in (app.signedin) as a user of our own, so that each test has its own rows on the server
+    static void user(string id, string status = "3", string fullname = "Prof Test::2030-06-30")
+    {
+        app.signedin(status, fullname);
+        login.talsarouserid = xyz.userid = id;
+        login.lastpassword = "secret";
+        login.lastconnectioncode = "";
+        talsaromainmenu.subuserid = "";
+        language.newlang = "fr";
+    }
+
+    static int scene => SceneManager.GetActiveScene().buildIndex;
+    static bool shown(string text) => app.run("show").Contains(text);
+
+    // A command straight to the server (to seed rows), and its decrypted answer
+    static string server(string cmd)
+    {
+        xyz x = UnityEngine.Object.FindObjectOfType<xyz>();
+        string r = "", a = "";
+        x.CryptString(cmd, ref r);
+        string body = new HttpClient().GetStringAsync(xyz.endpoint + "?r=" + r).Result;
+        x.DecryptString(body.Substring(1, body.Length - 2), ref a);
+        return a;
+    }
+
+    // The rows of a list share their names, which the console can't tell apart: act on one as the console does
+    static void type(GameObject g, string text)
+    {
+        EventSystem.current.SetSelectedGameObject(g);
+        InputField f = g.GetComponent<InputField>();
+        f.text = text;
+        f.onEndEdit.Invoke(text);
+    }
+
+    static void press(GameObject g)
+    {
+        EventSystem.current.SetSelectedGameObject(g);
+        g.GetComponent<Button>().onClick.Invoke();
+    }
+
+    static string cell(GameObject g) => g.GetComponent<InputField>().text;
+
+    // ---- the sub-users' list ----
+    static GameObject[,] subs => mainscript.GOS;
+    static bool listed() => app.until(() => mainscript.GOS != null && GameObject.Find("Canvas/loading") == null);
+    static int last => subs.GetLength(0) - 1;
+    static string[] names() => Enumerable.Range(0, last).Where(i => subs[i, 0] != null && cell(subs[i, 0]) != "").Select(i => cell(subs[i, 0])).ToArray();
+    static GameObject val(GameObject[,] g, int row, int col) => g[row, col].GetComponent<buts>().val;
+
+    // After an answer: the box says it, then the list comes again
+    static bool answered(string message)
+    {
+        bool ok = app.until(() => GameObject.Find("Canvas/EasyMessageBox") != null) && shown(message);
+        app.run("click OK");
+        return ok;
+    }
+
+    // ---- job 1: main menu ----
+    [Fact]
+    public void the_menu_shows_the_licence_and_its_end_date()
+    {
+        user("21", "3", "Prof Test::" + DateTime.Today.AddDays(10).ToString("yyyy-MM-dd"));
+        app.load(2);
+        Assert.True(shown("Licence accordée à Prof Test Edition Standard"));
+        Assert.True(shown("Votre licence est encore active pour 10 jours"));
+        Assert.True(shown("Canvas/setup"));
+    }
+
+    [Fact]
+    public void the_menu_opens_the_editor_and_the_player()
+    {
+        user("22");
+        app.load(2);
+        app.run("click onleveleditor");
+        Assert.Equal(0, talsaromainmenu.mode);
+        Assert.Equal(3, scene);
+        app.load(2);
+        app.run("type muif ABC123");
+        app.run("type mualiasif bob");
+        app.run("click onplay");
+        Assert.Equal(1, talsaromainmenu.mode);
+        Assert.Equal("ABC123", talsaromainmenu.multiusercode);
+        Assert.Equal("bob", talsaromainmenu.multiuserdisplayname);
+        Assert.Equal(3, scene);
+    }
+
+    [Fact]
+    public void the_device_editor_is_refused_without_premium()
+    {
+        user("23", "3");
+        app.load(2);
+        app.run("click ondeviceeditor");
+        Assert.True(shown("Vous devez disposer d'une licence Premium"));
+        Assert.Contains("OpenURL http://software.example?lang=fr", app.run("click \"En savoir plus sur les versions\""));
+        Assert.Equal(2, scene);
+        user("23", "2");
+        app.load(2);
+        app.run("click ondeviceeditor");
+        Assert.Equal(2, talsaromainmenu.mode);
+        Assert.Equal(4, scene);
+    }
+
+    [Fact]
+    public void the_menu_opens_setup_toggles_full_screen_and_quits()
+    {
+        user("24");
+        app.load(2);
+        bool full = Screen.fullScreen;
+        app.run("click onfullscreenmode");
+        Assert.NotEqual(full, Screen.fullScreen);
+        app.run("click setup");
+        Assert.Equal(5, scene);
+        app.load(2);
+        app.run("click onquit");
+        Assert.Equal(1, scene);
+        Assert.Equal("", xyz.userid);
+    }
+
+    [Fact]
+    public void a_player_only_licence_hides_the_editors_and_setup()
+    {
+        user("25", "5");
+        app.load(2);
+        string s = app.run("show");
+        Assert.Contains("Mode Player", s);
+        Assert.DoesNotContain("onleveleditor", s);
+        Assert.DoesNotContain("Canvas/setup", s);
+    }
+
+    [Fact]
+    public void a_sub_user_signs_in_with_a_connection_code_and_gets_the_group_rights()
+    {
+        user("26", "5");
+        app.load(2);
+        Assert.StartsWith("*OKI", server("t*26*grpA:alice*pw1"));
+        Assert.StartsWith("*OKI", server("7*26*grpA*scene1*1*0"));
+        login.lastconnectioncode = "code";
+        app.load(2);
+        Assert.True(shown("Nom d'utilisateur"));
+        Assert.DoesNotContain("onleveleditor", app.run("show"));
+        app.run("type input1 grpA:alice");
+        app.run("type input2 wrong");
+        app.run("click OK");
+        Assert.True(app.until(() => GameObject.Find("Canvas/EasyMessageBox") != null));
+        Assert.Equal("", talsaromainmenu.subuserid);
+        app.run("type input1 grpA:alice");
+        app.run("type input2 pw1");
+        app.run("click OK");
+        Assert.True(app.until(() => GameObject.Find("Canvas/sceneeditorpanel") != null));
+        Assert.NotEqual("", talsaromainmenu.subuserid);
+        Assert.Equal("scene1", talsaromainmenu.subuservisiblescenes);
+        Assert.Equal("1", talsaromainmenu.subusercanuseeditor);
+        Assert.Equal("0", talsaromainmenu.subusercanusedeviceeditor);
+        Assert.Null(GameObject.Find("Canvas/deviceeditorpanel"));
+        login.lastconnectioncode = "";
+    }
+
+    [Fact]
+    public void cancelling_the_sub_user_sign_in_goes_back_to_the_login()
+    {
+        user("27");
+        login.lastconnectioncode = "code";
+        app.load(2);
+        app.run("click Annuler");
+        login.lastconnectioncode = "";
+        Assert.Equal(1, scene);
+    }
+
+    // ---- job 2: setup ----
+    [Fact]
+    public void setup_opens_users_groups_and_home()
+    {
+        user("31");
+        app.load(5);
+        app.run("click setusers");
+        Assert.Equal(6, scene);
+        app.load(5);
+        app.run("click setgroups");
+        Assert.Equal(7, scene);
+        app.load(5);
+        app.run("click home");
+        Assert.Equal(2, scene);
+    }
+
+    [Fact]
+    public void sharing_out_shows_a_scene_s_share_code_to_a_premium_user()
+    {
+        user("32", "2");
+        app.load(5);
+        string id = server("X*myscene*00*32").Substring(5);
+        server("X*global1*00*0");
+        app.run("click sharout");
+        Assert.True(app.until(() => GameObject.Find("Canvas/FileBrowser") != null));
+        Assert.True(shown("myscene"));
+        Assert.False(shown("global1"));
+        app.run("click myscene");
+        app.run("click ok");
+        string s = app.run("show");
+        Assert.Contains("Code de partage :", s);
+        string code = s.Substring(s.IndexOf("Code de partage : ") + 18).Split('"')[0];
+        string back = "";
+        UnityEngine.Object.FindObjectOfType<xyz>().DecryptString(code, ref back);
+        Assert.Equal(id, back);
+        Assert.Contains("mailto:?subject=talsaro sharing code (myscene)&body=" + code, app.run("click \"Envoyer par email\""));
+    }
+
+    [Fact]
+    public void sharing_out_is_refused_without_premium()
+    {
+        user("33", "3");
+        app.load(5);
+        app.run("click sharout");
+        Assert.True(shown("Vous devez disposer d'une licence Premium"));
+        Assert.Null(GameObject.Find("Canvas/FileBrowser"));
+    }
+
+    [Fact]
+    public void a_share_code_imports_the_scene()
+    {
+        user("34");
+        app.load(5);
+        string id = server("X*fromcolleague*00*99").Substring(5);
+        string code = "";
+        UnityEngine.Object.FindObjectOfType<xyz>().CryptString(id, ref code);
+        app.run("click sharin");
+        app.run("type input1 " + code);
+        app.run("click OK");
+        Assert.True(answered("Scène importée"));
+        Assert.Contains("fromcolleague", server("V*34"));
+    }
+
+    [Fact]
+    public void a_wrong_share_code_is_refused()
+    {
+        user("35");
+        app.load(5);
+        app.run("click sharin");
+        app.run("type input1 NOTACODE");
+        app.run("click OK");
+        Assert.True(shown("Le code est erronné"));
+        app.run("click OK");
+        string code = "";
+        UnityEngine.Object.FindObjectOfType<xyz>().CryptString("999999", ref code);
+        app.run("click sharin");
+        app.run("type input1 " + code);
+        app.run("click OK");
+        Assert.True(answered("L'import a échoué"));
+        Assert.Equal("*OKI*", server("V*35"));
+    }
+
+    // ---- job 3: sub-users ----
+    [Fact]
+    public void sub_users_are_added_edited_and_deleted()
+    {
+        user("41");
+        app.load(6);
+        Assert.True(listed());
+        Assert.Empty(names());
+        type(subs[last, 0], "alice");
+        type(subs[last, 1], "pw1");
+        press(val(subs, last, 6));
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.True(listed());
+        Assert.Equal(new[] { "alice" }, names());
+        Assert.Equal("pw1", cell(subs[0, 1]));
+        type(subs[0, 1], "pw2");
+        press(val(subs, 0, 6));
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.StartsWith("*OKI", server("O*41*alice*pw2"));
+        press(subs[0, 6].GetComponent<buts>().del);
+        Assert.True(shown("Effacer définitivement l'utilisateur alice ?"));
+        app.run("click Oui");
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.True(listed());
+        Assert.Empty(names());
+    }
+
+    [Fact]
+    public void an_empty_or_taken_sub_user_name_or_password_is_refused()
+    {
+        user("42");
+        app.load(6);
+        server("t*42*alice*a");
+        app.run("click refresh");
+        Assert.True(listed());
+        type(subs[last, 1], "pw");
+        press(val(subs, last, 6));
+        Assert.True(answered("La zone Nom ne peut pas être vide"));
+        type(subs[last, 0], "alice");
+        press(val(subs, last, 6));
+        Assert.True(answered("Ce nom existe déjà"));
+        type(subs[last, 0], "bob");
+        type(subs[last, 1], "");
+        press(val(subs, last, 6));
+        Assert.True(answered("La zone Mot de passe ne peut pas être vide"));
+        Assert.DoesNotContain("bob", server("T*42"));
+    }
+
+    [Fact]
+    public void the_filter_lists_matching_sub_users_and_the_server_refuses_a_hidden_duplicate()
+    {
+        user("43");
+        app.load(6);
+        server("t*43*alice*a");
+        server("t*43*bob*b");
+        app.run("type filter bo");
+        Assert.True(listed());
+        Assert.Equal(new[] { "bob" }, names());
+        type(subs[last, 0], "alice");
+        type(subs[last, 1], "x");
+        press(val(subs, last, 6));
+        Assert.True(answered("Echec : *NO1"));
+    }
+
+    [Fact]
+    public void delete_all_empties_the_list_and_the_code_is_shown()
+    {
+        user("44");
+        app.load(6);
+        string code = "";
+        UnityEngine.Object.FindObjectOfType<xyz>().CryptString("prof§secret", ref code, 12345);
+        Assert.True(shown("Canvas/subuserscode input \"" + code + "\""));
+        server("t*44*alice*a");
+        server("t*44*bob*b");
+        app.run("click ondeleteall");
+        app.run("click Annuler");
+        Assert.Contains("alice", server("T*44"));
+        app.run("click ondeleteall");
+        app.run("click Oui");
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.True(listed());
+        Assert.Empty(names());
+        Assert.Equal("*OKI*", server("T*44"));
+    }
+
+    [Fact]
+    public void sub_users_are_imported_from_and_exported_to_a_file()
+    {
+        user("45");
+        app.load(6);
+        string dir = Path.Combine(app.data, "files");
+        Directory.CreateDirectory(dir);
+        File.WriteAllLines(Path.Combine(dir, "in.csv"), new[] { "carl;pwc", "\"dave\"" });
+        app.run("click onimport");
+        app.run("type filename " + Path.Combine(dir, "in.csv"));
+        app.run("click ok");
+        Assert.True(app.until(() => server("T*45").Contains("dave")));
+        Assert.True(app.until(() => GameObject.Find("Canvas/Immporting") == null));
+        Assert.True(listed());
+        Assert.Equal(new[] { "carl", "dave" }, names());
+        app.run("click onexport");
+        app.run("type filename " + Path.Combine(dir, "out.txt"));
+        app.run("click ok");
+        string[] lines = File.ReadAllLines(Path.Combine(dir, "out.txt"));
+        Assert.Equal("carl;pwc", lines[0]);
+        Assert.StartsWith("dave;", lines[1]);
+        Assert.Equal(10, lines[1].Length);
+    }
+
+    [Fact]
+    public void a_pupil_s_solution_opens_in_the_editor()
+    {
+        user("46");
+        app.load(6);
+        server("t*46*alice*a");
+        string sub = server("O*46*alice*a").Substring(5);
+        string sceneid = server("X*challenge1*00*46").Substring(5);
+        server("o*" + sub + "*" + sceneid);
+        app.run("click refresh");
+        Assert.True(listed());
+        Assert.Equal("Ouvrir", val(subs, 1, 6).GetComponentInChildren<Text>().text);
+        press(val(subs, 1, 6));
+        Assert.Equal(0, talsaromainmenu.mode);
+        Assert.Equal("alice", mainscript.pleaseopensubusername);
+        Assert.Equal(sub, mainscript.pleaseopensubuserid);
+        Assert.Equal(sceneid, mainscript.pleaseopensceneid);
+        Assert.Equal("challenge1", mainscript.pleaseopensubusedchallenge);
+        app.until(() => false, 2);
+        Assert.Equal(3, scene);
+    }
+
+    // ---- job 4: groups ----
+    static mainscriptgrps grps => UnityEngine.Object.FindObjectOfType<mainscriptgrps>();
+    static bool grplisted() => app.until(() => grps.GOS != null && GameObject.Find("Canvas/loading") == null);
+
+    [Fact]
+    public void groups_are_added_edited_and_deleted()
+    {
+        user("51");
+        app.load(7);
+        Assert.True(grplisted());
+        GameObject[,] g = grps.GOS;
+        int n = g.GetLength(0) - 1;
+        type(g[n, 0], "grpA");
+        type(g[n, 1], "scene1;scene2");
+        EventSystem.current.SetSelectedGameObject(g[n, 2]);
+        g[n, 2].GetComponent<Toggle>().isOn = true;
+        press(val(g, n, 4));
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.Equal("*OKI$scene1;scene2$1$0", server("3*51*grpA"));
+        Assert.True(grplisted());
+        g = grps.GOS;
+        Assert.Equal("grpA", cell(g[0, 0]));
+        Assert.True(g[0, 2].GetComponent<Toggle>().isOn);
+        Assert.False(g[0, 3].GetComponent<Toggle>().isOn);
+        type(g[0, 1], "scene3");
+        EventSystem.current.SetSelectedGameObject(g[0, 3]);
+        g[0, 3].GetComponent<Toggle>().isOn = true;
+        press(val(g, 0, 4));
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.Equal("*OKI$scene3$1$1", server("3*51*grpA"));
+        Assert.True(grplisted());
+        press(grps.GOS[0, 4].GetComponent<buts>().del);
+        Assert.True(shown("Effacer définitivement le groupe grpA ?"));
+        app.run("click Oui");
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.Equal("*OKI*", server("6*51"));
+    }
+
+    [Fact]
+    public void an_empty_or_taken_group_name_is_refused()
+    {
+        user("52");
+        app.load(7);
+        server("7*52*grpA*s*0*0");
+        app.run("click refresh");
+        Assert.True(grplisted());
+        GameObject[,] g = grps.GOS;
+        int n = g.GetLength(0) - 1;
+        type(g[n, 1], "scene1");
+        press(val(g, n, 4));
+        Assert.True(answered("La zone Nom ne peut pas être vide"));
+        type(g[n, 0], "grpA");
+        press(val(g, n, 4));
+        Assert.True(answered("Ce nom existe déjà"));
+        Assert.Equal(1, server("6*52").Split('§').Length);
+    }
+
+    [Fact]
+    public void groups_import_picks_a_local_file_and_quit_goes_back_to_setup()
+    {
+        user("53");
+        app.load(7);
+        string f = Path.Combine(app.data, "grps.txt");
+        File.WriteAllText(f, "grpB;x\n");
+        app.run("click onimport");
+        Assert.True(shown("Chargement d'un fichier texte"));
+        app.run("type filename " + f);
+        app.run("click ok");
+        Assert.Null(GameObject.Find("Canvas/FileBrowser"));
+        app.run("click quit");
+        Assert.Equal(5, scene);
+    }
+}

@@ -1,0 +1,78 @@
+using UnityEngine;
+using Xunit;
+
+// Scenes 0 and 1 (issue 2): language, start, login refused by the licence check, login options
+public class starttests
+{
+    [Fact]
+    public void choosing_a_language_translates_the_scene_and_sets_the_endpoint()
+    {
+        app.load(0);
+        app.run("choose Canvas/languageselect 1");
+        Assert.Contains("Click or touch the screen", app.run("show"));
+        Assert.Equal("http://www.publisher.example/xyz/xyz2.php", xyz.endpoint);
+        app.run("choose Canvas/languageselect 2");
+        Assert.Equal("http://203.0.113.10/xyz/xyz2.php", xyz.endpoint);
+        app.run("choose Canvas/languageselect 0");
+        Assert.Contains("Cliquez ou touchez l'écran", app.run("show"));
+    }
+
+    [Fact]
+    public void start_opens_the_login_scene()
+    {
+        app.load(0);
+        app.run("click onpointerdown");
+        Assert.Equal("login", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Contains("_login", app.run("show"));
+    }
+
+    [Fact]
+    public void a_login_is_refused_by_the_server_and_the_failed_panel_shows()
+    {
+        app.load(1);
+        app.run("type Canvas/name prof");
+        app.run("type Canvas/password secret");
+        app.run("click _login");
+        Assert.True(app.until(() => GameObject.Find("Canvas/failedpanel") != null));
+        Assert.Contains("La connexion a échouée", app.run("show"));
+        app.run("click failedok");
+        Assert.Null(GameObject.Find("Canvas/failedpanel"));
+        Assert.Equal("1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex.ToString());
+    }
+
+    [Fact]
+    public void a_connection_code_hides_the_name_and_logincancel_stops_the_wait()
+    {
+        app.load(1);
+        string code = "";
+        string pw = "";
+        xyz x = Object.FindObjectOfType<xyz>();
+        x.CryptString("pw1", ref pw);
+        x.CryptString("eleve§" + pw, ref code);
+        app.run("type Canvas/connectioncode " + code);
+        Assert.DoesNotContain("Canvas/name", app.run("show"));
+        app.run("click _login");
+        Assert.Equal(code, login.lastconnectioncode);
+        Assert.NotNull(GameObject.Find("Canvas/waitpanel"));
+        app.run("click logincancel");
+        app.until(() => false, 50);
+        Assert.Null(GameObject.Find("Canvas/waitpanel"));
+        Assert.Null(GameObject.Find("Canvas/failedpanel"));
+    }
+
+    [Fact]
+    public void the_login_options_act()
+    {
+        app.load(1);
+        app.run("choose Canvas/maxfps 1");
+        Assert.Equal(20, Application.targetFrameRate);
+        bool full = Screen.fullScreen;
+        app.run("click onfullscreenmode");
+        Assert.NotEqual(full, Screen.fullScreen);
+        app.run("type Canvas/name a*b;c");
+        Assert.Contains("Canvas/name input \"abc\"", app.run("show"));
+        Assert.Contains("https://www.vendor.example/contact", app.run("click onfreelicenserequest"));
+        app.run("click quit");
+        Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+    }
+}
