@@ -69,12 +69,12 @@ public static partial class scenebuilders
         m.loading = build.panel(c, "loading", "Chargement...");
         m.colcontent = build.ui(c, "colcontent");
         m.content = build.ui(c, "content");
-        m.colnamemodel = build.input(c, "colnamemodel").gameObject;
-        m.colnamemodel.SetActive(false);
-        m.linemodel = linemodel(c);
-        m.ifmodel = cellmodel(build.input(c, "ifmodel").gameObject);
-        m.buttonsemodel = butsmodel(c, "buttonsemodel", true);
-        m.buttonsemodel2 = butsmodel(c, "buttonsemodel2", false);
+        GameObject models = build.panel(c, "models", null);
+        m.colnamemodel = build.input(models, "colnamemodel").gameObject;
+        m.linemodel = linemodel(models);
+        m.ifmodel = cellmodel(build.input(models, "ifmodel").gameObject);
+        m.buttonsemodel = butsmodel(models, "buttonsemodel", true);
+        m.buttonsemodel2 = butsmodel(models, "buttonsemodel2", false);
         build.fill(l);
         build.fill(x);
         build.fill(m);
@@ -98,24 +98,24 @@ public static partial class scenebuilders
         m.loading = build.panel(c, "loading", "Chargement...");
         m.colcontent = build.ui(c, "colcontent");
         m.content = build.ui(c, "content");
-        m.colnamemodel = build.input(c, "colnamemodel").gameObject;
-        m.colnamemodel.SetActive(false);
-        m.linemodel = linemodel(c);
-        m.ifmodel = cellmodel(build.input(c, "ifmodel").gameObject);
-        m.togglemodel = cellmodel(build.toggle(c, "togglemodel", false).gameObject);
-        m.buttonsemodel = butsmodel(c, "buttonsemodel", true);
-        m.buttonsemodel2 = butsmodel(c, "buttonsemodel2", false);
+        GameObject models = build.panel(c, "models", null);
+        m.colnamemodel = build.input(models, "colnamemodel").gameObject;
+        m.linemodel = linemodel(models);
+        m.ifmodel = cellmodel(build.input(models, "ifmodel").gameObject);
+        m.togglemodel = cellmodel(build.toggle(models, "togglemodel", false).gameObject);
+        m.buttonsemodel = butsmodel(models, "buttonsemodel", true);
+        m.buttonsemodel2 = butsmodel(models, "buttonsemodel2", false);
         build.fill(l);
         build.fill(x);
         build.fill(m);
     }
 
-    // The list's models, hidden: a line, a cell (input or toggle) and a line's buttons (val and, for an editable line, del)
-    static GameObject linemodel(GameObject c)
+    // The list's models, under a hidden holder (their copies in the list are active): a line, a cell (input or toggle)
+    // and a line's buttons (val and, for an editable line, del)
+    static GameObject linemodel(GameObject models)
     {
-        GameObject g = build.ui(c, "linemodel");
+        GameObject g = build.ui(models, "linemodel");
         g.AddComponent<HorizontalLayoutGroup>();
-        g.SetActive(false);
         return g;
     }
 
@@ -123,13 +123,12 @@ public static partial class scenebuilders
     {
         g.AddComponent<dataref>();
         g.AddComponent<LayoutElement>();
-        g.SetActive(false);
         return g;
     }
 
-    static GameObject butsmodel(GameObject c, string name, bool del)
+    static GameObject butsmodel(GameObject models, string name, bool del)
     {
-        GameObject g = cellmodel(build.ui(c, name));
+        GameObject g = cellmodel(build.ui(models, name));
         buts b = g.AddComponent<buts>();
         b.val = build.button(g, "val", null, "Valider").gameObject;
         if (del)

@@ -7,6 +7,12 @@ public static class start
 {
     public static void Main(string[] args)
     {
+        AdvancedMergerToolkit.MergerGlobalOptionsAsset.Register();
+        if (Array.IndexOf(args, "--merger-example") >= 0)
+        {
+            mergerexample.run();
+            return;
+        }
         scenebuilders.register();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         Host.RunFrames(1);

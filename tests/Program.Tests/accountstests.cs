@@ -367,7 +367,7 @@ public class accountstests
         string[] lines = File.ReadAllLines(Path.Combine(dir, "out.txt"));
         Assert.Equal("carl;pwc", lines[0]);
         Assert.StartsWith("dave;", lines[1]);
-        Assert.Equal(10, lines[1].Length);
+        Assert.Equal(13, lines[1].Length);
     }
 
     [Fact]

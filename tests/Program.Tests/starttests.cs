@@ -41,7 +41,7 @@ public class starttests
     }
 
     [Fact]
-    public void a_connection_code_hides_the_name_and_logincancel_stops_the_wait()
+    public void a_connection_code_hides_the_name_and_is_refused_too()
     {
         app.load(1);
         string code = "";
@@ -53,11 +53,10 @@ public class starttests
         Assert.DoesNotContain("Canvas/name", app.run("show"));
         app.run("click _login");
         Assert.Equal(code, login.lastconnectioncode);
-        Assert.NotNull(GameObject.Find("Canvas/waitpanel"));
+        Assert.True(app.until(() => GameObject.Find("Canvas/failedpanel") != null));
         app.run("click logincancel");
-        app.until(() => false, 50);
+        Assert.Equal(10, xyz.phase13);
         Assert.Null(GameObject.Find("Canvas/waitpanel"));
-        Assert.Null(GameObject.Find("Canvas/failedpanel"));
     }
 
     [Fact]

@@ -657,8 +657,8 @@ public class mainscriptgrps : MonoBehaviour {
 									b2.val.GetComponent<Button>().onClick.AddListener(onvalclick);
 									b2.del.GetComponent<Button>().onClick.AddListener(ondelclick);
 
-									b2.val.GetComponentInChildren<Text>().text=language.gettranslation("Valider");
-									b2.del.GetComponentInChildren<Text>().text=language.gettranslation("Supprimer");
+									b2.val.GetComponentInChildren<Text>(true).text=language.gettranslation("Valider");
+									b2.del.GetComponentInChildren<Text>(true).text=language.gettranslation("Supprimer");
 								}
 							}
 
