@@ -105,9 +105,10 @@ public static partial class scenebuilders
         m.togglemodel = cellmodel(build.toggle(models, "togglemodel", false).gameObject);
         m.buttonsemodel = butsmodel(models, "buttonsemodel", true);
         m.buttonsemodel2 = butsmodel(models, "buttonsemodel2", false);
+        m.licensemodel = build.ui(models, "licensemodel");
         build.fill(l);
         build.fill(x);
-        build.fill(m);
+        // not build.fill(m): its GameObject[,] GOS, which Unity doesn't serialize, stays null
     }
 
     // The list's models, under a hidden holder (their copies in the list are active): a line, a cell (input or toggle)

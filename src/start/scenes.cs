@@ -9,6 +9,8 @@ public static partial class scenebuilders
         Host.RegisterScene(0, "startwebgl", scene0);
         Host.RegisterScene(1, "login", scene1);
         Host.RegisterScene(2, "talsaromainmenu", scene2);
+        Host.RegisterScene(3, "talsaromain", scene3);
+        Host.RegisterScene(4, "talsarodeviceeditor", scene4);
         Host.RegisterScene(5, "setup", scene5);
         Host.RegisterScene(6, "mainscript", scene6);
         Host.RegisterScene(7, "mainscriptgrps", scene7);
@@ -24,7 +26,6 @@ public static partial class scenebuilders
         s.languageselect = build.dropdown(c, "languageselect", "Français", "English", "中文", "Español", "Català", "Hrvatski");
         s.languageselect.onValueChanged.AddListener(v => s.onchangelanguage());
         s.buttontext = build.button(c, "onpointerdown", s.onpointerdown, "Cliquez ou touchez l'écran").GetComponentInChildren<Text>();
-        build.fill(l);
         build.fill(s);
     }
 
@@ -32,9 +33,9 @@ public static partial class scenebuilders
     static void scene1()
     {
         GameObject c = build.canvas("Canvas");
-        language l = c.AddComponent<language>();
         xyz x = c.AddComponent<xyz>();
         login g = c.AddComponent<login>();
+        c.AddComponent<language>();
         g.xyz = x;
         g.name = build.input(c, "name", "Saisissez votre identifiant...");
         g.name.onValueChanged.AddListener(v => g.usernamechanged());
@@ -59,7 +60,6 @@ public static partial class scenebuilders
         g.failedpanellicenseoutofdate = build.panel(c, "failedpanellicenseoutofdate", "La connexion a échouée, la licence est périmée.");
         build.button(g.failedpanellicenseoutofdate, "failedok3", g.failedok3, "OK");
         g.loggedpanel = build.panel(c, "loggedpanel", null);
-        build.fill(l);
         build.fill(x);
         build.fill(g);
     }

@@ -168,7 +168,7 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var g = new GameObject(type.ToString());
-            Host.OnCreatePrimitive?.Invoke(g, type);
+            Primitives.Add(g, type);
             return g;
         }
 

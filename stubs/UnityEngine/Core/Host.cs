@@ -21,7 +21,6 @@ namespace UnityEngine
         internal static readonly List<Object> toDestroy = new List<Object>();
         internal static readonly List<(float at, Object o)> delayedDestroy = new List<(float, Object)>();
         internal static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
-        internal static Action<GameObject, PrimitiveType> OnCreatePrimitive;
         internal static readonly List<AsyncOperation> watchedOps = new List<AsyncOperation>();
 
         public static void RegisterScene(int index, string name, Action build) => scenes[index] = (name, build);

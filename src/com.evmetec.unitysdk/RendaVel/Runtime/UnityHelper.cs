@@ -640,10 +640,10 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
+                                                bmparray[srcptr + 3] = texturearray[destptr++];
                                                 bmparray[srcptr + 2] = texturearray[destptr++];
                                                 bmparray[srcptr + 1] = texturearray[destptr++];
                                                 bmparray[srcptr + 0] = texturearray[destptr++];
-                                                bmparray[srcptr + 3] = texturearray[destptr++];
                                                 srcptr += 4;
                                             }
                                         }
@@ -655,10 +655,10 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
+                                                bmparray[srcptr + 3] = texturearray[destptr++];
                                                 bmparray[srcptr + 2] = texturearray[destptr++];
                                                 bmparray[srcptr + 1] = texturearray[destptr++];
                                                 bmparray[srcptr + 0] = texturearray[destptr++];
-                                                bmparray[srcptr + 3] = texturearray[destptr++];
                                                 srcptr += 4;
                                             }
                                         }

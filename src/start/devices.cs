@@ -1,0 +1,235 @@
+using System.Collections.Generic;
+using RLD;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+// Scene 4, the device editor (talsarodeviceeditor), and the parts of a device (talsaromain.msubprefabs and the
+// editor's library): each carries msubsystem (its key: internalname), misubdevice, its script, landsdef, a mesh with
+// a convex MeshCollider and the physics components that its script looks up, and its ios panel.
+public static partial class scenebuilders
+{
+    static GameObject[] parts;
+
+    // The parts, built once and kept out of the scenes (Host.Prefab); scene 3 uses them too
+    static GameObject[] partprefabs()
+    {
+        if (parts != null)
+            return parts;
+        List<GameObject> all = new List<GameObject>();
+        GameObject w;
+
+        subbasicbody body = part<subbasicbody>("basicbody", PrimitiveType.Cube, true, all, out w);
+        body.gameObject.AddComponent<midevice>();
+        build.ui<Image>(w, "manual").gameObject.AddComponent<EventTrigger>();
+        build.ui<Image>(w, "auto").gameObject.AddComponent<EventTrigger>();
+        GameObject mc = build.ui(body.gameObject, "miniconsole");
+        build.ui<TMP_InputField>(build.ui(mc, "panel"), "console");
+
+        subbasicwheel wheel = part<subbasicwheel>("basicwheel", PrimitiveType.Cylinder, true, all, out w);
+        wheel.gameObject.AddComponent<HingeJoint>();
+        wheel.scm = build.ui<Scrollbar>(w, "power");
+        wheel.tm = build.text(w, "powertext", "");
+
+        subbasicrotation rot = part<subbasicrotation>("basicrotation", PrimitiveType.Cube, true, all, out w);
+        rot.gameObject.AddComponent<HingeJoint>();
+        rot.sl = build.slider(w, "angle", -180, 180, 0);
+        rot.txt = build.text(w, "angletext", "");
+
+        subledrgb rgb = part<subledrgb>("ledrgb", PrimitiveType.Sphere, false, all, out w);
+        rgb.led = rgb.GetComponent<Renderer>();
+        rgb.vl = rgb.gameObject.AddComponent<VLB.VolumetricLightBeam>();
+        rgb.SLR = build.slider(w, "r", 0, 1, 0);
+        rgb.SLG = build.slider(w, "g", 0, 1, 0);
+        rgb.SLB = build.slider(w, "b", 0, 1, 0);
+
+        subledonecolor one = part<subledonecolor>("ledonecolor", PrimitiveType.Sphere, false, all, out w);
+        one.led = one.GetComponent<Renderer>();
+        one.vl = one.gameObject.AddComponent<VLB.VolumetricLightBeam>();
+        one.TG = build.toggle(w, "on", false);
+
+        subsensordistance dist = part<subsensordistance>("sensordistance", PrimitiveType.Cube, true, all, out w);
+        dist.SL = build.slider(w, "distance", 0, 1, 1);
+        dist.TXT = build.text(w, "distancetext", "");
+
+        subsensorline line = part<subsensorline>("sensorline", PrimitiveType.Cube, true, all, out w);
+        line.TG = build.toggle(w, "line", false);
+
+        subsensorcolor col = part<subsensorcolor>("sensorcolor", PrimitiveType.Cube, true, all, out w);
+        col.SLR = build.slider(w, "r", 0, 1, 0);
+        col.SLG = build.slider(w, "g", 0, 1, 0);
+        col.SLB = build.slider(w, "b", 0, 1, 0);
+        col.TXTR = build.text(w, "rtext", "");
+        col.TXTG = build.text(w, "gtext", "");
+        col.TXTB = build.text(w, "btext", "");
+
+        subsensorproximity prox = part<subsensorproximity>("sensorproximity", PrimitiveType.Sphere, true, all, out w);
+        prox.TG = build.toggle(w, "near", false);
+
+        foreach (MonoBehaviour s in new MonoBehaviour[] { dist, line, col, prox })
+            s.GetComponent<Collider>().isTrigger = true;
+
+        subbasicsphere sph = part<subbasicsphere>("basicsphere", PrimitiveType.Sphere, true, all, out w);
+        sph.gameObject.AddComponent<FixedJoint>();
+
+        part<subgeometrycustom>("geometrycustom", PrimitiveType.Cube, false, all, out w);
+        part<scratchinterface>("scratchinterface", PrimitiveType.Cube, false, all, out w);
+
+        foreach (GameObject g in all)
+            Host.Prefab(g);
+        parts = all.ToArray();
+        return parts;
+    }
+
+    // A part: the primitive's mesh with a convex MeshCollider, msubsystem, misubdevice, landsdef, the script (its mbs
+    // set), and the ios panel: ui/ios/whenrun (shown while running, with the part's name) and ui/ios/anytime
+    static T part<T>(string internalname, PrimitiveType shape, bool rigidbody, List<GameObject> all, out GameObject whenrun) where T : MonoBehaviour
+    {
+        GameObject p = GameObject.CreatePrimitive(shape);
+        Mesh mesh = p.GetComponent<MeshFilter>().sharedMesh;
+        Object.DestroyImmediate(p);
+        GameObject g = new GameObject(internalname);
+        g.AddComponent<MeshFilter>().sharedMesh = mesh;
+        g.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        g.AddComponent<MeshCollider>().convex = true;
+        msubsystem ms = g.AddComponent<msubsystem>();
+        ms.internalname = internalname;
+        ms.diplayname = internalname;
+        g.AddComponent<misubdevice>().subdevicename = "";
+        g.AddComponent<landsdef>();
+        if (rigidbody)
+            g.AddComponent<Rigidbody>();
+        T t = g.AddComponent<T>();
+        typeof(T).GetField("mbs").SetValue(t, ms);
+        GameObject io = build.ui(build.ui(g, "ui"), "ios");
+        whenrun = build.ui(io, "whenrun");
+        build.ui(io, "anytime");
+        build.text(whenrun, "(itemname)", "");
+        ms.ios = io;
+        all.Add(g);
+        return t;
+    }
+
+    // Device editor
+    static void scene4()
+    {
+        GameObject c = build.canvas("Canvas");
+        language l = c.AddComponent<language>();
+        xyz x = c.AddComponent<xyz>();
+        talsarodeviceeditor ed = c.AddComponent<talsarodeviceeditor>();
+        ed.xyz = x;
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        new GameObject("RTObjectSelection").AddComponent<RTObjectSelection>();
+        new GameObject("RTObjectSelectionGizmos").AddComponent<RTObjectSelectionGizmos>();
+        new GameObject("RTFocusCamera").AddComponent<RTFocusCamera>();
+        RTPrefabLibDb db = new GameObject("RTPrefabLibDb").AddComponent<RTPrefabLibDb>();
+        ed.DeviceTree = build.ui<TreeDiagramAndTreeList.TreeDiagram>(c, "DeviceTree");
+
+        // Messages: loadok, saveok, loaderr, saveerr, loading, saving, cloneok, deleting, deleteok, deleteerr
+        ed.msgs = new GameObject[10];
+        for (int i = 0; i < ed.msgs.Length; i++)
+            ed.msgs[i] = build.panel(c, "msg" + i, "");
+
+        // The toolboxes: simulation, file, the selected part's actions
+        ed.toolbox = build.ui(c, "toolbox");
+        ed.playing = build.panel(ed.toolbox, "playing", null);
+        ed.stopped = build.panel(ed.toolbox, "stopped", null, true);
+        build.button(ed.stopped, "play", ed.play, "Jouer");
+        build.button(ed.playing, "stop", ed.stop, "Arrêter");
+        build.button(ed.toolbox, "save", ed.save, "Enregistrer");
+        build.button(ed.toolbox, "load", ed.load, "Charger");
+        build.button(ed.toolbox, "clear", ed.clear, "Effacer");
+        build.button(ed.toolbox, "fittoview", ed.fittoview, "Cadrer");
+        build.button(ed.toolbox, "quit", ed.quit, "Quitter");
+        ed.toolbox2 = build.ui(c, "toolbox2");
+        build.button(ed.toolbox2, "normalize", ed.normalize, "Normaliser");
+        build.button(ed.toolbox2, "duplicate", ed.duplicate, "Dupliquer");
+        build.button(ed.toolbox2, "mergewithsubobjects", ed.mergewithsubobjects, "Fusionner");
+        build.button(ed.toolbox2, "deleteitem", ed.deleteitem, "Supprimer");
+
+        // The save and load dialogs
+        ed.filesavedlg = build.panel(c, "filesavedlg", null);
+        ed.filename2 = build.input(ed.filesavedlg, "filename2", "Nom du système");
+        ed.filename2.onValueChanged.AddListener(v => ed.savefilenamechange());
+        ed.sdd = build.ui<TMP_Dropdown>(ed.filesavedlg, "sdd");
+        ed.sdd.onValueChanged.AddListener(v => ed.sddvaluechange());
+        ed.filesaveok = build.button(ed.filesavedlg, "saveok", ed.saveok, "OK").gameObject;
+        build.button(ed.filesavedlg, "savecancel", ed.savecancel, "Annuler");
+        ed.fileloaddlg = build.panel(c, "fileloaddlg", null);
+        ed.filename = build.input(ed.fileloaddlg, "filename", "Nom du système");
+        ed.filename.onValueChanged.AddListener(v => ed.loadfilenamechange());
+        ed.ldd = build.ui<TMP_Dropdown>(ed.fileloaddlg, "ldd");
+        ed.ldd.onValueChanged.AddListener(v => ed.lddvaluechange());
+        ed.fileloadok = build.button(ed.fileloaddlg, "loadok", ed.loadok, "OK").gameObject;
+        build.button(ed.fileloaddlg, "loadcancel", ed.loadcancel, "Annuler");
+        ed.deletebutton = build.button(ed.fileloaddlg, "deletefile", ed.deletefile, "Supprimer").gameObject;
+        ed.colorpicker = build.ui(c, "colorpicker");
+
+        // The inspector: a group per component, an editor per property kind (props.prop.prefabindex)
+        ed.inspect = build.ui(c, "inspect");
+        props p = ed.inspect.AddComponent<props>();
+        p.MDE = ed;
+        ed.inspector = p;
+        p.content = build.ui(ed.inspect, "content");
+        GameObject grp = build.ui(null, "group");
+        inspectorgroup ig = grp.AddComponent<inspectorgroup>();
+        ig.openclose = build.button(grp, "openclose", null);
+        ig.title = build.text(grp, "title", "");
+        p.groupprefab = Host.Prefab(grp);
+        p.editprefabs = new GameObject[9];
+        int[] fields = { 3, 1, 0, 1, 1, 0, 0, 0, 0 };
+        string[] buttons = { null, null, null, null, null, "onbutton", "getcolor", "onbutton2", "onbutton3" };
+        for (int i = 0; i < 9; i++)
+            p.editprefabs[i] = Host.Prefab(editor(i, fields[i], buttons[i]));
+
+        // The library: a button spawning each part
+        ed.library = build.ui(c, "library");
+        RTPrefabLib lib = db.CreateLib("devices");
+        foreach (GameObject g in partprefabs())
+        {
+            lib.CreatePrefab(g);
+            string n = g.name;
+            build.button(ed.library, n, () => RTPrefabLibDb.Get.SpawnPrefab(n), n);
+        }
+
+        build.fill(l);
+        build.fill(x);
+        build.fill(p);
+        build.fill(ed);
+    }
+
+    // One property's editor: its title, then input fields (x, y, z, or one), a toggle (bools), or a button
+    // calling uiprop's handler (geometry, colour with its image, vignette with its picture, interface)
+    static GameObject editor(int index, int fields, string handler)
+    {
+        GameObject e = build.ui(null, "prop" + index);
+        uiprop u = e.AddComponent<uiprop>();
+        u.title = build.text(e, "title", "");
+        u.IFs = new InputField[fields];
+        for (int i = 0; i < fields; i++)
+        {
+            u.IFs[i] = build.input(e, fields == 3 ? "xyz"[i].ToString() : "value");
+            u.IFs[i].gameObject.AddComponent<subprop>().id = i;
+        }
+        u.TGs = index == 2 ? new[] { build.toggle(e, "value", false) } : new Toggle[0];
+        if (index == 2)
+            u.TGs[0].gameObject.AddComponent<subprop>();
+        u.IMs = new Image[0];
+        if (handler != null)
+        {
+            Button b = build.ui<Button>(e, handler);
+            b.onClick.AddListener(call(b.gameObject, u, handler).call);
+            if (index == 6)
+            {
+                u.IMs = new[] { build.ui<Image>(e, "color") };
+                u.IMs[0].gameObject.AddComponent<subprop>();
+            }
+            if (index == 7)
+                build.ui<RawImage>(e, "vignette");
+        }
+        return e;
+    }
+}

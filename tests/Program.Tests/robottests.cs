@@ -1,0 +1,256 @@
+using System.Collections.Generic;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Issue 8 (and issue 6's mBot): the robots of the editor's library (scene 3), spawned, selected, run and driven by hand
+// through their ios panel; the rules they rest on (a PID's output, the drone's forces on takeoff and landing).
+public class robottests
+{
+	// The scene editor behind the licence check, one robot spawned from the library and selected (its ios panel shows)
+	static GameObject spawn(string name)
+	{
+		app.signedin("3");
+		app.load(3);
+		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(name);
+		Assert.NotNull(g);
+		Host.RunFrames(2);
+		RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g }, false);
+		Host.RunFrames(2);
+		Assert.True(g.GetComponent<msystem>().monitoredios);
+		return g;
+	}
+
+	// The editor's run (talsaromain.runsim): the simulation on, each system warmed up
+	static void run()
+	{
+		talsaromain t = Object.FindObjectOfType<talsaromain>();
+		if (t)
+			t.runsim();
+		else
+		{
+			Physics.autoSimulation = true;
+			foreach (msystem m in Object.FindObjectsOfType<msystem>())
+				m.run();
+		}
+		Host.RunFrames(2);
+	}
+
+	// Frames with real time passing (the eyes, the catapult and the drone count Environment.TickCount)
+	static bool realtime(System.Func<bool> done, int ms = 3000)
+	{
+		int end = System.Environment.TickCount + ms;
+		while (!done() && System.Environment.TickCount < end)
+		{
+			Host.RunFrames(1);
+			Thread.Sleep(5);
+		}
+		return done();
+	}
+
+	[Fact]
+	public void the_library_holds_the_five_robots_with_their_system_names()
+	{
+		app.signedin("3");
+		app.load(3);
+		foreach (string n in new[] { "mBot", "Codey Rocky", "Dash", "Tello", "Angel and Demon" })
+		{
+			GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(n);
+			Assert.NotNull(g);
+			Assert.Equal(n, g.GetComponent<msystem>().internalname);
+			Assert.NotNull(g.GetComponent<interpretor>());
+			Assert.NotNull(g.GetComponent<ipython>());
+		}
+		Host.RunFrames(3);
+		Assert.Equal(5, Object.FindObjectsOfType<msystem>().Length);
+	}
+
+	[Fact]
+	public void mbot_is_driven_by_hand_with_its_sliders_and_linked_sliders_move_together()
+	{
+		GameObject g = spawn("mBot");
+		mbot r = g.GetComponent<mbot>();
+		run();
+		app.run("click autoimage/setmanual");
+		app.run("slide sclm 1");
+		app.run("slide scrm 0");
+		Assert.Equal(200f, r.lwheel.motor.targetVelocity);
+		Assert.Equal(-200f, r.rwheel.motor.targetVelocity);
+		Assert.Contains("tlm text \"100%\"", app.run("show"));
+
+		app.run("click onlink");
+		app.run("slide sclm 0.75");
+		Assert.Equal(0.75f, r.scrm.value);
+		Assert.Equal(100f, r.rwheel.motor.targetVelocity);
+		app.run("click onunlink");
+		app.run("slide sclm 0.5");
+		Assert.Equal(0.75f, r.scrm.value);
+
+		app.run("click manualimage/setauto");
+		Assert.Equal(0f, r.lwheel.motor.targetVelocity);
+	}
+
+	[Fact]
+	public void mbot_sees_an_object_in_front_and_its_body_colour_is_saved_loaded_and_cloned()
+	{
+		GameObject g = spawn("mBot");
+		mbot r = g.GetComponent<mbot>();
+		GameObject wall = new GameObject("wall");
+		wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
+		wall.transform.position = g.transform.position + new Vector3(0, 0.4f, 3);
+		run();
+		Assert.InRange(r.us.distance, 15, 17);
+		Assert.Contains("textdistance text \"16 cm\"", app.run("show"));
+
+		r.OnColorChanged(new Color32(255, 0, 0, 255));
+		byte[] b = new byte[0];
+		Assert.True(r.save(ref b));
+		GameObject g2 = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		Host.RunFrames(2);
+		int pos = 4;
+		Assert.True(g2.GetComponent<mbot>().load(ref b, ref pos));
+		Renderer body = g2.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>();
+		Assert.Equal(new Color32(255, 0, 0, 255), (Color32)body.material.GetColor("_Color"));
+	}
+
+	[Fact]
+	public void codey_rocky_shows_the_text_on_its_led_matrix_and_takes_its_colour_by_hand()
+	{
+		GameObject g = spawn("Codey Rocky");
+		codeyrocky r = g.GetComponent<codeyrocky>();
+		run();
+		app.run("click autoimage/setmanual");
+		app.run("type matrixtext Hi");
+		app.run("slide sledr 1");
+		app.run("slide sledb 0.5");
+		app.run("slide sclm 1");
+		Assert.Equal("Hi", r.ledmat.curstring);
+		Assert.Equal("Hi", r.ledmat.GetComponentInChildren<TextMesh>().text);
+		Assert.Equal(new Color(1, 0, 0.5f), r.led.LineColor);
+		Assert.Equal(1000, r.val.lspeed);
+
+		// a long text scrolls on the two-character matrix
+		app.run("type matrixtext Hello");
+		Assert.Equal("Hello", r.ledmat.curstring);
+		Host.RunFrames(10);
+		Assert.NotEqual("He", r.ledmat.shown);
+	}
+
+	[Fact]
+	public void dash_turns_its_head_lights_its_eyes_and_drives_by_hand()
+	{
+		GameObject g = spawn("Dash");
+		dashanddot r = g.GetComponent<dashanddot>();
+		run();
+		app.run("click autoimage/setmanual");
+		app.run("slide sch 1");
+		app.run("slide sce 1");
+		app.run("slide sclm 1");
+		Assert.Equal(1000f, r.lwheel.motor.targetVelocity);
+		Assert.Equal(90f, r.head.hangle);
+		Host.RunFrames(25);
+		float y = r.head.transform.localRotation.eulerAngles.y;
+		Assert.InRange(y, 89.5f, 90.5f);
+		Assert.True(realtime(() => r.eyes.eyes[11].activeSelf));
+		Assert.Contains("th text \"90°\"", app.run("show"));
+	}
+
+	[Fact]
+	public void tello_takes_off_and_lands_by_hand_and_detects_a_mission_pad()
+	{
+		GameObject g = spawn("Tello");
+		dronemanage d = g.GetComponent<dronemanage>();
+		run();
+		app.run("click autoimage/setmanual");
+		app.run("click switchtakeoff");
+		Assert.Equal(1, d.fly_takeoff);
+		Assert.Equal("ton", d.to.sprite.name);
+		Host.RunFrames(3);
+		foreach (drone m in d.motors)
+			Assert.True(m.force > 1.2017f);
+
+		app.run("click switchtakeoff");
+		Assert.Equal("toff", d.to.sprite.name);
+		Assert.True(app.until(() => d.motors[0].force == 0));
+
+		GameObject pad = new GameObject("Mission Pad 3");
+		pad.AddComponent<BoxCollider>().size = new Vector3(2, 0.1f, 2);
+		pad.transform.position = g.transform.position + new Vector3(0, -0.5f, 0);
+		Host.RunFrames(2);
+		Assert.Equal(3, d.mpd.mpdetected);
+		Assert.Equal(0, d.fall);
+	}
+
+	[Fact]
+	public void tello_body_colour_is_set()
+	{
+		GameObject g = spawn("Tello");
+		g.GetComponent<tellodrone>().OnColorChanged(new Color32(0, 255, 0, 255));
+		Renderer body = g.transform.Find("subdrone/body").GetComponent<Renderer>();
+		Assert.Equal(new Color32(0, 255, 0, 255), (Color32)body.material.GetColor("_Color"));
+	}
+
+	[Fact]
+	public void a_pid_gives_proportional_integral_and_derivative_terms()
+	{
+		PID p = new PID { kp = 2, ki = 1, kd = 0.5f };
+		p.init();
+		Assert.Equal(12.6f, p.Update(10, 4, 0.1f), 3);   // 2*6 + 1*0.6, no derivative on the first step
+		Assert.Equal(-1f, p.Update(10, 6, 0.1f), 3);     // 2*4 + 1*1.0 + 0.5*(4-6)/0.1
+		p.init();
+		Assert.Equal(2f, p.Update(1, 0, 0), 3);          // no time: no integral, no derivative
+	}
+
+	[Fact]
+	public void dronemanage_sets_full_thrust_on_takeoff_and_lets_it_fall_off_on_landing()
+	{
+		GameObject g = spawn("Tello");
+		dronemanage d = g.GetComponent<dronemanage>();
+		run();
+		d.takeoff();
+		Host.RunFrames(1);
+		// on the ground (altitude -0.3) the altitude PID saturates at +100: thrust (120.17+100)/100 on each motor,
+		// torques alternate in sign (motors 0 and 2 one way, 1 and 3 the other)
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.InRange(d.motors[i].force, 2.2017f, 2.2018f);
+			Assert.InRange(d.motors[i].torque * (i % 2 == 0 ? 1 : -1), 220.17f, 220.18f);
+		}
+		d.land();
+		Host.RunFrames(1);
+		Assert.InRange(d.motors[0].force, 2.18f, 2.1818f);  // power falls by 2 each step on the ground
+		Host.RunFrames(120);
+		Assert.Equal(0f, d.motors[0].force);
+		Assert.Equal(0, d.fly_takeoff);
+	}
+
+	[Fact]
+	public void angel_and_demon_drives_fires_its_catapult_and_restores_a_broken_joint()
+	{
+		GameObject g = spawn("Angel and Demon");
+		angelanddemon r = g.GetComponent<angelanddemon>();
+		run();
+		app.run("click autoimage/setmanual");
+		app.run("slide sclm 1");
+		app.run("slide scrm 0");
+		Assert.Equal(400f, r.driving.hjl.motor.targetVelocity);
+		Assert.Equal(400f, r.driving.hjr.motor.targetVelocity);   // the right wheel turns the other way round
+
+		app.run("click dofire");
+		Assert.True(realtime(() => r.projectilesparents.transform.childCount == 1));
+		GameObject shot = r.projectilesparents.transform.GetChild(0).gameObject;
+		Assert.False(shot.GetComponent<Rigidbody>().isKinematic);
+		Assert.False(r.launch.projectile.activeSelf);
+
+		HingeJoint arm = r.hjs[3];
+		r.larm.GetComponent<Rigidbody>().AddForce(new Vector3(0, 1000, 0));
+		Host.RunFrames(3);
+		Assert.Null(r.hjs[3]);
+		g.GetComponent<msystem>().restore();
+		Assert.NotNull(r.hjs[3]);
+		Assert.NotSame(arm, r.hjs[3]);
+		Assert.True(r.launch.projectile.activeSelf);
+		Host.RunFrames(1);
+		Assert.Equal(0, r.projectilesparents.transform.childCount);
+	}
+}

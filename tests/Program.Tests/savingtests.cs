@@ -1,0 +1,432 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using CompressString;
+using RLD;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Scene 3 (issue 5): saving, loading and deleting scenes, programs and solutions through the server stand-in
+public class savingtests
+{
+    static talsaromain t => UnityEngine.Object.FindObjectOfType<talsaromain>();
+
+    // The editor (scene 3), signed in as a user of our own so that each test has its own rows on the server
+    static void editor(string id)
+    {
+        app.signedin("3");
+        login.talsarouserid = xyz.userid = id;
+        talsaromainmenu.mode = 0;
+        talsaromainmenu.subuserid = "";
+        mainscript.pleaseopensubuserid = "";
+        mainscript.pleaseopensceneid = "";
+        language.newlang = "fr";
+        talsaromain.scenechanged = false;
+        app.load(3);
+        Assert.NotNull(t);
+    }
+
+    // A command straight to the server, and its decrypted answer
+    static string server(string cmd)
+    {
+        xyz x = t.xyz;
+        string r = "";
+        x.CryptString(cmd, ref r);
+        string body = new HttpClient().GetStringAsync(xyz.endpoint + "?r=" + r).Result;
+        // a long answer comes in crypted chunks separated by $
+        return string.Concat(body.Substring(1, body.Length - 2).Split('$').Select(c => { string a = ""; x.DecryptString(c, ref a); return a; }));
+    }
+
+    static string[] scenes(string id) => server("V*" + id).Substring(5).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split('%')[0]).ToArray();
+    static string[] progs(string id, string dev) => server("W*" + id + "*" + dev).Substring(5).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split('%')[0]).ToArray();
+    static string sceneid(string id, string name) => server("V*" + id).Substring(5).Split(';').Select(s => s.Split('%')).First(s => s[0] == name)[3];
+
+    static bool shown(string text) => app.run("show").Contains(text);
+    static bool browser() => app.until(() => GameObject.Find("FileBrowser") != null);
+    static bool box() => app.until(() => GameObject.Find("EasyMessageBox") != null);
+
+    // The file browser: a name typed, then its button
+    static void pick(string name, string button = "ok")
+    {
+        Assert.True(browser());
+        app.run("type FileBrowser/filename " + name);
+        app.run("click FileBrowser/" + button);
+    }
+
+    // ---- the props, from the editor's library ----
+    static GameObject prefab<T>() where T : Component
+    {
+        for (int l = 0; l < RTPrefabLibDb.Get.NumLibs; l++)
+            for (int p = 0; p < RTPrefabLibDb.Get.GetLib(l).NumPrefabs; p++)
+            {
+                GameObject g = RTPrefabLibDb.Get.GetLib(l).GetPrefab(p).UnityPrefab;
+                if (g != null && g.GetComponent<T>() != null) return g;
+            }
+        throw new Exception("no " + typeof(T).Name + " in the library");
+    }
+
+    // A prop spawned as the library spawns it, then placed where the gizmo's drag end would record it
+    static GameObject spawn<T>(Vector3 at) where T : Component
+    {
+        RTPrefab rt = null;
+        for (int l = 0; l < RTPrefabLibDb.Get.NumLibs && rt == null; l++)
+            for (int p = 0; p < RTPrefabLibDb.Get.GetLib(l).NumPrefabs; p++)
+                if (RTPrefabLibDb.Get.GetLib(l).GetPrefab(p).UnityPrefab.GetComponent<T>() != null) { rt = RTPrefabLibDb.Get.GetLib(l).GetPrefab(p); break; }
+        Assert.NotNull(rt);
+        GameObject g = RTPrefabLibDb.Get.SpawnPrefab(rt);
+        Host.RunFrames(3);
+        g.transform.position = at;
+        g.GetComponent<msystem>().saveinitial();
+        return g;
+    }
+
+    static msystem[] systems() => UnityEngine.Object.FindObjectsOfType<msystem>();
+    static Color32 colour(GameObject g) => (Color32)g.GetComponent<Renderer>().material.GetColor("_Color");
+    static void select(GameObject g)
+    {
+        RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g });
+        Host.RunFrames(2);
+    }
+
+    // An object that holds a program (Python): the library's cube given the interpreters that the robots carry, so that
+    // a scene loaded again brings them back too
+    static GameObject programmable(Vector3 at, string python)
+    {
+        GameObject p = prefab<cube>();
+        if (p.GetComponent<interpretor>() == null) p.AddComponent<interpretor>();
+        if (p.GetComponent<ipython>() == null) p.AddComponent<ipython>();
+        GameObject g = spawn<cube>(at);
+        g.GetComponent<interpretor>().is_initprog();
+        g.GetComponent<ipython>().prog = python;
+        Host.RunFrames(2);
+        return g;
+    }
+
+    static void savescene(string name)
+    {
+        app.run("click save");
+        pick(name);
+        if (box() && shown("Ecraser"))
+            app.run("click Oui");
+    }
+
+    static void panels()
+    {
+        typeof(talsaromain).GetField("savedlgmode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(t, 0);
+        typeof(talsaromain).GetField("loaddlgmode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(t, 0);
+    }
+
+    // ---- job: StringCompressor ----
+    [Fact]
+    public void the_compressor_restores_bytes_and_strings()
+    {
+        byte[] b = Enumerable.Range(0, 3000).Select(i => (byte)(i % 7)).ToArray();
+        byte[] c = StringCompressor.Compress(b);
+        Assert.True(c.Length < b.Length);
+        Assert.Equal(b, StringCompressor.Decompress(c));
+        Assert.Equal("Scène à sauver", StringCompressor.DecompressString(StringCompressor.CompressString("Scène à sauver")));
+    }
+
+    // ---- the cloud client's commands against the server stand-in (X, V/v, Y, D; x, W/w, y, d; o, A), from the login scene's xyz ----
+    [Fact]
+    public void the_cloud_client_stores_lists_loads_and_deletes()
+    {
+        app.signedin("3");
+        login.talsarouserid = xyz.userid = "520";
+        app.load(1);
+        xyz x = UnityEngine.Object.FindObjectOfType<xyz>();
+        byte[] scene = Enumerable.Range(0, 400).Select(i => (byte)i).ToArray();
+        x.savescene("maison", scene);
+        Assert.True(app.until(() => xyz.phase7 == 3));
+        Assert.StartsWith("*OKI", x.answer7);
+        x.getscenelist("520", true);
+        Assert.True(app.until(() => xyz.phase9 == 3));
+        Assert.StartsWith("*OKI*maison%", x.answer9);
+        x.loadscene("maison");
+        Assert.True(app.until(() => xyz.phase8 == 3));
+        Assert.Equal("*OKI*" + BitConverter.ToString(scene).Replace("-", ""), x.answer8);
+        x.deletescene("maison");
+        Assert.True(app.until(() => xyz.phase16 == 3));
+        Assert.StartsWith("*OKI", x.answer16);
+
+        x.saveprog("p1", "mbot", new byte[] { 1, 2, 255 });
+        Assert.True(app.until(() => xyz.phase11 == 3));
+        x.getproglist("520", false, "mbot");
+        Assert.True(app.until(() => xyz.phase12 == 3));
+        Assert.StartsWith("*OKI*p1%", x.answer12);
+        x.loadprog("p1", "mbot");
+        Assert.True(app.until(() => xyz.phase10 == 3));
+        Assert.Equal("*OKI*0102FF", x.answer10);
+        x.deleteprog("p1", "mbot");
+        Assert.True(app.until(() => xyz.phase17 == 3));
+        Assert.StartsWith("*OKI", x.answer17);
+
+        byte[] sol = new byte[] { 77, 83, 79, 49, 58, 0, 0, 0, 0 };
+        x.savesolution("91", "5", sol);
+        Assert.True(app.until(() => xyz.phase22 == 3));
+        x.loadsolution("91", "5");
+        Assert.True(app.until(() => xyz.phase24 == 4));
+        Assert.Equal(sol, x.data24);
+    }
+
+    // ---- job 1: save the scene ----
+    [Fact]
+    public void a_scene_is_saved_through_the_cloud_file_browser()
+    {
+        editor("501");
+        server("X*ancienne*00*501");
+        spawn<cube>(new Vector3(1, 0, 0));
+        app.run("click save");
+        Assert.True(browser());
+        Assert.True(shown("FileBrowser/entries/ancienne"));
+        pick("atelier");
+        Assert.True(app.until(() => scenes("501").Contains("atelier")));
+        Assert.False(talsaromain.scenechanged);
+    }
+
+    [Fact]
+    public void saving_over_a_scene_asks_first()
+    {
+        editor("502");
+        spawn<cube>(new Vector3(1, 0, 0));
+        savescene("atelier");
+        Assert.True(app.until(() => scenes("502").Contains("atelier")));
+        string before = server("Y*502*atelier");
+        spawn<sphere>(new Vector3(0, 2, 0));
+        app.run("click save");
+        pick("atelier");
+        Assert.True(box() && shown("Ecraser atelier?"));
+        app.run("click Non");
+        app.until(() => false, 20);
+        Assert.Equal(before, server("Y*502*atelier"));
+        savescene("atelier");
+        Assert.True(app.until(() => server("Y*502*atelier") != before));
+    }
+
+    [Fact]
+    public void a_save_beyond_the_quota_shows_its_message()
+    {
+        editor("503");
+        server("X*premiere*00*503");
+        serverhost.MaxScenes = 1;
+        try
+        {
+            spawn<cube>(new Vector3(1, 0, 0));
+            app.run("click save");
+            pick("deuxieme");
+            Assert.True(box());
+            Assert.True(shown("Votre quota de sauvegarde de scènes est dépassé"));
+            Assert.DoesNotContain("deuxieme", scenes("503"));
+        }
+        finally { serverhost.MaxScenes = int.MaxValue; }
+    }
+
+    // ---- job 2: load a scene (the round trip) ----
+    [Fact]
+    public void a_scene_saved_and_loaded_again_comes_back_the_same()
+    {
+        editor("504");
+        GameObject c = spawn<cube>(new Vector3(1, 0.5f, 2));
+        c.GetComponent<cube>().OnColorChanged(new Color32(200, 10, 20, 255));
+        GameObject x = spawn<text3d>(new Vector3(-2, 0, 3));
+        text3d tx = x.GetComponent<text3d>();
+        tx.IF.text = "Bonjour";
+        tx.settext();
+        tx.OnColorChanged(new Color32(0, 0, 255, 255));
+        GameObject s = spawn<sphere>(new Vector3(0, 1, -4));
+        Host.RunFrames(3);
+        var before = systems().Select(m => (m.internalname, m.displayname, m.transform.position)).OrderBy(v => v.displayname).ToList();
+        savescene("salle");
+        Assert.True(app.until(() => scenes("504").Contains("salle")));
+
+        talsaromain.scenechanged = false;
+        app.load(3);
+        Assert.Empty(systems());
+        app.run("click load");
+        pick("salle");
+        Assert.True(app.until(() => systems().Length == 3 && systems().All(m => m.deferedload == null)));
+        Host.RunFrames(5);
+        var after = systems().Select(m => (m.internalname, m.displayname, m.transform.position)).OrderBy(v => v.displayname).ToList();
+        Assert.Equal(before.Count, after.Count);
+        for (int i = 0; i < before.Count; i++)
+        {
+            Assert.Equal(before[i].internalname, after[i].internalname);
+            Assert.Equal(before[i].displayname, after[i].displayname);
+            Assert.True(Vector3.Distance(before[i].position, after[i].position) < 0.001f, before[i] + " / " + after[i]);
+        }
+        Assert.Equal(new Color32(200, 10, 20, 255), colour(UnityEngine.Object.FindObjectOfType<cube>().gameObject));
+        text3d t2 = UnityEngine.Object.FindObjectOfType<text3d>();
+        Assert.Equal("Bonjour", t2.TM.text);
+        Assert.Equal(new Color32(0, 0, 255, 255), (Color32)t2.TM.color);
+    }
+
+    [Fact]
+    public void loading_into_a_changed_scene_asks_first()
+    {
+        editor("505");
+        server("X*vide*" + BitConverter.ToString(talsaromain.projecttobytes()).Replace("-", "") + "*505");
+        spawn<cube>(new Vector3(1, 0, 0));
+        Assert.True(talsaromain.scenechanged);
+        app.run("click load");
+        Assert.NotNull(GameObject.Find("confirmerasecurrent"));
+        Assert.Null(GameObject.Find("FileBrowser"));
+        app.run("click erasecurrentok");
+        Assert.True(browser());
+        Assert.Empty(systems());
+        pick("vide");
+        app.until(() => false, 30);
+        Assert.Empty(systems());
+    }
+
+    // ---- job 3: delete a scene ----
+    [Fact]
+    public void a_scene_is_deleted_from_the_file_browser()
+    {
+        editor("506");
+        server("X*brouillon*00*506");
+        app.run("click load");
+        pick("brouillon", "delete");
+        Assert.True(box() && shown("Supprimer brouillon?"));
+        app.run("click Oui");
+        Assert.True(app.until(() => !scenes("506").Contains("brouillon")));
+    }
+
+    // ---- job 4: the selected object's program ----
+    [Fact]
+    public void a_program_saved_and_loaded_again_is_the_same()
+    {
+        editor("507");
+        GameObject g = programmable(new Vector3(0, 0, 0), "while True:\n    print('bip')\n");
+        string dev = g.GetComponent<msystem>().internalname;
+        select(g);
+        app.run("click saveprog");
+        pick("clignote");
+        Assert.True(app.until(() => progs("507", dev).Contains("clignote")));
+        g.GetComponent<ipython>().prog = "";
+        app.run("click loadprog");
+        pick("clignote");
+        Assert.True(app.until(() => g.GetComponent<ipython>().prog != ""));
+        Assert.Equal("while True:\n    print('bip')\n", g.GetComponent<ipython>().prog);
+    }
+
+    [Fact]
+    public void a_program_is_deleted_from_the_file_browser()
+    {
+        editor("508");
+        GameObject g = programmable(new Vector3(0, 0, 0), "print(1)");
+        string dev = g.GetComponent<msystem>().internalname;
+        server("x*vieux*00*508*" + dev);
+        select(g);
+        app.run("click loadprog");
+        pick("vieux", "delete");
+        Assert.True(box() && shown("Supprimer vieux?"));
+        app.run("click Oui");
+        Assert.True(app.until(() => !progs("508", dev).Contains("vieux")));
+    }
+
+    // ---- job 5: the panels' own path (filemode), scenes and programs ----
+    [Fact]
+    public void the_save_and_load_panels_save_overwrite_load_and_delete()
+    {
+        editor("509");
+        panels();
+        server("X*ancienne*00*509");
+        spawn<cube>(new Vector3(3, 0, 1));
+        app.run("click save");
+        Assert.True(t.filesavedlg.activeInHierarchy);
+        Assert.True(app.until(() => t.sdd.options.Count == 1));
+        app.run("type filename nouvelle");
+        Assert.True(t.filesaveok.activeSelf);
+        app.run("click saveok");
+        Assert.True(app.until(() => scenes("509").Contains("nouvelle")));
+
+        // an existing name: the warning, cancelled, then accepted
+        string before = server("Y*509*ancienne");
+        app.run("click save");
+        Assert.True(app.until(() => t.sdd.options.Count == 2));
+        app.run("choose sdd " + t.sdd.options.FindIndex(o => o.text == "ancienne"));
+        Assert.Equal("ancienne", t.filename.text);
+        app.run("click saveok");
+        Assert.True(t.scenefileoverwritewarning.activeSelf);
+        app.run("click overwritecancel");
+        Assert.False(t.scenefileoverwritewarning.activeSelf);
+        app.until(() => false, 20);
+        Assert.Equal(before, server("Y*509*ancienne"));
+        app.run("click save");
+        Assert.True(app.until(() => t.sdd.options.Count == 2));
+        app.run("type filename ancienne");
+        app.run("click saveok");
+        app.run("click overwriteok");
+        Assert.True(app.until(() => server("Y*509*ancienne") != before));
+
+        // load through the panel
+        talsaromain.scenechanged = false;
+        app.run("click load");
+        Assert.True(t.fileloaddlg.activeInHierarchy);
+        Assert.True(app.until(() => t.ldd.options.Count == 2));
+        app.run("choose ldd " + t.ldd.options.FindIndex(o => o.text == "nouvelle"));
+        Assert.Equal("nouvelle", t.filename2.text);
+        app.run("click loadok");
+        Assert.True(app.until(() => systems().Length == 1 && systems()[0].transform.position == new Vector3(3, 0, 1)));
+
+        // delete through the panel
+        app.run("click load");
+        Assert.True(app.until(() => t.ldd.options.Count == 2));
+        app.run("choose ldd " + t.ldd.options.FindIndex(o => o.text == "ancienne"));
+        app.run("click deletefile");
+        Assert.True(app.until(() => !scenes("509").Contains("ancienne")));
+        Assert.False(t.fileloaddlg.activeSelf);
+    }
+
+    [Fact]
+    public void the_panels_save_and_load_a_program()
+    {
+        editor("510");
+        panels();
+        GameObject g = programmable(new Vector3(0, 0, 0), "print('panneau')");
+        string dev = g.GetComponent<msystem>().internalname;
+        select(g);
+        app.run("click saveprog");
+        Assert.True(t.filesavedlg.activeInHierarchy);
+        app.run("type filename prog1");
+        app.run("click saveok");
+        Assert.True(app.until(() => progs("510", dev).Contains("prog1")));
+        g.GetComponent<ipython>().prog = "";
+        app.run("click loadprog");
+        Assert.True(app.until(() => t.ldd.options.Count == 1));
+        app.run("choose ldd 0");
+        app.run("click loadok");
+        Assert.True(app.until(() => g.GetComponent<ipython>().prog == "print('panneau')"));
+        app.run("click savecancel");
+        app.run("click loadcancel");
+    }
+
+    // ---- job 6: a pupil's solution ----
+    [Fact]
+    public void a_pupils_solution_is_saved_and_opened_again_by_the_teacher()
+    {
+        editor("511");
+        GameObject g = programmable(new Vector3(0, 0, 0), "print('sujet')");
+        g.GetComponent<msystem>().playercanusepython = true;
+        savescene("exercice");
+        Assert.True(app.until(() => scenes("511").Contains("exercice")));
+        string id = sceneid("511", "exercice");
+
+        // the pupil's answer, sent as playfromplaymode sends it
+        g.GetComponent<ipython>().prog = "print('solution')";
+        t.xyz.savesolution("77", id, talsaromain.solutiontobytes());
+        Assert.True(app.until(() => global::xyz.phase22 == 3));
+        Assert.StartsWith("*OKI", t.xyz.answer22);
+
+        // the teacher opens it (mainscript.onseeclick): the scene, then the solution over it
+        talsaromain.scenechanged = false;
+        app.load(3);
+        mainscript.pleaseopensubuserid = "77";
+        mainscript.pleaseopensceneid = id;
+        mainscript.pleaseopensubusedchallenge = "exercice";
+        Assert.True(app.until(() => UnityEngine.Object.FindObjectOfType<ipython>() is ipython p && p.prog == "print('solution')"));
+    }
+}
