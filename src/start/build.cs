@@ -105,7 +105,7 @@ public static class build
                 continue;
             if (t == typeof(string))
                 f.SetValue(mb, "");
-            else if (t.IsArray)
+            else if (t.IsArray && t.GetArrayRank() == 1)
                 f.SetValue(mb, Array.CreateInstance(t.GetElementType(), 0));
             else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
                 f.SetValue(mb, Activator.CreateInstance(t));

@@ -173,7 +173,7 @@ public static partial class scenebuilders
         props p = ed.inspect.AddComponent<props>();
         p.MDE = ed;
         ed.inspector = p;
-        p.content = build.ui(ed.inspect, "content");
+        p.content = build.ui(build.ui(build.ui(ed.inspect, "scroll"), "viewport"), "content");
         GameObject grp = build.ui(null, "group");
         inspectorgroup ig = grp.AddComponent<inspectorgroup>();
         ig.openclose = build.button(grp, "openclose", null);

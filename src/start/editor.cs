@@ -109,7 +109,7 @@ public static partial class scenebuilders
 
         // Dialogs and messages
         t.confirmerasecurrent = build.panel(c, "confirmerasecurrent", "La scène courante va être effacée, continuer ?");
-        build.button(t.confirmerasecurrent, "donewscene", t.erasecurrentok, "Oui");
+        build.button(t.confirmerasecurrent, "erasecurrentok", t.erasecurrentok, "Oui");
         build.button(t.confirmerasecurrent, "erasecurrentcancel", t.erasecurrentcancel, "Non");
         t.warningquit = build.panel(c, "warningquit", "La scène a été modifiée, quitter quand même ?");
         build.button(t.warningquit, "quitok", t.quitok, "Oui");

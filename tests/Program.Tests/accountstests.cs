@@ -90,11 +90,11 @@ public class accountstests
         app.load(2);
         app.run("type muif ABC123");
         app.run("type mualiasif bob");
-        app.run("click onplay");
+        press(GameObject.Find("Canvas/playerpanel/onplay"));
         Assert.Equal(1, talsaromainmenu.mode);
         Assert.Equal("ABC123", talsaromainmenu.multiusercode);
         Assert.Equal("bob", talsaromainmenu.multiuserdisplayname);
-        Assert.Equal(3, scene);
+        Assert.True(app.until(() => scene == 3));
     }
 
     [Fact]
@@ -446,7 +446,7 @@ public class accountstests
         type(g[n, 0], "grpA");
         press(val(g, n, 4));
         Assert.True(answered("Ce nom existe déjà"));
-        Assert.Equal(1, server("6*52").Split('§').Length);
+        Assert.Single(server("6*52").Split('§'));
     }
 
     [Fact]

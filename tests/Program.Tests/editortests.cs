@@ -1,28 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
+using RLD;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 // Scene 3, the scene editor (issue 4): behind the licence check, a Standard status
 public class editortests
 {
-    readonly ITestOutputHelper o;
-    public editortests(ITestOutputHelper o) { this.o = o; }
+    static talsaromain T => UnityEngine.Object.FindObjectOfType<talsaromain>();
 
-    static string open()
+    // Opens the editor and waits for its messages (the systems list from the server) to close: they last in real time
+    static void open()
     {
         app.signedin("3");
         talsaromainmenu.mode = 0;
-        return app.load(3);
+        app.load(3);
+        settle();
+    }
+
+    static void settle()
+    {
+        FieldInfo msg = typeof(talsaromain).GetField("msg", BindingFlags.NonPublic | BindingFlags.Instance);
+        Stopwatch w = Stopwatch.StartNew();
+        do Host.Frame();
+        while ((talsaromain.interactdisabled || (UnityEngine.Object)msg.GetValue(T) != null) && w.ElapsedMilliseconds < 8000);
+        Host.RunFrames(2);
+    }
+
+    static msystem[] systems() => UnityEngine.Object.FindObjectsOfType<msystem>();
+
+    static msystem add(string name)
+    {
+        app.run("click Canvas/edittoolbox/library/" + name);
+        settle();
+        return systems().Last(m => m.internalname == name);
+    }
+
+    static void select(msystem m)
+    {
+        RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { m.gameObject });
+        app.run("wait 0.1");
+    }
+
+    const string tb = "Canvas/panelobject/objecttoolbox/";
+
+    [Fact]
+    public void the_editor_opens_with_its_panels_and_library()
+    {
+        open();
+        string show = app.run("show");
+        Assert.Contains("Canvas/edittoolbox/runsim", show);
+        Assert.Contains("Canvas/edittoolbox/library/cube", show);
+        Assert.Contains("Canvas/licenseinfo text \"Prof Test::2030-06-30\"", show);
+        Assert.Equal("Stop1", T.Stop.image.sprite.name);
+        Assert.Empty(systems());
     }
 
     [Fact]
-    public void the_editor_opens()
+    public void an_object_added_from_the_library_is_a_system()
     {
-        string log = open();
-        o.WriteLine(log);
-        o.WriteLine(app.run("show"));
-        var lib = GameObject.Find("Canvas/edittoolbox/library"); o.WriteLine("lib " + (lib == null ? "null" : lib.transform.childCount.ToString()));
+        open();
+        msystem m = add("cube");
+        Assert.Equal("cube#1", m.displayname);
+        Assert.Equal(new Vector3(0, 0.5f, 0), m.transform.position);
+        Assert.True(talsaromain.scenechanged);
+    }
+
+    [Fact]
+    public void selecting_fills_the_toolbox_and_its_fields_edit_the_object()
+    {
+        open();
+        msystem m = add("cube");
+        select(m);
+        Assert.Contains(tb + "tab0/position/y input \"0.0500\"", app.run("show"));
+        app.run("type " + tb + "tab0/position/x 1");
+        Assert.Equal(10f, m.transform.position.x, 3);
+        app.run("type " + tb + "tab0/rotation/y 90");
+        Assert.Equal(90f, m.transform.eulerAngles.y, 2);
+        app.run("type " + tb + "tab0/scale/z 2");
+        Assert.Equal(2f, m.transform.localScale.z, 3);
+        app.run("type " + tb + "tab0/position/z abc");
+        Assert.Equal(0f, m.transform.position.z, 3);
+        app.run("click " + tb + "setphysictabtab/setphysictab");
+        Assert.True(T.objecttabs[1].activeSelf);
+        Assert.False(T.objecttabs[0].activeSelf);
+        app.run("type " + tb + "tab1/massrow/mass 0.25");
+        Assert.Equal(250f, m.GetComponent<Rigidbody>().mass, 2);
+        app.run("type " + tb + "tab1/massrow/mass -3");
+        Assert.Equal(0f, m.GetComponent<Rigidbody>().mass);
+        Assert.True(m.GetComponent<Rigidbody>().isKinematic);
+        app.run("type " + tb + "tab1/materialrow/bounciness 3");
+        Assert.Equal(1f, m.GetComponent<Collider>().material.bounciness);
+        app.run("type " + tb + "tab1/materialrow/staticfriction 0.2");
+        Assert.Equal(0.2f, m.GetComponent<Collider>().material.staticFriction, 3);
+        app.run("click " + tb + "setlabeltabtab/setlabeltab");
+        app.run("type " + tb + "tab2/label Mon cube");
+        Assert.Equal("Mon cube", m.displayname);
+        app.run("click " + tb + "setplayermodetabtab/setplayermodetab");
+        app.run("click " + tb + "tab4/playercanselect");
+        Assert.False(m.playercanselect);
+        app.run("click Canvas/edittoolbox/selectcm");
+        Assert.Equal(1, talsaromain.unity);
+        Assert.False(T.selectm.GetComponent<Toggle>().isOn);
+        Assert.Contains(tb + "tab0/position/x input \"10.0000\"", app.run("show"));
+        app.run("click Canvas/edittoolbox/selectm");
+        Assert.Equal(0, talsaromain.unity);
+    }
+
+    [Fact]
+    public void gizmoselect_cycles_and_a_drag_end_records_the_move()
+    {
+        open();
+        msystem m = add("cube");
+        select(m);
+        RTObjectSelectionGizmos g = RTObjectSelectionGizmos.Get;
+        Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.UniversalGizmo).IsEnabled);
+        app.run("click gizmoselect");
+        Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.MoveGizmo).IsEnabled);
+        app.run("click gizmoselect");
+        Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.RotationGizmo).IsEnabled);
+        app.run("click gizmoselect");
+        Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.ScaleGizmo).IsEnabled);
+        app.run("click gizmoselect");
+        Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.UniversalGizmo).IsEnabled);
+        g.GetGizmoById(ObjectSelectionGizmoId.UniversalGizmo).Drag(new Vector3(2, 0, 0));
+        app.run("wait 0.1");
+        Assert.Equal(new Vector3(2, 0.5f, 0), m.ipos);
+        Assert.Contains(tb + "tab0/position/x input \"0.2000\"", app.run("show"));
+    }
+
+    [Fact]
+    public void clone_delete_snap_and_fit_to_view()
+    {
+        open();
+        msystem m = add("cube");
+        select(m);
+        app.run("click cloneobject");
+        settle();
+        Assert.Equal(2, systems().Length);
+        Assert.Contains(systems(), s => s.displayname == "cube#2");
+        app.run("click deleteobject");
+        settle();
+        Assert.Single(systems());
+        select(systems()[0]);
+        app.run("click snapobject");
+        Assert.Equal(KeyCode.LeftBracket, Hotkeys.globalactivekey);
+        Hotkeys.globalactivekey = KeyCode.None;
+        Camera.main.transform.position = new Vector3(0, 0, -100);
+        app.run("click fittoview");
+        Assert.True((Camera.main.transform.position - m.transform.position).magnitude < 10);
+    }
+
+    [Fact]
+    public void a_new_scene_asks_when_the_scene_changed()
+    {
+        open();
+        add("cube");
+        app.run("click newscene");
+        Assert.Contains("Canvas/confirmerasecurrent/message", app.run("show"));
+        app.run("click erasecurrentcancel");
+        Assert.Null(GameObject.Find("Canvas/confirmerasecurrent"));
+        Assert.Single(systems());
+        app.run("click newscene");
+        app.run("click erasecurrentok");
+        Assert.Empty(systems());
+        Assert.False(talsaromain.scenechanged);
+    }
+
+    [Fact]
+    public void undo_restores_the_previous_state()
+    {
+        open();
+        msystem m = add("cube");
+        select(m);
+        app.run("type " + tb + "tab0/position/x 1");
+        Assert.Contains("Canvas/edittoolbox/popundo", app.run("show"));
+        app.run("click popundo");
+        settle();
+        msystem back = Assert.Single(systems());
+        Assert.Equal(new Vector3(0, 0.5f, 0), back.transform.position);
+        app.run("click popundo");
+        settle();
+        Assert.Empty(systems());
+    }
+
+    [Fact]
+    public void simulate_runs_stops_and_resets()
+    {
+        open();
+        msystem m = add("cube");
+        app.run("click runsim");
+        Assert.True(Physics.autoSimulation);
+        Assert.True(m.isruning);
+        Assert.Equal("Run1", T.Run.image.sprite.name);
+        m.GetComponent<Rigidbody>().velocity = new Vector3(1, 0, 0);
+        app.run("wait 1");
+        Assert.True(m.transform.position.x > 0.5f);
+        app.run("click stopsim");
+        Assert.False(Physics.autoSimulation);
+        Assert.False(m.isruning);
+        app.run("click resetsim");
+        settle();
+        Assert.Equal(new Vector3(0, 0.5f, 0), m.transform.position);
+    }
+
+    [Fact]
+    public void props_colour_and_text()
+    {
+        open();
+        msystem c = add("cube");
+        select(c);
+        app.run("click setiostab");
+        app.run("click setbodycolor");
+        app.run("type UI_ColorPicker/hex FF0000");
+        app.run("click UI_ColorPicker/ok");
+        settle();
+        Assert.Equal(Color.red, c.GetComponent<Renderer>().material.GetColor("_Color"));
+        Assert.Equal(Color.red, c.GetComponent<cube>().bodycolor.color);
+        msystem t = add("text3d");
+        select(t);
+        app.run("type thetext Bonjour");
+        Assert.Equal("Bonjour", t.GetComponent<text3d>().TM.text);
+        app.run("click setbodycolor");
+        app.run("type UI_ColorPicker/hex 00FF00");
+        app.run("click UI_ColorPicker/ok");
+        Assert.Equal(Color.green, t.GetComponent<text3d>().TM.color);
+        foreach (string p in new[] { "sphere", "strip" })
+        {
+            msystem s = add(p);
+            select(s);
+            app.run("click setbodycolor");
+            app.run("type UI_ColorPicker/hex 0000FF");
+            app.run("click UI_ColorPicker/ok");
+            Assert.Equal(Color.blue, s.GetComponent<Renderer>().material.GetColor("_Color"));
+        }
+    }
+
+    [Fact]
+    public void quit_asks_when_changed_then_goes_to_the_menu()
+    {
+        open();
+        add("cube");
+        app.run("click quit");
+        Assert.Contains("Canvas/warningquit/quitok", app.run("show"));
+        app.run("click quitcancel");
+        Assert.Equal(3, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        app.run("click quit");
+        app.run("click quitok");
+        Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void msystem_saves_loads_and_resets()
+    {
+        open();
+        msystem c = add("cube");
+        c.GetComponent<Renderer>().material.SetColor("_Color", Color.red);
+        byte[] b = new byte[0];
+        c.save(ref b);
+        msystem d = add("cube");
+        d.deferedload = b.Skip(4).ToArray();
+        d.load();
+        Assert.Equal(Color.red, d.GetComponent<Renderer>().material.GetColor("_Color"));
+        d.transform.position = new Vector3(5, 5, 5);
+        d.GetComponent<Rigidbody>().mass = 7;
+        d.restore();
+        Assert.Equal(new Vector3(0, 0.5f, 0), d.transform.position);
+        Assert.Equal(1f, d.GetComponent<Rigidbody>().mass);
+    }
+
+    [Fact]
+    public void lands_round_trips_a_small_tree()
+    {
+        GameObject root = new GameObject("robot");
+        root.AddComponent<Rigidbody>().mass = 2;
+        GameObject wheel = new GameObject("wheel");
+        wheel.transform.SetParent(root.transform, false);
+        wheel.transform.localPosition = new Vector3(1, 2, 3);
+        byte[] b = lands.objectstobytes(new List<GameObject> { root });
+        List<GameObject> back = lands.bytestoobjects(b);
+        GameObject r = back[0];
+        Assert.Equal("robot", r.name);
+        Assert.Equal(2f, r.GetComponent<Rigidbody>().mass);
+        Assert.Equal("wheel", r.transform.GetChild(0).name);
+        Assert.Equal(new Vector3(1, 2, 3), r.transform.GetChild(0).localPosition);
     }
 }

@@ -12,6 +12,7 @@ public class robottests
 	{
 		app.signedin("3");
 		app.load(3);
+		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
 		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(name);
 		Assert.NotNull(g);
 		Host.RunFrames(2);

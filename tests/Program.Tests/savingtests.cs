@@ -419,7 +419,7 @@ public class savingtests
         g.GetComponent<ipython>().prog = "print('solution')";
         t.xyz.savesolution("77", id, talsaromain.solutiontobytes());
         Assert.True(app.until(() => global::xyz.phase22 == 3));
-        Assert.StartsWith("*OKI", t.xyz.answer22);
+        Assert.StartsWith("*OKI", global::xyz.answer22);
 
         // the teacher opens it (mainscript.onseeclick): the scene, then the solution over it
         talsaromain.scenechanged = false;

@@ -16,8 +16,14 @@ namespace UnityEngine
         public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static double timeAsDouble => time;
         public static double realtimeSinceStartupAsDouble => realtimeSinceStartup;
+        // A frame lasts at least its 0.02 s of real time too, as the code also times things on the system clock.
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static double last = -1;
         internal static void Advance()
         {
+            double wait = last + fixedDeltaTime - clock.Elapsed.TotalSeconds;
+            if (wait > 0) System.Threading.Thread.Sleep(System.TimeSpan.FromSeconds(wait));
+            last = clock.Elapsed.TotalSeconds;
             frameCount++; time += deltaTime; fixedTime = time; timeSinceLevelLoad += deltaTime;
             unscaledTime += fixedDeltaTime; realtimeSinceStartup += fixedDeltaTime;
         }
