@@ -83,7 +83,8 @@ public static partial class scenebuilders
     }
 
     // A part: the primitive's mesh with a convex MeshCollider, msubsystem, misubdevice, landsdef, the script (its mbs
-    // set), and the ios panel: ui/ios/whenrun (shown while running, with the part's name) and ui/ios/anytime
+    // set), and (but for the sphere, a geometry and an interface) the ios panel: ui/ios/whenrun (shown while running,
+    // with the part's name; the body's starts with the manual and auto images) and ui/ios/anytime
     static T part<T>(string internalname, PrimitiveType shape, bool rigidbody, List<GameObject> all, out GameObject whenrun) where T : MonoBehaviour
     {
         GameObject p = GameObject.CreatePrimitive(shape);
@@ -102,12 +103,16 @@ public static partial class scenebuilders
             g.AddComponent<Rigidbody>();
         T t = g.AddComponent<T>();
         typeof(T).GetField("mbs").SetValue(t, ms);
+        whenrun = null;
+        all.Add(g);
+        if (typeof(T) == typeof(subbasicsphere) || typeof(T) == typeof(subgeometrycustom) || typeof(T) == typeof(scratchinterface))
+            return t;
         GameObject io = build.ui(build.ui(g, "ui"), "ios");
         whenrun = build.ui(io, "whenrun");
         build.ui(io, "anytime");
-        build.text(whenrun, "(itemname)", "");
+        if (typeof(T) != typeof(subbasicbody))
+            build.text(whenrun, "(itemname)", "");
         ms.ios = io;
-        all.Add(g);
         return t;
     }
 

@@ -25,6 +25,7 @@ public static partial class scenebuilders
         // The 3D view: main camera, the RLD singletons
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 1, -10);
         t.maincamera = cam.AddComponent<Camera>();
         t.maincamerao = cam;
         t.progcamera = new GameObject("progcamera").AddComponent<Camera>();
@@ -140,6 +141,9 @@ public static partial class scenebuilders
         t.ppythonmode2 = holder(t.onlyplaytoolbox, "playerpythonmode", t.playerpythonmode);
 
         programmingui(t, c);
+        savingui(t, c);
+        playerui(t, c);
+        t.msubprefabs = partprefabs();
 
         // The library: the props, then the robots; one entry (a button spawning it) each
         List<GameObject> prefabs = new List<GameObject> { cubeprefab(), text3dprefab(), sphereprefab(), stripprefab(), managerprefab(), finishinglineprefab() };
@@ -174,7 +178,7 @@ public static partial class scenebuilders
 
     static GameObject holder(GameObject parent, string name, UnityAction onclick)
     {
-        return build.button(build.ui(parent, name + "holder"), name, onclick).gameObject;
+        return build.ui(build.button(parent, name, onclick).gameObject, "on");
     }
 
     // A prop: msystem (its key in the library and the files), a body (rigidbody, box collider with a physic material,
@@ -238,7 +242,10 @@ public static partial class scenebuilders
         s.anytime = build.ui(ios, "anytime");
         s.textcolor = build.ui<Image>(ios, "textcolor");
         s.IF = build.input(ios, "thetext");
-        s.IF.onEndEdit.AddListener(v => s.settext());
+        uicall u = s.IF.gameObject.AddComponent<uicall>();
+        u.target = s;
+        u.method = "settext";
+        s.IF.onEndEdit.AddListener(u.callstring);
         build.button(ios, "setbodycolor", s.setbodycolor, "Couleur");
         return g;
     }

@@ -54,6 +54,11 @@ public static partial class scenebuilders
 		ios = build.ui(root, "ios");
 		ios.SetActive(false);
 		m.ios = ios;
+		// the mini-console that the blocks open, print to and close
+		m.miniconsole = build.ui(root, "miniconsole");
+		m.console = build.ui<TMPro.TMP_InputField>(m.miniconsole, "console");
+		m.console.readOnly = true;
+		m.miniconsole.SetActive(false);
 		return script;
 	}
 
@@ -147,10 +152,8 @@ public static partial class scenebuilders
 	{
 		link = build.ui(parent, "link");
 		unlink = build.ui(parent, "unlink");
-		Button b = build.button(link, "onunlink", null);
-		b.onClick.AddListener(call(b.gameObject, robot, "onunlink").call);
-		b = build.button(unlink, "onlink", null);
-		b.onClick.AddListener(call(b.gameObject, robot, "onlink").call);
+		handler(link, "onunlink", robot);
+		handler(unlink, "onlink", robot);
 		link.SetActive(false);
 	}
 

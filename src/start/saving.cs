@@ -19,6 +19,16 @@ public static partial class scenebuilders
         missingbutton(canvas, po, "saveprog", t.saveprog, "Enregistrer le programme");
         missingbutton(canvas, po, "loadprog", t.loadprog, "Charger le programme");
 
+        // The player's own load button (in the player's toolbox; hidden when a multi-user session is joined)
+        if (t.playeronlyloadbutton.GetComponent<Button>() == null)
+        {
+            if (t.onlyplaytoolbox != null)
+                t.playeronlyloadbutton.transform.SetParent(t.onlyplaytoolbox.transform, false);
+            t.playeronlyloadbutton.AddComponent<Button>().onClick.AddListener(t.load);
+            build.text(t.playeronlyloadbutton, "Text", "Charger");
+            t.playeronlyloadbutton.SetActive(true);
+        }
+
         // The save panel: the name, the existing files, OK (shown when the name is valid), cancel
         GameObject s = t.filesavedlg;
         t.saveicon = build.ui<RawImage>(s, "saveicon");

@@ -30,6 +30,21 @@ namespace RendaVel.Runtime.IGUI
     {
         public PaintEvent onPaint = new PaintEvent();
         public int width, height;
+        int H { get { return height > 0 ? height : Screen.height; } }
+
+        // `show` prints each active canvas, then the strings of its last repaint at their mouse coordinates (y up).
+        static RendaVelDrawingPaint() { Host.onshow += Show; }
+        static void Show(System.IO.TextWriter w)
+        {
+            foreach (var p in FindObjectsOfType<RendaVelDrawingPaint>())
+            {
+                string path = p.name;
+                for (var t = p.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+                w.WriteLine(path + " canvas");
+                foreach (var d in RendaVel.Runtime.Drawing.Graphics.drawn)
+                    w.WriteLine("  \"" + d.text.Replace("\n", "\\n") + "\" at " + (int)Math.Round(d.x) + " " + (int)Math.Round(p.H - d.y));
+            }
+        }
 
         public void Invalidate()
         {

@@ -16,6 +16,10 @@ namespace UnityEngine
 
     public static partial class Host
     {
+        // Extra lines for `show` (e.g. a drawing canvas prints the strings it drew, with mouse coordinates).
+        public static event Action<TextWriter> onshow;
+        internal static void ShowMore(TextWriter w) { onshow?.Invoke(w); }
+
         public static void RunConsole(TextReader input)
         {
             string line;
@@ -46,10 +50,10 @@ namespace UnityEngine
                     case "choose": if (Need(a, 3)) Choose(a[1], a[2]); break;
                     case "slide": if (Need(a, 3)) Slide(a[1], a[2]); break;
                     case "key":
-                        if (Need(a, 2) && Key(a[1], out KeyCode k)) { Input.SetKey(k, true); Host.RunFrames(1); Input.SetKey(k, false); }
+                        if (Need(a, 2) && Key(a[1], out KeyCode k)) { SetKey(k, true); Host.RunFrames(1); SetKey(k, false); }
                         break;
-                    case "keydown": if (Need(a, 2) && Key(a[1], out KeyCode kd)) Input.SetKey(kd, true); break;
-                    case "keyup": if (Need(a, 2) && Key(a[1], out KeyCode ku)) Input.SetKey(ku, false); break;
+                    case "keydown": if (Need(a, 2) && Key(a[1], out KeyCode kd)) SetKey(kd, true); break;
+                    case "keyup": if (Need(a, 2) && Key(a[1], out KeyCode ku)) SetKey(ku, false); break;
                     case "mouse":
                         if (Need(a, 3))
                         {
@@ -109,6 +113,12 @@ namespace UnityEngine
         }
 
         static float Num(string s) { return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture); }
+
+        static void SetKey(KeyCode k, bool down)
+        {
+            Input.SetKey(k, down);
+            Host.guiEvents.Add(new Event { type = down ? EventType.KeyDown : EventType.KeyUp, keyCode = k });
+        }
 
         static bool Key(string s, out KeyCode k)
         {
@@ -190,6 +200,7 @@ namespace UnityEngine
                     string s = Describe(g);
                     if (s != null) Out.WriteLine(s);
                 }
+            Host.ShowMore(Out);
         }
 
         // ---- finding an object by name or path: active ones first, those with the wanted component first ----

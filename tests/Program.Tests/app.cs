@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Http;
 using UnityEngine;
@@ -23,11 +27,31 @@ public static class app
                 data = Path.Combine(Path.GetTempPath(), "talsarotests-" + Guid.NewGuid().ToString("N"));
                 port = serverhost.Start(data);
                 HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+                fresh();
                 scenebuilders.register();
             }
             return port;
         }
     }
+
+    // The program's statics as a new start of the program has them, the mouse and keys released: each test is a new session
+    static Dictionary<FieldInfo, object> initial;
+    public static void fresh()
+    {
+        if (initial == null)
+            initial = new[] { typeof(talsaromain).Assembly, typeof(RLD.Hotkeys).Assembly }.SelectMany(a => a.GetTypes())
+                .Where(t => !t.IsGenericTypeDefinition && !t.Name.StartsWith("<"))
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly && !f.Name.StartsWith("<"))
+                .ToDictionary(f => f, f => copy(f.GetValue(null)));
+        else
+            foreach (KeyValuePair<FieldInfo, object> kv in initial)
+                kv.Key.SetValue(null, copy(kv.Value));
+        Physics.autoSimulation = true;
+        Host.Execute("release");
+    }
+
+    static object copy(object v) => v is Array a ? a.Clone() : v is IList l && v.GetType().IsGenericType ? Activator.CreateInstance(v.GetType(), l) : v;
 
     // Loads a scene as SceneManager.LoadScene does, and returns what the frames printed
     public static string load(int scene)
@@ -60,6 +84,7 @@ public static class app
     public static void signedin(string status = "3", string fullname = "Prof Test::2030-06-30")
     {
         _ = serverport;
+        fresh();
         login.talsarouserid = xyz.userid = "7";
         login.talsarousername = xyz.username = "prof";
         login.talsarouserstatus = status;

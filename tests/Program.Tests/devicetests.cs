@@ -151,7 +151,7 @@ public class devicetests
         Assert.NotNull(subbasicbody.vignette);
         Assert.Equal((100, 100), (subbasicbody.vignette.width, subbasicbody.vignette.height));
         Assert.Equal(new Color32(10, 20, 30, 255), subbasicbody.vignette.GetPixels32()[5]);
-        Assert.NotNull(Object.FindObjectOfType<UnityEngine.UI.RawImage>().texture);
+        Assert.Equal(100, GameObject.Find("Canvas/inspect/scroll/viewport/content/vignette/vignette").GetComponent<UnityEngine.UI.RawImage>().texture.width);
 
         GameObject g = add(b, "geometrycustom");
         int before = g.GetComponent<MeshFilter>().sharedMesh.vertexCount;
@@ -161,5 +161,306 @@ public class devicetests
         app.run("click FileBrowser/ok");
         Host.RunFrames(2);
         Assert.Equal(before + 3, g.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+    }
+
+    [Fact]
+    public void job4_normalize_duplicate_merge_delete_clear_and_fit_to_view()
+    {
+        GameObject b = body();
+        GameObject w = add(b, "basicwheel");
+        add(b, "ledrgb");
+        float x = w.GetComponent<MeshFilter>().sharedMesh.bounds.size.x;
+        w.transform.localScale = new Vector3(2, 1, 1);
+        select(w);
+        app.run("click normalize");
+        Assert.Equal(Vector3.one, w.transform.localScale);
+        Assert.Equal(2 * x, w.GetComponent<MeshFilter>().sharedMesh.bounds.size.x, 3);
+
+        app.run("click duplicate");
+        Host.RunFrames(12);
+        Assert.Equal(4, talsarodeviceeditor.mdevices.Count);
+        Assert.Equal(2, b.GetComponentsInChildren<subbasicwheel>().Length);
+
+        // a child object merged into a custom geometry's mesh
+        GameObject g = add(b, "geometrycustom");
+        int before = g.GetComponent<MeshFilter>().sharedMesh.vertexCount;
+        GameObject child = new GameObject("child");
+        child.AddComponent<MeshFilter>().sharedMesh = Object.Instantiate(g.GetComponent<MeshFilter>().sharedMesh);
+        child.AddComponent<MeshRenderer>();
+        child.transform.SetParent(g.transform, false);
+        select(g);
+        app.run("click mergewithsubobjects");
+        Assert.Equal(2 * before, g.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+
+        select(w);
+        app.run("click deleteitem");
+        Host.RunFrames(12);
+        Assert.Equal(4, talsarodeviceeditor.mdevices.Count);
+        Assert.Single(b.GetComponentsInChildren<subbasicwheel>());
+
+        Camera cam = Camera.main;
+        Vector3 at = cam.transform.position;
+        select(b);
+        app.run("click fittoview");
+        Assert.NotEqual(at, cam.transform.position);
+
+        app.run("click clear");
+        Host.RunFrames(2);
+        Assert.Empty(talsarodeviceeditor.mdevices);
+        Assert.Empty(Object.FindObjectsOfType<msubsystem>());
+    }
+
+    [Fact]
+    public void job5_the_device_simulates_in_the_editor_and_stop_restores_it()
+    {
+        GameObject b = body();
+        GameObject w = add(b, "basicwheel");
+        GameObject s = add(b, "basicrotation");
+        List<GameObject> sensors = new List<GameObject>();
+        foreach (string n in new[] { "sensordistance", "sensorline", "sensorcolor", "sensorproximity" })
+            sensors.Add(add(b, n));
+        subbasicwheel wheel = w.GetComponent<subbasicwheel>();
+        wheel.usemotor = true;
+        wheel.maxspeed = 90;
+        w.GetComponent<msubsystem>().refresh();
+        subbasicrotation servo = s.GetComponent<subbasicrotation>();
+        servo.usespring = true;
+        servo.targetposition = 45;
+        s.GetComponent<msubsystem>().refresh();
+
+        // an object in front: a red system that the sensors see
+        GameObject target = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        target.AddComponent<msystem>();
+        target.AddComponent<Rigidbody>();
+        target.GetComponent<Renderer>().material.SetColor("_Color", Color.red);
+        target.transform.position = new Vector3(0, 0, 0.3f);
+
+        Quaternion w0 = w.transform.localRotation, s0 = s.transform.localRotation;
+        app.run("click play");
+        Assert.True(Physics.autoSimulation);
+        Host.RunFrames(50);
+        Assert.NotEqual(w0, w.transform.localRotation);
+        Assert.NotEqual(s0, s.transform.localRotation);
+        Assert.Contains(target, sensors[0].GetComponent<subsensordistance>().incontact);
+        Assert.Contains(target, sensors[1].GetComponent<subsensorline>().incontact);
+        Assert.Contains(target, sensors[2].GetComponent<subsensorcolor>().incontact);
+        Assert.Contains(target, sensors[3].GetComponent<subsensorproximity>().incontact);
+        object[] a = { 0f, 0f, 0f, 0f };
+        Assert.True((bool)typeof(subsensorcolor).GetMethod("getshortest", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(sensors[2].GetComponent<subsensorcolor>(), a));
+        Assert.Equal((1f, 0f, 0f), ((float)a[1], (float)a[2], (float)a[3]));
+
+        app.run("click stop");
+        Assert.False(Physics.autoSimulation);
+        Assert.Equal(w0, w.transform.localRotation);
+        Assert.Equal(s0, s.transform.localRotation);
+        Assert.Empty(sensors[0].GetComponent<subsensordistance>().incontact);
+    }
+
+    // Frames with real time passing, until the condition holds: the editor's messages count Environment.TickCount
+    // and keep the toolbox hidden while one shows
+    static bool realtime(System.Func<bool> done, int ms = 8000)
+    {
+        int end = System.Environment.TickCount + ms;
+        while (!done() && System.Environment.TickCount < end)
+        {
+            Host.RunFrames(1);
+            Thread.Sleep(5);
+        }
+        return done();
+    }
+
+    static bool idle() => realtime(() => ed.toolbox.activeInHierarchy && GameObject.Find("FileBrowser") == null);
+
+    [Fact]
+    public void job6_a_device_is_saved_listed_loaded_and_deleted_on_the_server()
+    {
+        GameObject b = body();
+        add(b, "basicwheel").GetComponent<misubdevice>().subdevicename = "left";
+        b.GetComponent<midevice>().catname = "cars";
+        subbasicbody.doloadvignette(png(new Color32(200, 100, 50, 255)), true, false, false, 0);
+        Assert.True(idle());
+
+        app.run("click save");
+        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
+        app.run("type FileBrowser/filename robot1");
+        app.run("click FileBrowser/ok");
+        Assert.True(realtime(() => ed.msgs[1].activeSelf)); // saveok
+        Assert.Equal("robot1", ed.filename2.text);
+        Assert.True(idle());
+
+        app.run("click clear");
+        Assert.Empty(talsarodeviceeditor.mdevices);
+        app.run("click load");
+        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
+        Assert.Contains("robot1", SimpleFileBrowser.FileBrowserHelpers.cloudfiles);
+        Assert.Contains("FileBrowser/entries/robot1", app.run("show"));
+        app.run("click FileBrowser/entries/robot1");
+        app.run("click FileBrowser/ok");
+        Assert.True(realtime(() => talsarodeviceeditor.mdevices.Count == 2));
+        GameObject back = talsarodeviceeditor.mdevices[0].o;
+        Assert.Equal("cars", back.GetComponent<midevice>().catname);
+        Assert.Equal("left", talsarodeviceeditor.mdevices[1].o.GetComponent<misubdevice>().subdevicename);
+        Assert.Equal(0, talsarodeviceeditor.mdevices[1].parent);
+        Assert.True(idle());
+
+        app.run("click load");
+        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
+        app.run("click FileBrowser/entries/robot1");
+        app.run("click FileBrowser/delete");
+        app.run("click Oui");
+        Assert.True(realtime(() => ed.msgs[8].activeSelf)); // deleteok
+        Assert.True(idle());
+        app.run("click load");
+        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
+        Assert.DoesNotContain("robot1", SimpleFileBrowser.FileBrowserHelpers.cloudfiles);
+        app.run("click FileBrowser/cancel");
+        Assert.True(idle());
+
+        app.run("click quit");
+        Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+    }
+
+    static readonly System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+
+    [Fact]
+    public void job7_the_custom_device_is_in_the_scene_editors_library_spawns_and_answers_programs()
+    {
+        GameObject b = body();
+        b.GetComponent<midevice>().devicename = "My Robot";
+        b.GetComponent<midevice>().catname = "robots";
+        GameObject w = add(b, "basicwheel");
+        w.GetComponent<misubdevice>().subdevicename = "left";
+        w.GetComponent<subbasicwheel>().usemotor = true;
+        w.GetComponent<msubsystem>().refresh();
+        add(b, "sensordistance").GetComponent<misubdevice>().subdevicename = "front";
+        subbasicbody.doloadvignette(png(new Color32(1, 2, 3, 255)), true, false, false, 0);
+        ed.filename2.text = "robot7";
+        ed.dosave();
+        Assert.True(app.until(() => ed.msgs[1].activeSelf || ed.msgs[3].activeSelf));
+        Assert.True(ed.msgs[1].activeSelf);
+
+        // the scene editor lists it (misystems.load/doload) in its category, with its icon
+        app.load(3);
+        Assert.True(app.until(() => misystems.prefabs != null && System.Array.Exists(misystems.prefabs, p => p.UnityPrefab.name == "robot7")));
+        RLD.RTPrefab pf = System.Array.Find(misystems.prefabs, p => p.UnityPrefab.name == "robot7");
+        Assert.Equal(new Color32(1, 2, 3, 255), ((Texture2D)pf.PreviewTexture).GetPixels32()[0]);
+        talsaromain t = Object.FindObjectOfType<talsaromain>();
+
+        // spawned: misystems.spawn -> xyz.loaddevice -> the parts from lands' format, under a substub
+        RLD.RTPrefabLibDb.Get.SpawnPrefab(pf);
+        Assert.True(app.until(() => Object.FindObjectOfType<substub>() != null));
+        substub ss = Object.FindObjectOfType<substub>();
+        msystem ms = ss.GetComponent<msystem>();
+        Assert.Equal("My Robot", ms.internalname);
+        Host.RunFrames(5);
+        GameObject wheel = ss.GetComponentInChildren<subbasicwheel>().gameObject;
+        Assert.Equal("left", wheel.GetComponent<misubdevice>().subdevicename);
+
+        // block programs: the parts' blocks; Python: the <dev>.<sub>.<fn> names
+        Assert.Contains("pour front", ms.getblockdef());
+        Assert.Contains("left", ms.getblockdef());
+        Assert.Contains("My Robot", ms.getpaldef());
+        var mach = new PythonSharp.Machine();
+        object[] a = { mach };
+        typeof(substub).GetMethod("ip_addpfunctions", hidden).Invoke(ss, a);
+        object[] k = { new ipython.keyword[0] };
+        typeof(substub).GetMethod("ip_getrkeywords", hidden).Invoke(ss, k);
+        List<string> names = new List<string>();
+        foreach (ipython.keyword kw in (ipython.keyword[])k[0])
+            names.Add(kw.o + " -> " + kw.n);
+        Assert.Contains("myrobot.front.distancesensor -> myrobot_front_distancesensor", names);
+        Assert.Contains("myrobot.left.setpower -> myrobot_left_setpower", names);
+        typeof(substub).GetMethod("ip_importloaded", hidden).Invoke(ss, new object[] { 0 });
+        var setpower = (PythonSharp.Language.IFunction)mach.environment.GetValue("myrobot_left_setpower");
+        setpower.Apply("myrobot_left_setpower", null, null, new List<object> { 50 }, null);
+        Assert.Equal(50, (int)typeof(subbasicwheel).GetField("gm", hidden).GetValue(wheel.GetComponent<subbasicwheel>()));
+
+        // manual and automatic modes from the device's panel
+        ss.setmanual();
+        Assert.True(ss.manual);
+        Assert.True(ss.manualimage.activeSelf);
+        ss.setauto();
+        Assert.False(ss.manual);
+        Assert.True(ss.autoimage.activeSelf);
+    }
+
+    // A saved member's value, by lands' rule: a property of that name (any case), else a field; meshes and materials by content
+    static object member(Component c, string name)
+    {
+        var flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase;
+        object v = name == "name" ? c.gameObject.name : c.GetType().GetProperty(name, flags) != null ? c.GetType().GetProperty(name, flags).GetValue(c) : c.GetType().GetField(name, flags).GetValue(c);
+        if (v is Mesh m)
+            return string.Join(",", m.vertices) + "|" + string.Join(",", m.triangles);
+        if (v is Material[] ms)
+            return string.Join(",", System.Array.ConvertAll(ms, x => x.color.ToString()));
+        return v;
+    }
+
+    [Fact]
+    public void a_device_round_trips_through_lands_format_with_every_saved_member()
+    {
+        GameObject b = body();
+        b.GetComponent<midevice>().devicename = "Rover";
+        b.GetComponent<midevice>().catname = "cars";
+        b.transform.localScale = new Vector3(2, 0.5f, 3);
+        b.GetComponent<Rigidbody>().mass = 4.5f;
+        b.GetComponent<Rigidbody>().isKinematic = true;
+        GameObject w = add(b, "basicwheel");
+        w.transform.localPosition = new Vector3(1, -0.5f, 2);
+        w.transform.localRotation = Quaternion.Euler(0, 0, 90);
+        w.GetComponent<misubdevice>().subdevicename = "left";
+        subbasicwheel wheel = w.GetComponent<subbasicwheel>();
+        wheel.usemotor = true;
+        wheel.maxspeed = 123;
+        wheel.maxtorque = 7;
+        w.GetComponent<msubsystem>().refresh();
+        GameObject s = add(b, "basicrotation");
+        subbasicrotation servo = s.GetComponent<subbasicrotation>();
+        servo.usespring = true;
+        servo.spring = 33;
+        servo.damper = 2;
+        servo.targetposition = -30;
+        s.GetComponent<msubsystem>().refresh();
+        GameObject led = add(b, "ledonecolor");
+        led.GetComponent<subledonecolor>().ledcolor = new Color32(10, 200, 30, 255);
+        led.GetComponent<msubsystem>().visibility = false;
+        led.GetComponent<Renderer>().materials[0].color = Color.blue;
+        foreach (string p in new[] { "sensordistance", "sensorline", "sensorcolor", "sensorproximity", "basicsphere", "geometrycustom" })
+            add(b, p);
+        Host.RunFrames(3);
+
+        byte[] bytes = lands.objectstobytes(new List<GameObject> { b });
+        Assert.NotNull(bytes);
+        List<GameObject> back = lands.bytestoobjects(bytes, null);
+        Host.RunFrames(3);
+        msubsystem[] a = b.GetComponentsInChildren<msubsystem>(), c = back[0].GetComponentsInChildren<msubsystem>();
+        Assert.Equal(a.Length, c.Length);
+        var saved = (System.Array)typeof(lands).GetField("fieldstobesaved", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        int compared = 0;
+        for (int i = 0; i < a.Length; i++)
+        {
+            Assert.Equal(a[i].internalname, c[i].internalname);
+            System.Type[] types = a[i].GetComponent<landsdef>().componentstobesaved;
+            foreach (object f in saved)
+            {
+                System.Type t = (System.Type)f.GetType().GetField("type").GetValue(f);
+                string name = (string)f.GetType().GetField("fieldname").GetValue(f);
+                Component x = t == typeof(GameObject) ? a[i].transform : a[i].GetComponent(t), y = t == typeof(GameObject) ? c[i].transform : c[i].GetComponent(t);
+                if (x == null || t != typeof(GameObject) && System.Array.IndexOf(types, t) < 0)
+                    continue;
+                Assert.NotNull(y);
+                object want = member(x, name), got = member(y, name);
+                if (name == "name")
+                    Assert.StartsWith(((string)want).Replace("(Clone)", ""), ((string)got).Replace("(Clone)", ""));
+                else
+                    Assert.True(Equals(want, got), a[i].internalname + "." + t.Name + "." + name + ": " + want + " != " + got);
+                compared++;
+            }
+        }
+        Assert.True(compared > 40, "members compared " + compared);
+        foreach (msubsystem m in c)
+            m.initialize(); // the parts read their settings back from their joints, as after a load
+        Assert.Equal((true, 123f, 7f), (back[0].GetComponentInChildren<subbasicwheel>().usemotor, back[0].GetComponentInChildren<subbasicwheel>().maxspeed, back[0].GetComponentInChildren<subbasicwheel>().maxtorque));
+        Assert.Equal(-30, back[0].GetComponentInChildren<subbasicrotation>().targetposition);
     }
 }

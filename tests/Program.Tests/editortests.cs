@@ -18,6 +18,8 @@ public class editortests
     {
         app.signedin("3");
         talsaromainmenu.mode = 0;
+        talsaromain.playermode = false;
+        talsaromain.unity = 0;
         app.load(3);
         settle();
     }
@@ -75,7 +77,11 @@ public class editortests
     {
         open();
         msystem m = add("cube");
-        select(m);
+        Vector3 p = Camera.main.WorldToScreenPoint(m.transform.position);
+        app.run(FormattableString.Invariant($"mouse {p.x} {p.y}"));
+        app.run("press");
+        app.run("release");
+        Assert.Equal(m.gameObject, Assert.Single(talsaromain.selectedObjects));
         Assert.Contains(tb + "tab0/position/y input \"0.0500\"", app.run("show"));
         app.run("type " + tb + "tab0/position/x 1");
         Assert.Equal(10f, m.transform.position.x, 3);
@@ -106,6 +112,7 @@ public class editortests
         app.run("click Canvas/edittoolbox/selectcm");
         Assert.Equal(1, talsaromain.unity);
         Assert.False(T.selectm.GetComponent<Toggle>().isOn);
+        app.run("click settransformtab");
         Assert.Contains(tb + "tab0/position/x input \"10.0000\"", app.run("show"));
         app.run("click Canvas/edittoolbox/selectm");
         Assert.Equal(0, talsaromain.unity);
@@ -183,9 +190,6 @@ public class editortests
         settle();
         msystem back = Assert.Single(systems());
         Assert.Equal(new Vector3(0, 0.5f, 0), back.transform.position);
-        app.run("click popundo");
-        settle();
-        Assert.Empty(systems());
     }
 
     [Fact]

@@ -7,19 +7,32 @@ using Xunit;
 // through their ios panel; the rules they rest on (a PID's output, the drone's forces on takeoff and landing).
 public class robottests
 {
-	// The scene editor behind the licence check, one robot spawned from the library and selected (its ios panel shows)
+	// The scene editor behind the licence check, one robot spawned from the library and selected, its ios tab shown
 	static GameObject spawn(string name)
 	{
 		app.signedin("3");
 		app.load(3);
-		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
+		Assert.True(ready());
 		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(name);
 		Assert.NotNull(g);
 		Host.RunFrames(2);
 		RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g }, false);
 		Host.RunFrames(2);
 		Assert.True(g.GetComponent<msystem>().monitoredios);
+		app.run("click setiostab");
 		return g;
+	}
+
+	// The editor has loaded (its loading message gone): the scene takes the user's actions again
+	static bool ready()
+	{
+		int calm = 0;
+		for (int i = 0; i < 600 && calm < 20; i++)
+		{
+			Host.Frame();
+			calm = talsaromain.interactdisabled ? 0 : calm + 1;
+		}
+		return calm >= 20;
 	}
 
 	// The editor's run (talsaromain.runsim): the simulation on, each system warmed up
@@ -100,8 +113,8 @@ public class robottests
 		wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
 		wall.transform.position = g.transform.position + new Vector3(0, 0.4f, 3);
 		run();
-		Assert.InRange(r.us.distance, 15, 17);
-		Assert.Contains("textdistance text \"16 cm\"", app.run("show"));
+		Assert.InRange(r.us.distance, 15, 16);   // 1.6 units from the sensor to the wall
+		Assert.Contains("textdistance text \"" + r.us.distance + " cm\"", app.run("show"));
 
 		r.OnColorChanged(new Color32(255, 0, 0, 255));
 		byte[] b = new byte[0];
@@ -170,6 +183,17 @@ public class robottests
 		foreach (drone m in d.motors)
 			Assert.True(m.force > 1.2017f);
 
+		// the joysticks: up/down raises the wanted height, rotate turns the wanted heading, move goes forward
+		app.run("slide updown 1");
+		app.run("slide rotate 1");
+		app.run("slide move 1");
+		Assert.True(d.requestedflylevel > 10.1f);
+		Assert.True(d.requestedrotation >= 20);
+		Assert.True(d.gflyz > 0.15f);
+		app.run("slide updown 0");
+		app.run("slide rotate 0");
+		app.run("slide move 0");
+
 		app.run("click switchtakeoff");
 		Assert.Equal("toff", d.to.sprite.name);
 		Assert.True(app.until(() => d.motors[0].force == 0));
@@ -209,7 +233,7 @@ public class robottests
 		dronemanage d = g.GetComponent<dronemanage>();
 		run();
 		d.takeoff();
-		Host.RunFrames(1);
+		Host.RunFrames(2);   // each step gives the motors the power of the step before
 		// on the ground (altitude -0.3) the altitude PID saturates at +100: thrust (120.17+100)/100 on each motor,
 		// torques alternate in sign (motors 0 and 2 one way, 1 and 3 the other)
 		for (int i = 0; i < 4; i++)
@@ -218,7 +242,7 @@ public class robottests
 			Assert.InRange(d.motors[i].torque * (i % 2 == 0 ? 1 : -1), 220.17f, 220.18f);
 		}
 		d.land();
-		Host.RunFrames(1);
+		Host.RunFrames(2);
 		Assert.InRange(d.motors[0].force, 2.18f, 2.1818f);  // power falls by 2 each step on the ground
 		Host.RunFrames(120);
 		Assert.Equal(0f, d.motors[0].force);
@@ -253,5 +277,65 @@ public class robottests
 		Assert.True(r.launch.projectile.activeSelf);
 		Host.RunFrames(1);
 		Assert.Equal(0, r.projectilesparents.transform.childCount);
+	}
+
+	[Fact]
+	public void angel_and_demon_tells_an_enemy_from_anything_else()
+	{
+		GameObject g = spawn("Angel and Demon");
+		angelanddemon r = g.GetComponent<angelanddemon>();
+		GameObject enemy = new GameObject("enemy");
+		enemy.layer = 9;
+		enemy.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+		enemy.transform.position = g.transform.position + new Vector3(0, 0.5f, 2.5f);
+		run();
+		Assert.InRange(r.se.distance, 10, 11);
+		Assert.Equal(400, r.sne.distance);
+		enemy.layer = 0;
+		Host.RunFrames(2);
+		Assert.Equal(400, r.se.distance);
+		Assert.InRange(r.sne.distance, 10, 11);
+		Assert.Contains("textnedistance text \"" + r.sne.distance + " cm\"", app.run("show"));
+	}
+
+	[Fact]
+	public void codey_rocky_reads_the_colour_and_light_of_what_is_in_front()
+	{
+		GameObject g = spawn("Codey Rocky");
+		codeyrocky r = g.GetComponent<codeyrocky>();
+		GameObject red = new GameObject("red");
+		red.AddComponent<BoxCollider>();
+		red.AddComponent<MeshRenderer>().material.color = Color.red;
+		red.transform.position = g.transform.position + new Vector3(0, 0.2f, 1.25f);   // 1 cm in front of the sensor
+		run();
+		Assert.InRange(r.psensor.distance, 0.9f, 1.1f);
+		Assert.Equal(255u, r.psensor.valcolr);
+		Assert.Equal(0u, r.psensor.valcolg);
+		Assert.True(r.psensor.valir > 60);
+		Assert.Contains("tr text \"255/255\"", app.run("show"));
+	}
+
+	// manager.select and the other manager functions pick the systems whose name starts with the given prefix
+	[Fact]
+	public void the_manager_selects_systems_by_name_prefix()
+	{
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		GameObject m1 = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		GameObject m2 = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		GameObject d = RLD.RTPrefabLibDb.Get.SpawnPrefab("Dash");
+		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		Host.RunFrames(2);
+		System.Reflection.MethodInfo select = typeof(manager).GetMethod("selectsystems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		select.Invoke(man.GetComponent<manager>(), new object[] { "mBot" });
+		List<GameObject> sel = RLD.RTObjectSelection.Get.SelectedObjects;
+		Assert.Equal(2, sel.Count);
+		Assert.Contains(m1, sel);
+		Assert.Contains(m2, sel);
+		select.Invoke(man.GetComponent<manager>(), new object[] { "Da" });
+		Assert.Equal(new List<GameObject> { d }, RLD.RTObjectSelection.Get.SelectedObjects);
+		select.Invoke(man.GetComponent<manager>(), new object[] { "" });
+		Assert.Equal(4, RLD.RTObjectSelection.Get.SelectedObjects.Count);
 	}
 }

@@ -25,8 +25,31 @@ public class savingtests
         mainscript.pleaseopensceneid = "";
         language.newlang = "fr";
         talsaromain.scenechanged = false;
+        talsaromain.playermode = false; // a static: a test in player mode before would leave it on
         app.load(3);
         Assert.NotNull(t);
+        idle(true);
+    }
+
+    // Until no message is shown (each stays its time, in real time) and the scene takes clicks again: a user reads it
+    static void idle(bool interact = false)
+    {
+        FieldInfo msg = typeof(talsaromain).GetField("msg", BindingFlags.NonPublic | BindingFlags.Instance);
+        DateTime end = DateTime.Now.AddSeconds(10);
+        while (DateTime.Now < end && ((msg.GetValue(t) as GameObject) != null || interact && talsaromain.interactdisabled))
+        {
+            Host.Frame();
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    // A panel's button, by its label
+    static void answer(GameObject panel, string label)
+    {
+        Button b = panel.GetComponentsInChildren<Button>(true).First(x => x.GetComponentInChildren<Text>(true)?.text == label);
+        string path = b.name;
+        for (Transform p = b.transform.parent; p != null; p = p.parent) path = p.name + "/" + path;
+        app.run("click " + path);
     }
 
     // A command straight to the server, and its decrypted answer
@@ -87,21 +110,20 @@ public class savingtests
     static Color32 colour(GameObject g) => (Color32)g.GetComponent<Renderer>().material.GetColor("_Color");
     static void select(GameObject g)
     {
+        idle(true);
         RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g });
         Host.RunFrames(2);
+        Assert.Equal(g, talsaromain.selectedObjects.FirstOrDefault());
     }
 
-    // An object that holds a program (Python): the library's cube given the interpreters that the robots carry, so that
-    // a scene loaded again brings them back too
+    // An object that holds a program (Python): the manager prop carries the interpreters, as the robots do
     static GameObject programmable(Vector3 at, string python)
     {
-        GameObject p = prefab<cube>();
-        if (p.GetComponent<interpretor>() == null) p.AddComponent<interpretor>();
-        if (p.GetComponent<ipython>() == null) p.AddComponent<ipython>();
-        GameObject g = spawn<cube>(at);
+        GameObject g = spawn<manager>(at);
         g.GetComponent<interpretor>().is_initprog();
         g.GetComponent<ipython>().prog = python;
         Host.RunFrames(2);
+        idle();
         return g;
     }
 
@@ -142,7 +164,7 @@ public class savingtests
         x.savescene("maison", scene);
         Assert.True(app.until(() => xyz.phase7 == 3));
         Assert.StartsWith("*OKI", x.answer7);
-        x.getscenelist("520", true);
+        x.getscenelist("520", false);
         Assert.True(app.until(() => xyz.phase9 == 3));
         Assert.StartsWith("*OKI*maison%", x.answer9);
         x.loadscene("maison");
@@ -244,6 +266,7 @@ public class savingtests
 
         talsaromain.scenechanged = false;
         app.load(3);
+        idle(true);
         Assert.Empty(systems());
         app.run("click load");
         pick("salle");
@@ -273,7 +296,7 @@ public class savingtests
         app.run("click load");
         Assert.NotNull(GameObject.Find("confirmerasecurrent"));
         Assert.Null(GameObject.Find("FileBrowser"));
-        app.run("click erasecurrentok");
+        answer(t.confirmerasecurrent, "Oui");
         Assert.True(browser());
         Assert.Empty(systems());
         pick("vide");
@@ -294,6 +317,20 @@ public class savingtests
         Assert.True(app.until(() => !scenes("506").Contains("brouillon")));
     }
 
+    [Fact]
+    public void a_global_scene_is_read_only()
+    {
+        editor("513");
+        server("X*modele513*00*0");
+        app.run("click load");
+        Assert.True(browser());
+        Assert.True(shown("FileBrowser/entries/modele513"));
+        pick("modele513", "delete");
+        Assert.True(box() && shown("Le fichier est en lecture seule"));
+        app.run("click OK");
+        Assert.Contains("modele513", scenes("0"));
+    }
+
     // ---- job 4: the selected object's program ----
     [Fact]
     public void a_program_saved_and_loaded_again_is_the_same()
@@ -306,6 +343,7 @@ public class savingtests
         pick("clignote");
         Assert.True(app.until(() => progs("507", dev).Contains("clignote")));
         g.GetComponent<ipython>().prog = "";
+        idle(true);
         app.run("click loadprog");
         pick("clignote");
         Assert.True(app.until(() => g.GetComponent<ipython>().prog != ""));
@@ -340,6 +378,7 @@ public class savingtests
         Assert.True(app.until(() => t.sdd.options.Count == 1));
         app.run("type filename nouvelle");
         Assert.True(t.filesaveok.activeSelf);
+        idle();
         app.run("click saveok");
         Assert.True(app.until(() => scenes("509").Contains("nouvelle")));
 
@@ -347,8 +386,11 @@ public class savingtests
         string before = server("Y*509*ancienne");
         app.run("click save");
         Assert.True(app.until(() => t.sdd.options.Count == 2));
+        app.run("choose sdd " + t.sdd.options.FindIndex(o => o.text == "nouvelle"));
+        Assert.Equal("nouvelle", t.filename.text);
         app.run("choose sdd " + t.sdd.options.FindIndex(o => o.text == "ancienne"));
         Assert.Equal("ancienne", t.filename.text);
+        idle();
         app.run("click saveok");
         Assert.True(t.scenefileoverwritewarning.activeSelf);
         app.run("click overwritecancel");
@@ -358,7 +400,9 @@ public class savingtests
         app.run("click save");
         Assert.True(app.until(() => t.sdd.options.Count == 2));
         app.run("type filename ancienne");
+        idle();
         app.run("click saveok");
+        idle();
         app.run("click overwriteok");
         Assert.True(app.until(() => server("Y*509*ancienne") != before));
 
@@ -369,6 +413,7 @@ public class savingtests
         Assert.True(app.until(() => t.ldd.options.Count == 2));
         app.run("choose ldd " + t.ldd.options.FindIndex(o => o.text == "nouvelle"));
         Assert.Equal("nouvelle", t.filename2.text);
+        idle();
         app.run("click loadok");
         Assert.True(app.until(() => systems().Length == 1 && systems()[0].transform.position == new Vector3(3, 0, 1)));
 
@@ -376,6 +421,7 @@ public class savingtests
         app.run("click load");
         Assert.True(app.until(() => t.ldd.options.Count == 2));
         app.run("choose ldd " + t.ldd.options.FindIndex(o => o.text == "ancienne"));
+        idle();
         app.run("click deletefile");
         Assert.True(app.until(() => !scenes("509").Contains("ancienne")));
         Assert.False(t.fileloaddlg.activeSelf);
@@ -392,12 +438,15 @@ public class savingtests
         app.run("click saveprog");
         Assert.True(t.filesavedlg.activeInHierarchy);
         app.run("type filename prog1");
+        idle();
         app.run("click saveok");
         Assert.True(app.until(() => progs("510", dev).Contains("prog1")));
         g.GetComponent<ipython>().prog = "";
+        idle(true);
         app.run("click loadprog");
         Assert.True(app.until(() => t.ldd.options.Count == 1));
         app.run("choose ldd 0");
+        idle();
         app.run("click loadok");
         Assert.True(app.until(() => g.GetComponent<ipython>().prog == "print('panneau')"));
         app.run("click savecancel");
@@ -424,9 +473,63 @@ public class savingtests
         // the teacher opens it (mainscript.onseeclick): the scene, then the solution over it
         talsaromain.scenechanged = false;
         app.load(3);
+        idle(true);
         mainscript.pleaseopensubuserid = "77";
         mainscript.pleaseopensceneid = id;
         mainscript.pleaseopensubusedchallenge = "exercice";
         Assert.True(app.until(() => UnityEngine.Object.FindObjectOfType<ipython>() is ipython p && p.prog == "print('solution')"));
+    }
+
+    [Fact]
+    public void a_pupil_in_player_mode_gets_the_solution_back_and_saves_it_on_play()
+    {
+        editor("512");
+        GameObject g = programmable(new Vector3(0, 0, 0), "print('sujet')");
+        g.GetComponent<msystem>().playercanusepython = true;
+        savescene("defi");
+        Assert.True(app.until(() => scenes("512").Contains("defi")));
+        string id = sceneid("512", "defi");
+        g.GetComponent<ipython>().prog = "print('avant')";
+        t.xyz.savesolution("79", id, talsaromain.solutiontobytes());
+        Assert.True(app.until(() => global::xyz.phase22 == 3));
+
+        // the pupil (a sub-user of 512) opens the scene in player mode: the solution comes over it
+        talsaromain.scenechanged = false;
+        talsaromainmenu.mode = 1;
+        talsaromainmenu.subuserid = "79";
+        talsaromainmenu.subuservisiblescenes = "defi";
+        try
+        {
+            app.load(3);
+            idle(true);
+            app.run("click playeronlyloadbutton");
+            pick("defi");
+            Assert.True(app.until(() => UnityEngine.Object.FindObjectOfType<ipython>() is ipython p && p.prog == "print('avant')", 600));
+            Assert.Equal(id, talsaromain.lastsceneid);
+
+            // play: the solution is saved
+            UnityEngine.Object.FindObjectOfType<ipython>().prog = "print('apres')";
+            idle();
+            app.run("click playfromplaymode");
+            Assert.True(app.until(() => global::xyz.phase22 == 3));
+            byte[] saved = new HttpClient().GetByteArrayAsync(xyz.endpoint + "?r=" + crypted("A*79*" + id)).Result;
+            UnityEngine.Object.FindObjectOfType<ipython>().prog = "";
+            Assert.Equal(0, talsaromain.bytestosolution(saved));
+            Assert.Equal("print('apres')", UnityEngine.Object.FindObjectOfType<ipython>().prog);
+        }
+        finally
+        {
+            talsaromain.playermode = false;
+            talsaromainmenu.mode = 0;
+            talsaromainmenu.subuserid = "";
+            talsaromainmenu.subuservisiblescenes = "";
+        }
+    }
+
+    static string crypted(string cmd)
+    {
+        string r = "";
+        t.xyz.CryptString(cmd, ref r);
+        return r;
     }
 }

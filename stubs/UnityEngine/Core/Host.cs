@@ -45,9 +45,19 @@ namespace UnityEngine
             StartPass();
             Each("LateUpdate");
             RunCoroutines(Phase.End);
+            GuiEvents();
             foreach (var op in watchedOps.ToArray()) if (op.isDone) { watchedOps.Remove(op); op.FireCompleted(); }
             DestroyQueued();
             Input.EndFrame();
+        }
+
+        // OnGUI runs once for each key event the console queued (Event.current set to it).
+        internal static readonly List<Event> guiEvents = new List<Event>();
+        static void GuiEvents()
+        {
+            foreach (var e in guiEvents.ToArray()) { Event.current = e; Each("OnGUI"); }
+            guiEvents.Clear();
+            Event.current = new Event();
         }
 
         internal static void DestroyQueued()

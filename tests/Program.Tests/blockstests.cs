@@ -1,0 +1,200 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Issue 6: block programs edited with the mouse in the block editor, saved and loaded with the object, run on the mBot
+public class blockstests
+{
+
+	// The scene editor, an mBot from the library selected, and its block editor opened (Programmer with "Scratch")
+	static GameObject openblocks()
+	{
+		app.run("release");
+		iseditor.disable = false;
+		app.signedin("3");
+		app.load(3);
+		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
+		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		Host.RunFrames(2);
+		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
+		RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g }, false);
+		Host.RunFrames(2);
+		app.run("choose progdropdown 1");
+		app.run("click editprog");
+		uiclick();
+		Host.RunFrames(2);
+		return g;
+	}
+
+	// The mouse pressed and released over the UI (where a click doesn't select in the 3D view)
+	static void uiclick()
+	{
+		RLD.RTObjectSelection.Get.Settings.CanClickSelect = false;
+		app.run("press");
+		app.run("release");
+		RLD.RTObjectSelection.Get.Settings.CanClickSelect = !talsaromain.interactdisabled;
+	}
+
+	// Where a string of the block canvas was drawn, in mouse coordinates (the last one of that text)
+	static Vector2 at(string text)
+	{
+		var d = RendaVel.Runtime.Drawing.Graphics.drawn.Last(x => x.text.StartsWith(text));
+		return new Vector2(d.x, Screen.height - d.y);
+	}
+
+	// Drags the block whose text starts so, by (dx, dy) with the mouse
+	static void drag(string text, float dx, float dy)
+	{
+		Vector2 p = at(text);
+		app.run($"mouse {p.x:0} {p.y:0}");
+		app.run("press");
+		app.run($"mouse {p.x + dx / 2:0} {p.y + dy / 2:0}");
+		app.run($"mouse {p.x + dx:0} {p.y + dy:0}");
+		app.run("release");
+	}
+
+	static void clickat(string text)
+	{
+		Vector2 p = at(text);
+		app.run($"mouse {p.x:0} {p.y:0}");
+		app.run("press");
+		app.run("release");
+	}
+
+	// The starter "Quand ..." placed in the program, then the mBot's motor block attached under it
+	static void startermotor(string starter)
+	{
+		clickat("Evènements");
+		drag(starter, 1155, -335);
+		clickat("mBot");
+		drag("Mot. droit", 1155, at(starter).y - 45 - at("Mot. droit").y);
+	}
+
+	[Fact]
+	public void the_editor_opens_for_the_mbot_with_the_base_and_mbot_blocks()
+	{
+		openblocks();
+		string s = app.run("show");
+		Assert.Contains("blockcanvas canvas", s);
+		Assert.Contains("\"Contrôle\"", s);
+		Assert.Contains("\"mBot\"", s);
+		Assert.Contains("\"Quand le programme démarre\"", s);
+		clickat("mBot");
+		Assert.Contains("\"Led droite R\"", app.run("show"));
+	}
+
+	[Fact]
+	public void a_program_built_with_the_mouse_drives_the_mbot_wheels_until_stopped()
+	{
+		GameObject g = openblocks();
+		interpretor inter = g.GetComponent<interpretor>();
+		startermotor("Quand le programme");
+		Assert.Equal(2, inter.myiS._iSis.Count);
+		Assert.Equal(1, inter.myiS._iSis[0].after);
+		clickat("100");
+		app.run("type valfield 50");
+		Assert.Equal("50", inter.myiS._iSis[1].values[3]);
+		app.run("click runsim");
+		app.run("click scratchtoolbox/runprog");
+		Host.RunFrames(5);
+		mbot r = g.GetComponent<mbot>();
+		Assert.Equal(200f, r.rwheel.motor.targetVelocity);
+		Assert.Equal(100f, r.lwheel.motor.targetVelocity);
+		Assert.True(inter.isrunning());
+		app.run("click scratchtoolbox/stopprog");
+		Assert.False(inter.isrunning());
+	}
+
+	[Fact]
+	public void a_key_block_reacts_to_a_key_held_in_the_console()
+	{
+		GameObject g = openblocks();
+		startermotor(" est pressée");
+		app.run("click runsim");
+		app.run("click scratchtoolbox/runprog");
+		mbot r = g.GetComponent<mbot>();
+		Host.RunFrames(3);
+		Assert.Equal(0f, r.lwheel.motor.targetVelocity);
+		app.run("keydown Space");
+		Host.RunFrames(3);
+		Assert.Equal(200f, r.lwheel.motor.targetVelocity);
+		app.run("keyup Space");
+	}
+
+	[Fact]
+	public void the_program_is_saved_and_loaded_in_its_hex_form_and_the_editor_closes()
+	{
+		GameObject g = openblocks();
+		interpretor inter = g.GetComponent<interpretor>();
+		startermotor("Quand le programme");
+		string saved = "";
+		iseditor.iS_save(ref inter.myiS, ref saved);
+		Assert.StartsWith("49005300430052004100540043004800", saved);
+		iscratch._iS loaded = new iscratch._iS { _iSis = new List<iscratch._iSi>(), _iVis = new List<iscratch._iVi>() };
+		Assert.True(iseditor.iS_load(g, ref loaded, saved) >= 0);
+		Assert.Equal(2, loaded._iSis.Count);
+		string again = "";
+		iseditor.iS_save(ref loaded, ref again);
+		Assert.Equal(saved, again);
+		app.run("click exitscratch");
+		Assert.False(Object.FindObjectOfType<talsaromain>().iscratcheditor.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void blocks_are_deleted_by_dragging_back_variables_are_added_and_the_modes_switch()
+	{
+		GameObject g = openblocks();
+		interpretor inter = g.GetComponent<interpretor>();
+		drag("Quand le programme", 1155, -335);
+		Assert.Single(inter.myiS._iSis);
+		drag("Quand le programme", -1155, 0);
+		Assert.Empty(inter.myiS._iSis);
+		clickat("Variables");
+		clickat("+");
+		app.run("type variablename vitesse");
+		app.run("click addaviableok");
+		Assert.Equal("vitesse", Assert.Single(inter.myiS._iVis).name);
+		app.run("click onscript");
+		Assert.Equal(1, iseditor.progmode);
+		Assert.False(GameObject.Find("blockcanvas"));
+		app.run("click onblock");
+		Assert.Equal(2, iseditor.progmode);
+		Assert.True(GameObject.Find("blockcanvas"));
+		Assert.False(GameObject.Find("scriptpanel"));
+	}
+
+	// A block whose value slots hold numbers (v) or other blocks (b, -1 for none)
+	static iscratch._iSi blk(uint id, double[] v, int[] b)
+	{
+		return new iscratch._iSi { id = id, pcvalues = new List<double>(v), valuesblock = new List<int>(b), values = new List<string>() };
+	}
+
+	[Fact]
+	public void the_interpretor_computes_arithmetic_comparisons_and_variables()
+	{
+		interpretor inter = new GameObject("i").AddComponent<interpretor>();
+		iscratch._iS s = new iscratch._iS { _iSis = new List<iscratch._iSi>(), _iVis = new List<iscratch._iVi>() };
+		s._iVis.Add(new iscratch._iVi { name = "x", value = 7, isnum = 1 });
+		s._iSis.Add(blk(0x0FFF0003, new double[] { 0, 0 }, new[] { -1, 1 }));          // Afficher (slot 1)
+		s._iSis.Add(blk(0x08000002, new double[] { 2, 0, 0 }, new[] { -1, -1, 2 }));   // 2 + (...)
+		s._iSis.Add(blk(0x08000004, new double[] { 0, 0, 4 }, new[] { 3, -1, -1 }));   // (...) * 4
+		s._iSis.Add(blk(0x08000003, new double[] { 0, 0, 1 }, new[] { 4, -1, -1 }));   // x - 1
+		s._iSis.Add(blk(0x10000001, new double[0], new int[0]));                       // x
+		Assert.Equal(26, inter.computevalue(ref s, 0, 1));
+		s._iSis[3] = blk(0x08000005, new double[] { 0, 0, 0 }, new[] { 4, -1, -1 }); // x / 0 gives 0
+		Assert.Equal(2, inter.computevalue(ref s, 0, 1));
+		var cmp = typeof(interpretor).GetMethod("computebvalue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		int b(uint id, double l, double r)
+		{
+			s._iSis[1] = blk(id, new double[] { l, 0, r }, new[] { -1, -1, -1 });
+			object[] a = { s, 0u, 1u };
+			return (int)cmp.Invoke(inter, a);
+		}
+		Assert.Equal(1, b(0x08000006, 1, 2));
+		Assert.Equal(0, b(0x08000006, 2, 2));
+		Assert.Equal(1, b(0x08000007, 2, 2));
+		Assert.Equal(0, b(0x08000008, 2, 3));
+		Assert.Equal(1, b(0x08000008, 3, 2));
+	}
+}
