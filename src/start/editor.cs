@@ -259,6 +259,7 @@ public static partial class scenebuilders
         s.whenrun = build.ui(g.GetComponent<msystem>().ios, "whenrun");
         contactmanager cm = g.AddComponent<contactmanager>();
         cm.collider = g.GetComponent<Collider>();
+        cm.collider.isTrigger = true;   // the zone counts what enters it (OnTriggerEnter)
         g.AddComponent<interpretor>();
         g.AddComponent<ipython>();
         return g;

@@ -49,12 +49,13 @@ namespace RLD
             return lib;
         }
 
-        // The user's pick in the library panel: a copy of the prefab (Unity names it "NAME(Clone)"), then the two events.
+        // The user's pick in the library panel: PrefabBeforeSpawned while the copy doesn't exist yet (no object to pass; the
+        // program's handler only records its undo state), then the copy (Unity names it "NAME(Clone)") and PrefabSpawned.
         public GameObject SpawnPrefab(RTPrefab prefab)
         {
+            PrefabBeforeSpawned?.Invoke(prefab, null);
             var o = Instantiate(prefab.UnityPrefab);
             o.SetActive(true);
-            PrefabBeforeSpawned?.Invoke(prefab, o);
             PrefabSpawned?.Invoke(prefab, o);
             return o;
         }

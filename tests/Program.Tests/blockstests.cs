@@ -197,4 +197,100 @@ public class blockstests
 		Assert.Equal(0, b(0x08000008, 2, 3));
 		Assert.Equal(1, b(0x08000008, 3, 2));
 	}
+
+	// A program block: its id, type (iscratch.bt), value slots as text (v) or blocks (b, -1 for none), the blocks after and inside it
+	static iscratch._iSi block(uint id, int type, string[] v, int[] b = null, int after = -1, int after2 = -1, int after3 = -1)
+	{
+		return new iscratch._iSi { id = id, type = type, name = "", values = new List<string>(v), valuesblock = b != null ? new List<int>(b) : v.Select(x => -1).ToList(),
+			after = after, after2 = after2, after3 = after3, isnum = new List<int>(), varindex = new List<int>(), pcvalues = new List<double>(), pccvalues = new List<int>() };
+	}
+
+	// "Mettre <var> à <value or block>"
+	static iscratch._iSi set(string var, string value, int valueblock = -1, int after = -1)
+	{
+		return block(0x10000000, iscratch.bt.regular, new[] { "", var, "", value }, new[] { -1, -1, -1, valueblock }, after);
+	}
+
+	static iscratch._iS program(string[] vars, params iscratch._iSi[] blocks)
+	{
+		return new iscratch._iS { _iSis = blocks.ToList(), _iVis = vars.Select(n => new iscratch._iVi { name = n }).ToList() };
+	}
+
+	[Fact]
+	public void runsim_runs_a_program_that_waits_prints_the_distance_and_lights_the_leds_from_the_line_sensors()
+	{
+		app.run("release");
+		app.signedin("3");
+		app.load(3);
+		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
+		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		Host.RunFrames(2);
+		mbot r = g.GetComponent<mbot>();
+		msystem m = g.GetComponent<msystem>();
+		interpretor inter = g.GetComponent<interpretor>();
+		GameObject wall = new GameObject("wall");
+		wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
+		wall.transform.position = g.transform.position + new Vector3(0, 0.4f, 3);
+		GameObject line = new GameObject("line") { layer = 8 };                      // under the left line sensor only
+		line.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.2f, 0.5f);
+		line.transform.position = g.transform.position + new Vector3(-0.15f, -0.5f, 0.6f);
+		string[] green = { "", "0", "", "100", "", "0", "" }, red = { "", "100", "", "0", "", "0", "" };
+		inter.myiS = program(new string[0],
+			block(0x06000001, iscratch.bt.starter, new string[0], after: 1),          // 0 Quand le programme démarre
+			block(0x0FFF0001, iscratch.bt.regular, new[] { "" }, after: 2),           // 1 Ouvrir la console
+			block(0x07000001, iscratch.bt.regular, new[] { "", "1", "" }, after: 3),  // 2 Attendre 1 secondes
+			block(0x0FFF0003, iscratch.bt.regular, new[] { "", "" }, new[] { -1, 4 }, 5), // 3 Afficher (4)
+			block(0x0E000000, iscratch.bt.value, new string[0]),                      // 4 Distance capteur us
+			block(0x07000004, iscratch.bt.ifelse, new[] { "", "", "" }, new[] { -1, 6, -1 }, 9, 7, 8), // 5 Si (6) alors 7 autrement 8
+			block(0x0E000001, iscratch.bt.bvalue, new string[0]),                     // 6 Capteur de ligne droit
+			block(0x0E000009, iscratch.bt.regular, green),                            // 7 Led droite verte
+			block(0x0E000009, iscratch.bt.regular, red),                              // 8 Led droite rouge
+			block(0x07000004, iscratch.bt.ifelse, new[] { "", "", "" }, new[] { -1, 10, -1 }, -1, 11, 12),
+			block(0x0E000002, iscratch.bt.bvalue, new string[0]),                     // 10 Capteur de ligne gauche
+			block(0x0E00000A, iscratch.bt.regular, green),
+			block(0x0E00000A, iscratch.bt.regular, red));
+		app.run("click runsim");
+		int t = System.Environment.TickCount;
+		Host.RunFrames(5);
+		Assert.True(inter.isrunning());
+		Assert.True(m.miniconsole.activeSelf);
+		Assert.Equal("", m.console.text);
+		Assert.Equal(Color.black, r.ledr.material.GetColor("_Color"));
+		Assert.True(app.until(() => m.console.text.Length > 0, 300));
+		Assert.True(System.Environment.TickCount - t >= 950);
+		Assert.InRange(r.us.distance, 15, 16);
+		Assert.Equal(r.us.distance.ToString("0.0000") + "\n", m.console.text);
+		Host.RunFrames(3);
+		Assert.Equal(new Color(0, 1, 0), r.ledr.material.GetColor("_Color"));
+		Assert.Equal(new Color(1, 0, 0), r.ledl.material.GetColor("_Color"));
+	}
+
+	[Fact]
+	public void the_interpretor_repeats_n_times_repeats_until_branches_and_sets_variables()
+	{
+		GameObject o = new GameObject("i");
+		o.AddComponent<msystem>();
+		interpretor inter = o.AddComponent<interpretor>();
+		int plus = 0x08000002, eq = 0x08000007;
+		inter.myiS = program(new[] { "x", "n", "a", "b" },
+			block(0x06000001, iscratch.bt.starter, new string[0], after: 1),          // 0 Quand le programme démarre
+			block(0x07000007, iscratch.bt.loop, new[] { "", "5", "" }, after: 3, after2: 2), // 1 Répéter 5 fois
+			set("x", "", 11),                                                         // 2   x = x + 2
+			block(0x07000006, iscratch.bt.loop, new[] { "", "", "" }, new[] { -1, 13, -1 }, 5, 4), // 3 Répéter jusqu'à n > 2
+			set("n", "", 15),                                                         // 4   n = n + 1
+			block(0x07000004, iscratch.bt.ifelse, new[] { "", "", "" }, new[] { -1, 16, -1 }, 8, 6, 7), // 5 Si x = 10
+			set("a", "1"), set("a", "2"),                                             // 6, 7
+			block(0x07000004, iscratch.bt.ifelse, new[] { "", "", "" }, new[] { -1, 17, -1 }, -1, 9, 10), // 8 Si x = 11
+			set("b", "1"), set("b", "2"),                                             // 9, 10
+			block((uint)plus, iscratch.bt.value, new[] { "", "", "2" }, new[] { 12, -1, -1 }), // 11 x + 2
+			block(0x10000001, iscratch.bt.value, new string[0]),                      // 12 x
+			block(0x08000008, iscratch.bt.bvalue, new[] { "", "", "2" }, new[] { 14, -1, -1 }), // 13 n > 2
+			block(0x10000002, iscratch.bt.value, new string[0]),                      // 14 n
+			block((uint)plus, iscratch.bt.value, new[] { "", "", "1" }, new[] { 14, -1, -1 }), // 15 n + 1
+			block((uint)eq, iscratch.bt.bvalue, new[] { "", "", "10" }, new[] { 12, -1, -1 }), // 16 x = 10
+			block((uint)eq, iscratch.bt.bvalue, new[] { "", "", "11" }, new[] { 12, -1, -1 })); // 17 x = 11
+		inter.run();
+		Host.RunFrames(30);
+		Assert.Equal(new double[] { 10, 3, 1, 2 }, inter.myiS._iVis.Select(v => v.value));
+	}
 }

@@ -190,6 +190,9 @@ public class editortests
         settle();
         msystem back = Assert.Single(systems());
         Assert.Equal(new Vector3(0, 0.5f, 0), back.transform.position);
+        app.run("click popundo");
+        settle();
+        Assert.Empty(systems());
     }
 
     [Fact]

@@ -72,6 +72,12 @@ public class pythontests
 		app.run("click runsim");
 		app.run("click pythontoolbox/runprog");
 		Assert.True(app.until(() => console().Contains("line"), 100), console());
+		app.run("click pythontoolbox/stopprog");
+		app.run("click stopsim");
+		app.run("type pythonprog \"mbot.mot(50,50)\\n\"");
+		app.run("click runsim");
+		app.run("click pythontoolbox/runprog");
+		Assert.True(app.until(() => console().Contains("no mbot module imported"), 100), console());
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -337,5 +338,190 @@ public class robottests
 		Assert.Equal(new List<GameObject> { d }, RLD.RTObjectSelection.Get.SelectedObjects);
 		select.Invoke(man.GetComponent<manager>(), new object[] { "" });
 		Assert.Equal(4, RLD.RTObjectSelection.Get.SelectedObjects.Count);
+	}
+
+	// A Python program run on the robot (its editor's run button does ip.run()), kept alive by a closing loop
+	static ipython python(GameObject g, string prog, int frames = 5)
+	{
+		ipython ip = g.GetComponent<ipython>();
+		ip.prog = prog + "while True:\n    time.sleep(0.1)\n";
+		ip.run();
+		Host.RunFrames(frames);
+		Assert.True(ip.isrunning());
+		return ip;
+	}
+
+	[Fact]
+	public void codey_rocky_shows_clears_lights_and_drives_from_python_and_has_its_blocks()
+	{
+		GameObject g = spawn("Codey Rocky");
+		codeyrocky r = g.GetComponent<codeyrocky>();
+		Assert.Contains("#e000000#Afficher {V:hello}", g.GetComponent<msystem>().getblockdef());
+		run();
+		python(g, "import codey\nimport rocky\ncodey.show(\"Hi\")\ncodey.setred(255)\ncodey.setblue(128)\nrocky.drive(50,-20)\n"
+			+ "time.sleep(0.3)\ncodey.clear()\ncodey.led.show(0,255,0)\n");
+		Assert.Equal("Hi", r.ledmat.curstring);
+		Assert.Equal(new Color(1, 0, 128 / 255f), r.led.LineColor);
+		Assert.Equal(500, r.val.lspeed);
+		Assert.Equal(-200, r.val.rspeed);
+		Host.RunFrames(20);
+		Assert.Equal("", r.ledmat.curstring);
+		Assert.Equal(new Color(0, 1, 0), r.led.LineColor);
+	}
+
+	[Fact]
+	public void dash_drives_turns_its_head_and_lights_its_eyes_from_python_and_has_its_blocks()
+	{
+		GameObject g = spawn("Dash");
+		dashanddot r = g.GetComponent<dashanddot>();
+		Assert.Contains("#e000008#Mot. droit", g.GetComponent<msystem>().getblockdef());
+		run();
+		python(g, "import dash\ndash.mot(50,-30)\ndash.headangle(dash.dist()-420)\ndash.showeye(7)\n");   // nothing in front: 400 cm
+		Assert.Equal(-300f, r.lwheel.motor.targetVelocity);
+		Assert.Equal(500f, r.rwheel.motor.targetVelocity);
+		Assert.Equal(-20f, r.head.hangle);
+		Assert.True(realtime(() => r.eyes.eyes[11].activeSelf));
+	}
+
+	[Fact]
+	public void tello_takes_off_moves_and_lands_from_python_and_has_its_blocks()
+	{
+		GameObject g = spawn("Tello");
+		dronemanage d = g.GetComponent<dronemanage>();
+		Assert.Contains("#e000000#Décoller", g.GetComponent<msystem>().getblockdef());
+		run();
+		float level = d.requestedflylevel, rot = d.requestedrotation, x = d.gflyx, z = d.gflyz;
+		python(g, "import tello\ntello.takeoff()\ntello.up(50)\ntello.down(20)\ntello.turncw(90)\ntello.turnacw(30)\n"
+			+ "tello.forward(100)\ntello.backward(40)\ntello.right(30)\ntello.left(10)\ntime.sleep(0.3)\ntello.land()\n", 3);
+		Assert.Equal(1, d.fly_takeoff);
+		Assert.True(d.motors[0].force > 1.2017f);
+		Assert.Equal(level + 3, d.requestedflylevel, 3);   // up 50 cm, down 20 cm (1 unit = 10 cm)
+		Assert.Equal(rot + 60, d.requestedrotation, 3);
+		Assert.Equal(x + 2, d.gflyx, 2);                   // facing +z: right 3, left 1; forward 10, backward 4
+		Assert.Equal(z + 6, d.gflyz, 2);
+		Assert.True(app.until(() => d.fly_takeoff == 0, 40));
+	}
+
+	[Fact]
+	public void angel_and_demon_drives_from_its_sensors_and_shoots_from_python_and_has_its_blocks()
+	{
+		GameObject g = spawn("Angel and Demon");
+		angelanddemon r = g.GetComponent<angelanddemon>();
+		Assert.Contains("#e000007#Tirer un projectile", g.GetComponent<msystem>().getblockdef());
+		GameObject enemy = new GameObject("enemy");
+		enemy.layer = 9;
+		enemy.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+		enemy.transform.position = g.transform.position + new Vector3(0, 0.5f, 2.5f);
+		run();
+		python(g, "import aandd\naandd.mot(aandd.disttonotanenemy()/8,aandd.disttoenemy())\naandd.shoot()\n");
+		Assert.Equal(100f, r.driving.hjl.motor.targetVelocity);                   // left 400/8
+		Assert.InRange(r.driving.hjr.motor.targetVelocity, -22f, -20f);           // right: the enemy 10 cm away
+		Assert.True(realtime(() => r.projectilesparents.transform.childCount == 1));
+	}
+
+	// Job 5: a manager's Python program starts, selects, hides and counts systems by name prefix, reads a property,
+	// counts what entered its zone (contactmanager) and keeps the challenge's steps (challengehandle)
+	[Fact]
+	public void the_manager_runs_a_challenge_over_the_systems_of_the_scene()
+	{
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		GameObject mb = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		GameObject da = RLD.RTPrefabLibDb.Get.SpawnPrefab("Dash");
+		GameObject tx = RLD.RTPrefabLibDb.Get.SpawnPrefab("text3d");
+		Host.RunFrames(2);
+		man.transform.position = Vector3.zero;
+		mb.transform.position = new Vector3(0, 0, -10);
+		da.transform.position = new Vector3(20, 0, 0);
+		tx.transform.position = new Vector3(-20, 0, 0);
+		run();   // (the run starts the programs there are: these come after)
+		mb.GetComponent<ipython>().prog = "import mbot\nmbot.mot(50,50)\nwhile True:\n    time.sleep(0.1)\n";
+		da.GetComponent<ipython>().prog = "import dash\ndash.mot(50,50)\nwhile True:\n    time.sleep(0.1)\n";
+		mb.transform.position = Vector3.zero;   // the mBot enters the manager's zone
+		Host.RunFrames(2);
+		python(man, "import manager\nmanager.setstepnumbers(2)\nmanager.startsystems(\"mB\")\nmanager.selectsystems(\"Da\")\nmanager.hidesystems(\"text\")\n"
+			+ "time.sleep(0.4)\nmanager.endstep(manager.startedsystems(\"mB\"))\n"
+			+ "manager.abort(\"c\" + str(manager.numberofobjectscomeintocontact(\"\", \"\")) + \" x\" + str(manager.systemproperty(0, \"Da\")))\n"
+			+ "manager.stopsystems(\"mB\")\nmanager.showsystems(\"\")\n", 8);
+		Assert.True(mb.GetComponent<ipython>().isrunning());
+		Assert.Equal(100f, mb.GetComponent<mbot>().lwheel.motor.targetVelocity);
+		Assert.False(da.GetComponent<ipython>().isrunning());
+		Assert.Equal(new List<GameObject> { da }, RLD.RTObjectSelection.Get.SelectedObjects);
+		Assert.False(tx.GetComponent<text3d>().TM.gameObject.activeSelf);
+		Assert.Equal(new[] { false, false }, challengehandle.steps);
+
+		string log = app.run("wait 0.5");
+		Assert.Equal(new[] { true, false }, challengehandle.steps);
+		Assert.True(challengehandle.aborted);
+		Assert.Equal("c1 x2.0", challengehandle.message);
+		Assert.Contains("1[x] 2[ ] Perdu : c1 x2.0", log);
+		Assert.False(mb.GetComponent<ipython>().isrunning());
+		Assert.True(tx.GetComponent<text3d>().TM.gameObject.activeSelf);
+	}
+
+	// Job 6: the finishing line's cards, knocked over while running, go back to their places on reset
+	[Fact]
+	public void the_finishing_line_puts_its_cards_back_on_reset()
+	{
+		app.signedin("3");
+		app.load(3);
+		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab("finishingline");
+		Host.RunFrames(2);
+		finishingline f = g.GetComponent<finishingline>();
+		Vector3 p = f.cards[2].transform.position;
+		Quaternion q = f.cards[2].transform.rotation;
+		run();
+		f.cards[2].transform.position = p + new Vector3(1, 0, 2);
+		f.cards[2].transform.rotation = Quaternion.Euler(90, 0, 0);
+		g.GetComponent<msystem>().reset();
+		Assert.Equal(p, f.cards[2].transform.position);
+		Assert.Equal(q, f.cards[2].transform.rotation);
+	}
+
+	// Job 7: the five robots with their extension data (Codey's sensor angle, the mBot's colour) and programs, in a scene
+	// saved and loaded again, then cloned
+	[Fact]
+	public void the_robots_come_back_from_a_saved_scene_and_are_cloned_with_their_data()
+	{
+		string[] names = { "mBot", "Codey Rocky", "Dash", "Tello", "Angel and Demon" };
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		for (int i = 0; i < names.Length; i++)
+		{
+			GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(names[i]);
+			g.transform.position = new Vector3(i * 5, 0, 0);
+			g.GetComponent<ipython>().prog = "# " + names[i] + "\n";
+		}
+		Host.RunFrames(2);
+		Object.FindObjectOfType<codeyrocky>().radialsliderrotatesensors.Value = 45;
+		Object.FindObjectOfType<mbot>().OnColorChanged(new Color32(255, 0, 0, 255));
+		byte[] scene = talsaromain.projecttobytes();
+
+		app.load(3);
+		Assert.True(ready());
+		Assert.Empty(Object.FindObjectsOfType<msystem>());
+		List<int> devices = new List<int>(), medias = new List<int>();
+		Assert.True(talsaromain.bytestoproject(scene, ref devices, ref medias) >= 0);
+		msystem[] all() => Object.FindObjectsOfType<msystem>();
+		Assert.True(app.until(() => all().Length == 5 && all().All(m => m.deferedload == null)));
+		Assert.Equal(names.OrderBy(n => n), all().Select(m => m.internalname).OrderBy(n => n));
+		foreach (msystem m in all())
+			Assert.Equal("# " + m.internalname + "\n", m.GetComponent<ipython>().prog);
+		Assert.Equal(45f, Object.FindObjectOfType<codeyrocky>().radialsliderrotatesensors.Value);
+		Color32 red = new Color32(255, 0, 0, 255);
+		Color32 colour(mbot b) => (Color32)b.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>().material.GetColor("_Color");
+		Assert.Equal(red, colour(Object.FindObjectOfType<mbot>()));
+
+		RLD.RTObjectSelection.Get.SetSelectedObjects(all().Select(m => m.gameObject).ToList(), false);
+		Host.RunFrames(2);
+		app.run("click cloneobject");
+		Host.RunFrames(3);
+		Assert.Equal(10, all().Length);
+		Assert.All(Object.FindObjectsOfType<codeyrocky>(), c => Assert.Equal(45f, c.radialsliderrotatesensors.Value));
+		Assert.All(Object.FindObjectsOfType<mbot>(), b => Assert.Equal(red, colour(b)));
+		Assert.Equal(2, all().Count(m => m.internalname == "Angel and Demon" && m.GetComponent<ipython>().prog == "# Angel and Demon\n"));
 	}
 }
