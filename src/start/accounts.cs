@@ -4,13 +4,19 @@ using UnityEngine.UI;
 // Scenes 2 (main menu), 5 (setup), 6 (sub-users) and 7 (groups)
 public static partial class scenebuilders
 {
+    // A scene's canvas ("Canvas") holding the language and xyz components, then the scene's script T
+    static T canvasscene<T>(out GameObject c, out language l, out xyz x) where T : MonoBehaviour
+    {
+        c = build.canvas("Canvas");
+        l = c.AddComponent<language>();
+        x = c.AddComponent<xyz>();
+        return c.AddComponent<T>();
+    }
+
     // Main menu
     static void scene2()
     {
-        GameObject c = build.canvas("Canvas");
-        language l = c.AddComponent<language>();
-        xyz x = c.AddComponent<xyz>();
-        talsaromainmenu m = c.AddComponent<talsaromainmenu>();
+        talsaromainmenu m = canvasscene<talsaromainmenu>(out GameObject c, out language l, out xyz x);
         m.xyz = x;
         m.licenceinfos = build.text(c, "licenceinfos", "");
         m.sceneeditorpanel = build.panel(c, "sceneeditorpanel", null, true);
@@ -33,10 +39,7 @@ public static partial class scenebuilders
     // Setup: sub-users, groups, scene sharing
     static void scene5()
     {
-        GameObject c = build.canvas("Canvas");
-        language l = c.AddComponent<language>();
-        xyz x = c.AddComponent<xyz>();
-        setup s = c.AddComponent<setup>();
+        setup s = canvasscene<setup>(out GameObject c, out language l, out xyz x);
         s.xyz = x;
         build.button(c, "setusers", s.setusers, "Utilisateurs");
         build.button(c, "setgroups", s.setgroups, "Groupes");
@@ -50,10 +53,7 @@ public static partial class scenebuilders
     // Sub-users
     static void scene6()
     {
-        GameObject c = build.canvas("Canvas");
-        language l = c.AddComponent<language>();
-        xyz x = c.AddComponent<xyz>();
-        mainscript m = c.AddComponent<mainscript>();
+        mainscript m = canvasscene<mainscript>(out GameObject c, out language l, out xyz x);
         m.xyz = x;
         m.subuserscode = build.input(c, "subuserscode");
         m.subuserscode.readOnly = true;
@@ -64,15 +64,7 @@ public static partial class scenebuilders
         build.button(c, "onexport", m.onexport, "Exporter");
         build.button(c, "ondeleteall", m.ondeleteall, "Tout effacer");
         build.button(c, "quit", m.quit, "Retour");
-        m.Immporting = build.text(c, "Immporting", "");
-        m.Immporting.gameObject.SetActive(false);
-        m.loading = build.panel(c, "loading", "Chargement...");
-        m.colcontent = build.ui(c, "colcontent");
-        m.content = build.ui(c, "content");
-        GameObject models = build.panel(c, "models", null);
-        m.colnamemodel = build.input(models, "colnamemodel").gameObject;
-        m.linemodel = linemodel(models);
-        m.ifmodel = cellmodel(build.input(models, "ifmodel").gameObject);
+        GameObject models = listui(c, out m.Immporting, out m.loading, out m.colcontent, out m.content, out m.colnamemodel, out m.linemodel, out m.ifmodel);
         m.buttonsemodel = butsmodel(models, "buttonsemodel", true);
         m.buttonsemodel2 = butsmodel(models, "buttonsemodel2", false);
         build.fill(l);
@@ -83,25 +75,14 @@ public static partial class scenebuilders
     // Groups
     static void scene7()
     {
-        GameObject c = build.canvas("Canvas");
-        language l = c.AddComponent<language>();
-        xyz x = c.AddComponent<xyz>();
-        mainscriptgrps m = c.AddComponent<mainscriptgrps>();
+        mainscriptgrps m = canvasscene<mainscriptgrps>(out GameObject c, out language l, out xyz x);
         m.xyz = x;
         m.subuserscode = build.input(c, "subuserscode");
         m.subuserscode.readOnly = true;
         build.button(c, "refresh", m.refresh, "Rafraîchir");
         build.button(c, "onimport", m.onimport, "Importer");
         build.button(c, "quit", m.quit, "Retour");
-        m.Immporting = build.text(c, "Immporting", "");
-        m.Immporting.gameObject.SetActive(false);
-        m.loading = build.panel(c, "loading", "Chargement...");
-        m.colcontent = build.ui(c, "colcontent");
-        m.content = build.ui(c, "content");
-        GameObject models = build.panel(c, "models", null);
-        m.colnamemodel = build.input(models, "colnamemodel").gameObject;
-        m.linemodel = linemodel(models);
-        m.ifmodel = cellmodel(build.input(models, "ifmodel").gameObject);
+        GameObject models = listui(c, out m.Immporting, out m.loading, out m.colcontent, out m.content, out m.colnamemodel, out m.linemodel, out m.ifmodel);
         m.togglemodel = cellmodel(build.toggle(models, "togglemodel", false).gameObject);
         m.buttonsemodel = butsmodel(models, "buttonsemodel", true);
         m.buttonsemodel2 = butsmodel(models, "buttonsemodel2", false);
@@ -109,6 +90,23 @@ public static partial class scenebuilders
         build.fill(l);
         build.fill(x);
         // not build.fill(m): its GameObject[,] GOS, which Unity doesn't serialize, stays null
+    }
+
+    // The list's common part (sub-users and groups): the import message (hidden), the loading panel, the columns and
+    // lines, and the models' holder (hidden) with the column name, line and input cell models; returns the holder
+    static GameObject listui(GameObject c, out Text immporting, out GameObject loading, out GameObject colcontent, out GameObject content,
+        out GameObject colnamemodel, out GameObject line, out GameObject ifmodel)
+    {
+        immporting = build.text(c, "Immporting", "");
+        immporting.gameObject.SetActive(false);
+        loading = build.panel(c, "loading", "Chargement...");
+        colcontent = build.ui(c, "colcontent");
+        content = build.ui(c, "content");
+        GameObject models = build.panel(c, "models", null);
+        colnamemodel = build.input(models, "colnamemodel").gameObject;
+        line = linemodel(models);
+        ifmodel = cellmodel(build.input(models, "ifmodel").gameObject);
+        return models;
     }
 
     // The list's models, under a hidden holder (their copies in the list are active): a line, a cell (input or toggle)

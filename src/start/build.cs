@@ -81,6 +81,14 @@ public static class build
         return s;
     }
 
+    // A colour's three sliders, named prefix + "r", "g", "b", from 0 to max, at 0
+    public static void rgb(GameObject parent, string prefix, float max, out Slider r, out Slider g, out Slider b)
+    {
+        r = slider(parent, prefix + "r", 0, max, 0);
+        g = slider(parent, prefix + "g", 0, max, 0);
+        b = slider(parent, prefix + "b", 0, max, 0);
+    }
+
     // A panel (hidden or not) holding a message and buttons wired to handlers
     public static GameObject panel(GameObject parent, string name, string message, bool active = false)
     {

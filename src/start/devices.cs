@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using RLD;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -40,9 +41,7 @@ public static partial class scenebuilders
         subledrgb rgb = part<subledrgb>("ledrgb", PrimitiveType.Sphere, false, all, out w);
         rgb.led = rgb.GetComponent<Renderer>();
         rgb.vl = rgb.gameObject.AddComponent<VLB.VolumetricLightBeam>();
-        rgb.SLR = build.slider(w, "r", 0, 1, 0);
-        rgb.SLG = build.slider(w, "g", 0, 1, 0);
-        rgb.SLB = build.slider(w, "b", 0, 1, 0);
+        build.rgb(w, "", 1, out rgb.SLR, out rgb.SLG, out rgb.SLB);
 
         subledonecolor one = part<subledonecolor>("ledonecolor", PrimitiveType.Sphere, false, all, out w);
         one.led = one.GetComponent<Renderer>();
@@ -57,9 +56,7 @@ public static partial class scenebuilders
         line.TG = build.toggle(w, "line", false);
 
         subsensorcolor col = part<subsensorcolor>("sensorcolor", PrimitiveType.Cube, true, all, out w);
-        col.SLR = build.slider(w, "r", 0, 1, 0);
-        col.SLG = build.slider(w, "g", 0, 1, 0);
-        col.SLB = build.slider(w, "b", 0, 1, 0);
+        build.rgb(w, "", 1, out col.SLR, out col.SLG, out col.SLB);
         col.TXTR = build.text(w, "rtext", "");
         col.TXTG = build.text(w, "gtext", "");
         col.TXTB = build.text(w, "btext", "");
@@ -119,10 +116,7 @@ public static partial class scenebuilders
     // Device editor
     static void scene4()
     {
-        GameObject c = build.canvas("Canvas");
-        language l = c.AddComponent<language>();
-        xyz x = c.AddComponent<xyz>();
-        talsarodeviceeditor ed = c.AddComponent<talsarodeviceeditor>();
+        talsarodeviceeditor ed = canvasscene<talsarodeviceeditor>(out GameObject c, out language l, out xyz x);
         ed.xyz = x;
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
@@ -156,20 +150,10 @@ public static partial class scenebuilders
         build.button(ed.toolbox2, "deleteitem", ed.deleteitem, "Supprimer");
 
         // The save and load dialogs
-        ed.filesavedlg = build.panel(c, "filesavedlg", null);
-        ed.filename2 = build.input(ed.filesavedlg, "filename2", "Nom du système");
-        ed.filename2.onValueChanged.AddListener(v => ed.savefilenamechange());
-        ed.sdd = build.ui<TMP_Dropdown>(ed.filesavedlg, "sdd");
-        ed.sdd.onValueChanged.AddListener(v => ed.sddvaluechange());
-        ed.filesaveok = build.button(ed.filesavedlg, "saveok", ed.saveok, "OK").gameObject;
-        build.button(ed.filesavedlg, "savecancel", ed.savecancel, "Annuler");
-        ed.fileloaddlg = build.panel(c, "fileloaddlg", null);
-        ed.filename = build.input(ed.fileloaddlg, "filename", "Nom du système");
-        ed.filename.onValueChanged.AddListener(v => ed.loadfilenamechange());
-        ed.ldd = build.ui<TMP_Dropdown>(ed.fileloaddlg, "ldd");
-        ed.ldd.onValueChanged.AddListener(v => ed.lddvaluechange());
-        ed.fileloadok = build.button(ed.fileloaddlg, "loadok", ed.loadok, "OK").gameObject;
-        build.button(ed.fileloaddlg, "loadcancel", ed.loadcancel, "Annuler");
+        ed.filesavedlg = systemdialog(c, "save", "filename2", "sdd", ed.savefilenamechange, ed.sddvaluechange, ed.saveok, ed.savecancel,
+            out ed.filename2, out ed.sdd, out ed.filesaveok);
+        ed.fileloaddlg = systemdialog(c, "load", "filename", "ldd", ed.loadfilenamechange, ed.lddvaluechange, ed.loadok, ed.loadcancel,
+            out ed.filename, out ed.ldd, out ed.fileloadok);
         ed.deletebutton = build.button(ed.fileloaddlg, "deletefile", ed.deletefile, "Supprimer").gameObject;
         ed.colorpicker = build.ui(c, "colorpicker");
 
@@ -204,6 +188,20 @@ public static partial class scenebuilders
         build.fill(x);
         build.fill(p);
         build.fill(ed);
+    }
+
+    // A save or load dialog (file<mode>dlg, hidden): the system's name, the existing systems, <mode>ok and <mode>cancel
+    static GameObject systemdialog(GameObject c, string mode, string field, string list, UnityAction onname, UnityAction onlist,
+        UnityAction onok, UnityAction oncancel, out InputField name, out TMP_Dropdown files, out GameObject ok)
+    {
+        GameObject d = build.panel(c, "file" + mode + "dlg", null);
+        name = build.input(d, field, "Nom du système");
+        name.onValueChanged.AddListener(v => onname());
+        files = build.ui<TMP_Dropdown>(d, list);
+        files.onValueChanged.AddListener(v => onlist());
+        ok = build.button(d, mode + "ok", onok, "OK").gameObject;
+        build.button(d, mode + "cancel", oncancel, "Annuler");
+        return d;
     }
 
     // One property's editor: its title, then input fields (x, y, z, or one), a toggle (bools), or a button

@@ -13,12 +13,7 @@ public static partial class scenebuilders
         t.progdropdown.onValueChanged.AddListener(v => t.progmodechange());
 
         // The block editor: its toolbox, the drawing canvas (display) and the script beside it
-        t.scratchcanvas = build.ui<Canvas>(canvas, "scratchcanvas");
-        t.scratchtoolbox = build.panel(t.scratchcanvas.gameObject, "scratchtoolbox", null);
-        build.button(t.scratchtoolbox, "runprog", t.runprog, "Lancer");
-        build.button(t.scratchtoolbox, "stopprog", t.stopprog, "Arrêter");
-        build.button(t.scratchtoolbox, "exitscratch", t.exitscratch, "Sortir");
-        iseditor e = build.ui<iseditor>(t.scratchcanvas.gameObject, "iscratcheditor");
+        iseditor e = editorcanvas(t, canvas, "scratch", t.exitscratch, "iscratcheditor", out t.scratchcanvas, out t.scratchtoolbox);
         t.iscratcheditor = e;
         e.blockandscript = build.button(t.scratchtoolbox, "onblockandscript", e.onblockandscript, "Blocs et script");
         e.blocks = build.button(t.scratchtoolbox, "onblock", e.onblock, "Blocs");
@@ -66,12 +61,7 @@ public static partial class scenebuilders
         e.gameObject.SetActive(false);
 
         // The Python editor: the program with completion and colouring, its toolbox and console
-        t.pythoncanvas = build.ui<Canvas>(canvas, "pythoncanvas");
-        t.pythontoolbox = build.panel(t.pythoncanvas.gameObject, "pythontoolbox", null);
-        build.button(t.pythontoolbox, "runprog", t.runprog, "Lancer");
-        build.button(t.pythontoolbox, "stopprog", t.stopprog, "Arrêter");
-        build.button(t.pythontoolbox, "exitpython", t.exitpython, "Sortir");
-        iseditor p = build.ui<iseditor>(t.pythoncanvas.gameObject, "pythoneditor");
+        iseditor p = editorcanvas(t, canvas, "python", t.exitpython, "pythoneditor", out t.pythoncanvas, out t.pythontoolbox);
         t.pythoneditor = p;
         p.pythonprog = tmpinput(p.gameObject, "pythonprog");
         p.pythonprog.onValueChanged.AddListener(v => p.onmodifyscript());
@@ -85,6 +75,17 @@ public static partial class scenebuilders
         p.console = t.pconsole;
         runstate(p, t.pythontoolbox);
         p.gameObject.SetActive(false);
+    }
+
+    // An editor's canvas (<kind>canvas) with its toolbox (<kind>toolbox, hidden: run, stop, exit<kind>) and its iseditor
+    static iseditor editorcanvas(talsaromain t, GameObject canvas, string kind, UnityAction onexit, string editor, out Canvas c, out GameObject toolbox)
+    {
+        c = build.ui<Canvas>(canvas, kind + "canvas");
+        toolbox = build.panel(c.gameObject, kind + "toolbox", null);
+        build.button(toolbox, "runprog", t.runprog, "Lancer");
+        build.button(toolbox, "stopprog", t.stopprog, "Arrêter");
+        build.button(toolbox, "exit" + kind, onexit, "Sortir");
+        return build.ui<iseditor>(c.gameObject, editor);
     }
 
     static TMP_InputField tmpinput(GameObject parent, string name)

@@ -39,8 +39,9 @@ public static partial class scenebuilders
 
 	// ---- pieces ----
 
-	// The root: a Rigidbody, msystem, the robot's script, the block and Python interpreters; the ios panel (hidden until selected)
-	static T robotroot<T>(string name, out msystem m, out GameObject ios, bool rigidbody = true) where T : MonoBehaviour
+	// The root: a Rigidbody, msystem, the robot's script, the block and Python interpreters; the ios panel (hidden until selected),
+	// the mini-console, and the body's box collider of the given size
+	static T robotroot<T>(string name, Vector3 size, out msystem m, out GameObject ios, bool rigidbody = true) where T : MonoBehaviour
 	{
 		GameObject root = new GameObject(name);
 		if (rigidbody)
@@ -59,6 +60,7 @@ public static partial class scenebuilders
 		m.console = build.ui<TMPro.TMP_InputField>(m.miniconsole, "console");
 		m.console.readOnly = true;
 		m.miniconsole.SetActive(false);
+		root.AddComponent<BoxCollider>().size = size;
 		return script;
 	}
 
@@ -97,6 +99,13 @@ public static partial class scenebuilders
 		jm.force = 100;
 		hj.motor = jm;
 		return hj;
+	}
+
+	// The two driving wheels, lwheel and rwheel, x to each side of the middle and y up
+	static void wheels(GameObject root, float x, float y, out HingeJoint l, out HingeJoint r)
+	{
+		l = wheel(root, "lwheel", new Vector3(-x, y, 0));
+		r = wheel(root, "rwheel", new Vector3(x, y, 0));
 	}
 
 	// Two points: a sensor's ray goes from the first through the second
@@ -157,6 +166,21 @@ public static partial class scenebuilders
 		link.SetActive(false);
 	}
 
+	// The two motors' controls: link and unlink, then a scrollbar each (onsclmchange, onscrmchange)
+	static void motors(GameObject parent, MonoBehaviour robot, out GameObject link, out GameObject unlink, out Scrollbar sclm, out Scrollbar scrm)
+	{
+		links(parent, robot, out link, out unlink);
+		sclm = scrollbar(parent, "sclm", 0.5f, robot, "onsclmchange");
+		scrm = scrollbar(parent, "scrm", 0.5f, robot, "onscrmchange");
+	}
+
+	// The two motors' powers as texts
+	static void motortexts(GameObject parent, out Text tlm, out Text trm)
+	{
+		tlm = build.text(parent, "tlm", "0%");
+		trm = build.text(parent, "trm", "0%");
+	}
+
 	static Button handler(GameObject parent, string name, MonoBehaviour target, string label = null)
 	{
 		Button b = build.button(parent, name, null, label);
@@ -167,12 +191,10 @@ public static partial class scenebuilders
 	// ---- mBot ----
 	static GameObject robotmbot()
 	{
-		mbot r = robotroot<mbot>("mBot", out msystem m, out GameObject ios);
+		mbot r = robotroot<mbot>("mBot", new Vector3(1.2f, 0.7f, 1.7f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
-		root.AddComponent<BoxCollider>().size = new Vector3(1.2f, 0.7f, 1.7f);
 		solid(root, "(vup#1)mBot.a", new Vector3(0, 0.4f, 0), Vector3.zero, "body", new Color(0.2f, 0.5f, 0.9f));
-		r.lwheel = wheel(root, "lwheel", new Vector3(-0.65f, 0.3f, 0));
-		r.rwheel = wheel(root, "rwheel", new Vector3(0.65f, 0.3f, 0));
+		wheels(root, 0.65f, 0.3f, out r.lwheel, out r.rwheel);
 
 		r.us = part(root, "ussensor", new Vector3(0, 0.4f, 0.8f)).AddComponent<mbotussensor>();
 		rayrefs(r.us.gameObject, new Vector3(0, 0, 0.1f), new Vector3(0, 0, 1.1f), out r.us.gref1, out r.us.gref2);
@@ -191,11 +213,8 @@ public static partial class scenebuilders
 
 		modes(ios, r, out r.whenrun, out r.anytime, out r.manualimage, out r.autoimage);
 		GameObject w = r.whenrun;
-		links(w, r, out r.link, out r.unlink);
-		r.sclm = scrollbar(w, "sclm", 0.5f, r, "onsclmchange");
-		r.scrm = scrollbar(w, "scrm", 0.5f, r, "onscrmchange");
-		r.tlm = build.text(w, "tlm", "0%");
-		r.trm = build.text(w, "trm", "0%");
+		motors(w, r, out r.link, out r.unlink, out r.sclm, out r.scrm);
+		motortexts(w, out r.tlm, out r.trm);
 		r.lled = image(w, "lled");
 		r.rled = image(w, "rled");
 		r.usdistance = build.slider(w, "usdistance", 0, 400, 400);
@@ -210,9 +229,8 @@ public static partial class scenebuilders
 	// ---- Codey Rocky ----
 	static GameObject robotcodeyrocky()
 	{
-		codeyrocky r = robotroot<codeyrocky>("Codey Rocky", out msystem m, out GameObject ios);
+		codeyrocky r = robotroot<codeyrocky>("Codey Rocky", new Vector3(1, 1, 1.2f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
-		root.AddComponent<BoxCollider>().size = new Vector3(1, 1, 1.2f);
 		solid(root, "body", new Vector3(0, 0.5f, 0), Vector3.zero, "body", new Color(0.9f, 0.9f, 0.9f));
 		GameObject lw = solid(root, "lwheel", new Vector3(-0.5f, 0.2f, 0), Vector3.zero, "wheel", Color.black);
 		lw.AddComponent<Rigidbody>();
@@ -234,20 +252,13 @@ public static partial class scenebuilders
 
 		modes(ios, r, out r.whenrun, out r.anytime, out r.manualimage, out r.autoimage);
 		GameObject w = r.whenrun;
-		links(w, r, out r.link, out r.unlink);
-		r.sclm = scrollbar(w, "sclm", 0.5f, r, "onsclmchange");
-		r.scrm = scrollbar(w, "scrm", 0.5f, r, "onscrmchange");
-		r.tlm = build.text(w, "tlm", "0%");
-		r.trm = build.text(w, "trm", "0%");
-		r.sledr = build.slider(w, "sledr", 0, 1, 0);
-		r.sledg = build.slider(w, "sledg", 0, 1, 0);
-		r.sledb = build.slider(w, "sledb", 0, 1, 0);
+		motors(w, r, out r.link, out r.unlink, out r.sclm, out r.scrm);
+		motortexts(w, out r.tlm, out r.trm);
+		build.rgb(w, "sled", 1, out r.sledr, out r.sledg, out r.sledb);
 		r.matrixtext = build.input(w, "matrixtext");
 		r.sir = build.slider(w, "sir", 0, 40, 0);
 		r.sl = build.slider(w, "sl", 0, 100, 0);
-		r.sr = build.slider(w, "sr", 0, 255, 0);
-		r.sg = build.slider(w, "sg", 0, 255, 0);
-		r.sb = build.slider(w, "sb", 0, 255, 0);
+		build.rgb(w, "s", 255, out r.sr, out r.sg, out r.sb);
 		r.tir = build.text(w, "tir", "");
 		r.tl = build.text(w, "tl", "");
 		r.tr = build.text(w, "tr", "");
@@ -261,12 +272,10 @@ public static partial class scenebuilders
 	// ---- Dash ----
 	static GameObject robotdash()
 	{
-		dashanddot r = robotroot<dashanddot>("Dash", out msystem m, out GameObject ios);
+		dashanddot r = robotroot<dashanddot>("Dash", new Vector3(1.4f, 1.2f, 1.4f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
-		root.AddComponent<BoxCollider>().size = new Vector3(1.4f, 1.2f, 1.4f);
 		solid(root, "body", new Vector3(0, 0.6f, 0), Vector3.zero, "body", new Color(0.2f, 0.6f, 0.9f));
-		r.lwheel = wheel(root, "lwheel", new Vector3(-0.6f, 0.25f, 0));
-		r.rwheel = wheel(root, "rwheel", new Vector3(0.6f, 0.25f, 0));
+		wheels(root, 0.6f, 0.25f, out r.lwheel, out r.rwheel);
 		r.rbs = new Rigidbody[] { root.GetComponent<Rigidbody>(), r.lwheel.GetComponent<Rigidbody>(), r.rwheel.GetComponent<Rigidbody>() };
 
 		r.sensor = part(root, "sensor", new Vector3(0, 0.4f, 0.7f)).AddComponent<dashdotsensor>();
@@ -282,15 +291,12 @@ public static partial class scenebuilders
 
 		modes(ios, r, out r.whenrun, out r.anytime, out r.manualimage, out r.autoimage);
 		GameObject w = r.whenrun;
-		links(w, r, out r.link, out r.unlink);
-		r.sclm = scrollbar(w, "sclm", 0.5f, r, "onsclmchange");
-		r.scrm = scrollbar(w, "scrm", 0.5f, r, "onscrmchange");
+		motors(w, r, out r.link, out r.unlink, out r.sclm, out r.scrm);
 		r.sch = scrollbar(w, "sch", 0.5f, r, null);
 		r.sce = scrollbar(w, "sce", 0, r, null);
 		r.usdistance = build.slider(w, "usdistance", 0, 400, 400);
 		r.textdistance = build.text(w, "textdistance", "400 cm");
-		r.tlm = build.text(w, "tlm", "0%");
-		r.trm = build.text(w, "trm", "0%");
+		motortexts(w, out r.tlm, out r.trm);
 		r.th = build.text(w, "th", "0°");
 		r.te = build.text(w, "te", "0");
 		return root;
@@ -301,9 +307,8 @@ public static partial class scenebuilders
 	// on kinematic bodies (the stand-in has no joint solver to pass them to the body).
 	static GameObject robottello()
 	{
-		tellodrone r = robotroot<tellodrone>("Tello", out msystem m, out GameObject ios);
+		tellodrone r = robotroot<tellodrone>("Tello", new Vector3(1, 0.4f, 1), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
-		root.AddComponent<BoxCollider>().size = new Vector3(1, 0.4f, 1);
 		dronemanage d = root.AddComponent<dronemanage>();
 		r.DM = d;
 		d.audios = root.AddComponent<AudioSource>();
@@ -376,9 +381,8 @@ public static partial class scenebuilders
 	// Enemies are on layer 9: se looks for them, sne for anything else on the Default layer.
 	static GameObject robotangelanddemon()
 	{
-		angelanddemon r = robotroot<angelanddemon>("Angel and Demon", out msystem m, out GameObject ios);
+		angelanddemon r = robotroot<angelanddemon>("Angel and Demon", new Vector3(1.4f, 0.6f, 1.6f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
-		root.AddComponent<BoxCollider>().size = new Vector3(1.4f, 0.6f, 1.6f);
 		Rigidbody rootrb = root.GetComponent<Rigidbody>();
 		r.torso = solid(root, "torso", new Vector3(0, 0.8f, 0), Vector3.zero, "body", new Color(0.9f, 0.3f, 0.3f));
 		r.torso.AddComponent<Rigidbody>();
@@ -397,8 +401,7 @@ public static partial class scenebuilders
 		rj.connectedBody = r.torso.GetComponent<Rigidbody>();
 		rj.axis = new Vector3(0, 0, 1);
 
-		HingeJoint lw = wheel(root, "lwheel", new Vector3(-0.7f, 0.3f, 0));
-		HingeJoint rw = wheel(root, "rwheel", new Vector3(0.7f, 0.3f, 0));
+		wheels(root, 0.7f, 0.3f, out HingeJoint lw, out HingeJoint rw);
 		r.lwheel = lw.gameObject;
 		r.rwheel = rw.gameObject;
 		r.driving = root.AddComponent<Driving>();
@@ -424,11 +427,8 @@ public static partial class scenebuilders
 		r.launch.projectile = pr;
 
 		GameObject whenrun = modes(ios, r, out r.whenrun, out GameObject anytime, out r.manualimage, out r.autoimage);
-		links(whenrun, r, out r.link, out r.unlink);
-		r.sclm = scrollbar(whenrun, "sclm", 0.5f, r, "onsclmchange");
-		r.scrm = scrollbar(whenrun, "scrm", 0.5f, r, "onscrmchange");
-		r.tlm = build.text(whenrun, "tlm", "0%");
-		r.trm = build.text(whenrun, "trm", "0%");
+		motors(whenrun, r, out r.link, out r.unlink, out r.sclm, out r.scrm);
+		motortexts(whenrun, out r.tlm, out r.trm);
 		r.edistance = build.slider(whenrun, "edistance", 0, 400, 400);
 		r.nedistance = build.slider(whenrun, "nedistance", 0, 400, 400);
 		r.textedistance = build.text(whenrun, "textedistance", "400 cm");

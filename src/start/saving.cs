@@ -30,27 +30,13 @@ public static partial class scenebuilders
         }
 
         // The save panel: the name, the existing files, OK (shown when the name is valid), cancel
-        GameObject s = t.filesavedlg;
-        t.saveicon = build.ui<RawImage>(s, "saveicon");
-        t.filename = build.input(s, "filename", "Nom du fichier...");
-        t.filename.onValueChanged.AddListener(v => t.savefilenamechange());
-        t.sdd = filedropdown(s, "sdd");
-        t.sdd.onValueChanged.AddListener(v => t.sddvaluechange());
-        t.filesaveok.transform.SetParent(s.transform, false);
-        build.button(t.filesaveok, "saveok", t.saveok, "OK");
-        build.button(s, "savecancel", t.savecancel, "Annuler");
+        filepanel(t.filesavedlg, "save", "filename", "sdd", t.filesaveok, t.savefilenamechange, t.sddvaluechange, t.saveok, t.savecancel,
+            out t.saveicon, out t.filename, out t.sdd);
 
         // The load panel: the same, and delete (shown for the user's own files)
-        GameObject l = t.fileloaddlg;
-        t.loadicon = build.ui<RawImage>(l, "loadicon");
-        t.filename2 = build.input(l, "filename2", "Nom du fichier...");
-        t.filename2.onValueChanged.AddListener(v => t.loadfilenamechange());
-        t.ldd = filedropdown(l, "ldd");
-        t.ldd.onValueChanged.AddListener(v => t.lddvaluechange());
-        t.fileloadok.transform.SetParent(l.transform, false);
-        build.button(t.fileloadok, "loadok", t.loadok, "OK");
-        build.button(l, "loadcancel", t.loadcancel, "Annuler");
-        t.deletebutton = build.button(l, "deletefile", t.deletefile, "Supprimer").gameObject;
+        filepanel(t.fileloaddlg, "load", "filename2", "ldd", t.fileloadok, t.loadfilenamechange, t.lddvaluechange, t.loadok, t.loadcancel,
+            out t.loadicon, out t.filename2, out t.ldd);
+        t.deletebutton = build.button(t.fileloaddlg, "deletefile", t.deletefile, "Supprimer").gameObject;
 
         // "Ecraser ... ?": the name shown, yes or no
         foreach (GameObject w in new[] { t.scenefileoverwritewarning, t.progfileoverwritewarning })
@@ -59,6 +45,21 @@ public static partial class scenebuilders
             build.button(w, "overwriteok", t.overwriteok, "Oui");
             build.button(w, "overwritecancel", t.overwritecancel, "Non");
         }
+    }
+
+    // A save or load panel p: <mode>icon, the name field, the files' list, the scene's OK object (moved into p, holding
+    // the <mode>ok button) and <mode>cancel
+    static void filepanel(GameObject p, string mode, string field, string list, GameObject ok, UnityAction onname, UnityAction onlist,
+        UnityAction onok, UnityAction oncancel, out RawImage icon, out InputField name, out TMP_Dropdown files)
+    {
+        icon = build.ui<RawImage>(p, mode + "icon");
+        name = build.input(p, field, "Nom du fichier...");
+        name.onValueChanged.AddListener(v => onname());
+        files = filedropdown(p, list);
+        files.onValueChanged.AddListener(v => onlist());
+        ok.transform.SetParent(p.transform, false);
+        build.button(ok, mode + "ok", onok, "OK");
+        build.button(p, mode + "cancel", oncancel, "Annuler");
     }
 
     // A button for the handler, unless the scene already has one of that name

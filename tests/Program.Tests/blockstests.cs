@@ -3,12 +3,12 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: block programs edited with the mouse in the block editor, saved and loaded with the object, run on the mBot
-public class blockstests
+// The program editors' common opening, for the block and Python tests
+static class programeditor
 {
-
-	// The scene editor, an mBot from the library selected, and its block editor opened (Programmer with "Scratch")
-	static GameObject openblocks()
+	// The scene editor, an mBot from the library selected, and Programmer clicked with the given editor chosen
+	// (progdropdown 1: blocks ("Scratch"), 2: Python); returns the mBot
+	internal static GameObject open(int progmode)
 	{
 		app.run("release");
 		iseditor.disable = false;
@@ -20,8 +20,20 @@ public class blockstests
 		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
 		RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g }, false);
 		Host.RunFrames(2);
-		app.run("choose progdropdown 1");
+		app.run($"choose progdropdown {progmode}");
 		app.run("click editprog");
+		return g;
+	}
+}
+
+// Issue 6: block programs edited with the mouse in the block editor, saved and loaded with the object, run on the mBot
+public class blockstests
+{
+
+	// The scene editor, an mBot from the library selected, and its block editor opened (Programmer with "Scratch")
+	static GameObject openblocks()
+	{
+		GameObject g = programeditor.open(1);
 		uiclick();
 		Host.RunFrames(2);
 		return g;

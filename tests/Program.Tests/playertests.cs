@@ -78,10 +78,12 @@ public class playertests : IDisposable
         Assert.True(T.playtoolbox.activeSelf);
         Assert.False(T.edittoolbox.activeSelf);
         Assert.True(app.until(() => T.split.value == 0.01f, 40));
+        app.run("press");
         app.run("slide split 0.3");
         Host.RunFrames(3);
         Assert.Equal(0.3f, T.progcamera.rect.width, 3);
         Assert.Equal(0.3f, T.maincamera.rect.x, 3);
+        app.run("release");
         app.run("click Canvas/playtoolbox/seteditmode");
         Assert.False(talsaromain.playermode);
         Assert.True(T.edittoolbox.activeSelf);

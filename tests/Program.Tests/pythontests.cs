@@ -8,18 +8,7 @@ public class pythontests
 	// The scene editor, an mBot from the library selected, its Python editor opened (Programmer with "Python")
 	static GameObject openpython()
 	{
-		app.run("release");
-		iseditor.disable = false;
-		app.signedin("3");
-		app.load(3);
-		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
-		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
-		Host.RunFrames(2);
-		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
-		RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g }, false);
-		Host.RunFrames(2);
-		app.run("choose progdropdown 2");
-		app.run("click editprog");
+		GameObject g = programeditor.open(2);
 		Host.RunFrames(12);
 		return g;
 	}

@@ -408,6 +408,7 @@ public class savingtests
 
         // load through the panel
         talsaromain.scenechanged = false;
+        idle();
         app.run("click load");
         Assert.True(t.fileloaddlg.activeInHierarchy);
         Assert.True(app.until(() => t.ldd.options.Count == 2));
