@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using UnityEngine;
 using Xunit;
 
@@ -73,5 +74,25 @@ public class starttests
         Assert.Contains("https://www.vendor.example/contact", app.run("click onfreelicenserequest"));
         app.run("click quit");
         Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void the_program_started_with_a_code_on_its_command_line_puts_it_in_the_login()
+    {
+        ProcessStartInfo si = new ProcessStartInfo("dotnet", "\"" + typeof(start).Assembly.Location + "\" CODE=ABC123")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true
+        };
+        using (Process p = Process.Start(si))
+        {
+            p.StandardInput.WriteLine("click onpointerdown");
+            p.StandardInput.WriteLine("show");
+            p.StandardInput.WriteLine("quit");
+            string o = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            Assert.Contains("Canvas/connectioncode input \"ABC123\"", o);
+            Assert.DoesNotContain("Canvas/name input", o);
+        }
     }
 }
