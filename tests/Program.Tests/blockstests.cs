@@ -154,12 +154,21 @@ public class blockstests
 	}
 
 	[Fact]
-	public void blocks_are_deleted_by_dragging_back_variables_are_added_and_the_modes_switch()
+	public void blocks_nest_in_a_loop_are_deleted_by_dragging_back_variables_are_added_and_renamed_and_the_modes_switch()
 	{
 		GameObject g = openblocks();
 		interpretor inter = g.GetComponent<interpretor>();
 		drag("Quand le programme", 1155, -335);
 		Assert.Single(inter.myiS._iSis);
+		clickat("Contrôle");
+		drag("Répéter", 1155, at("Quand le programme").y - 45 - at("Répéter").y);
+		clickat("mBot");
+		drag("Mot. droit", 1155 + 30, at("Répéter").y - 45 - at("Mot. droit").y);
+		var s = inter.myiS._iSis;
+		Assert.Equal(3, s.Count);
+		Assert.Equal((1, -1), (s[0].after, s[1].after));
+		Assert.Equal((2, 1, 2), (s[1].after2, s[2].before, s[2].beforearea));
+		Assert.Equal(s[1].enclosedlevel + 1, s[2].enclosedlevel);
 		drag("Quand le programme", -1155, 0);
 		Assert.Empty(inter.myiS._iSis);
 		clickat("Variables");
@@ -167,6 +176,13 @@ public class blockstests
 		app.run("type variablename vitesse");
 		app.run("click addaviableok");
 		Assert.Equal("vitesse", Assert.Single(inter.myiS._iVis).name);
+		clickat("...");
+		app.run("type editvariablename allure");
+		app.run("click editaviableok");
+		Assert.Equal("allure", Assert.Single(inter.myiS._iVis).name);
+		app.run("click onblockandscript");
+		Assert.Equal(0, iseditor.progmode);
+		Assert.True(GameObject.Find("blockcanvas") && GameObject.Find("scriptpanel"));
 		app.run("click onscript");
 		Assert.Equal(1, iseditor.progmode);
 		Assert.False(GameObject.Find("blockcanvas"));

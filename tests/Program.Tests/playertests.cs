@@ -21,6 +21,7 @@ public class playertests : IDisposable
         talsaromainmenu.mode = 0;
         talsaromainmenu.subuserid = null;
         typeof(talsaromain).GetField("multiuserclientsessionid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Array.Clear(talsaromain.remotekeystats);
         Host.RunFrames(1);
     }
 
@@ -265,13 +266,16 @@ public class playertests : IDisposable
         for (int i = 0; i < 3; i++)
             send(master, frame(i + 1, 0x11224455u, 1000 + i * 20, 0, packet.Length, packet));
         Assert.True(app.until(() => copy.transform.position == new Vector3(3, 0.5f, -2), 200));
-        // a key pressed on the client: its 41 key states come to the master
-        keystats.keystat[1] = 1;
+        // a key pressed on the client (keystats' OnGUI): its 41 key states come to the master, and again when released
+        app.run("keydown UpArrow");
         byte[] keys = receive(master, 0x22224455u);
-        keystats.keystat[1] = 0;
         Assert.NotNull(keys);
+        Assert.Equal(24 + 41, keys.Length);
         Assert.Equal(41, BitConverter.ToInt32(keys, 20));
         Assert.Equal(1, keys[24 + 1]);
+        app.run("keyup UpArrow");
+        keys = receive(master, 0x22224455u);
+        Assert.Equal(0, keys[24 + 1]);
         master.Dispose();
     }
 
@@ -308,6 +312,10 @@ public class playertests : IDisposable
         open(0, "2");
         msystem m = add("mBot");
         m.displayname = "mBot#1(REMOTE:1)";
+        // its block program: when the key "bas" is pressed, the motors run
+        m.GetComponent<interpretor>().myiS = new iscratch._iS { _iVis = new List<iscratch._iVi>(), _iSis = new List<iscratch._iSi> {
+            block(0x06000002, "Quand la touche {V[espace;haut;bas;droite]:espace} est pressée", new[] { "", "bas", "" }, 1),
+            block(0x0E000008, "Mot. droit {V:100}% et Mot. gauche {V:100}%", new[] { "", "100", "", "50", "" }, -1) } };
         app.run("click runsim");
         answer(box(""), "OK", "127.0.0.1:" + app.serverport);
         GameObject code = box("Code de session en ligne");
@@ -335,6 +343,10 @@ public class playertests : IDisposable
         return c;
     }
 
+    static iscratch._iSi block(uint id, string name, string[] v, int after) => new iscratch._iSi { id = id, type = id == 0x06000002 ? iscratch.bt.starter : iscratch.bt.regular,
+        name = name, values = v.ToList(), valuesblock = v.Select(x => -1).ToList(), after = after, after2 = -1, after3 = -1,
+        isnum = new List<int>(), varindex = new List<int>(), pcvalues = new List<double>(), pccvalues = new List<int>() };
+
     [Fact]
     public void masterremoteconnect_shares_the_scene_and_its_frames_and_keys_go_through_the_relay()
     {
@@ -345,11 +357,18 @@ public class playertests : IDisposable
         Assert.NotNull(f);
         Assert.Equal(0, BitConverter.ToInt32(f, 16));
         Assert.Equal(96, BitConverter.ToInt32(f, 20));
-        // the client's keys reach remotekeystats for its slot
+        // the client's keys reach remotekeystats for its slot, and drive the robot assigned to it (REMOTE:1), not the local keys
+        mbot r = UnityEngine.Object.FindObjectOfType<mbot>();
+        Assert.Equal(0, r.GetComponent<msystem>().remotenum);
+        app.run("keydown DownArrow");
+        Assert.Equal(0f, r.rwheel.motor.targetVelocity);
+        app.run("keyup DownArrow");
         byte[] keys = new byte[41];
         keys[2] = 1;
         send(c, frame(1, 0x22224455u, (int)relay, 1, 41, keys));
         Assert.True(app.until(() => talsaromain.remotekeystats[0, 2] == 1, 200));
+        Assert.True(app.until(() => r.rwheel.motor.targetVelocity == 200f, 20));
+        Assert.Equal(100f, r.lwheel.motor.targetVelocity);
         c.Dispose();
     }
 

@@ -117,7 +117,10 @@ public class robottests
 		Assert.InRange(r.us.distance, 15, 16);   // 1.6 units from the sensor to the wall
 		Assert.Contains("textdistance text \"" + r.us.distance + " cm\"", app.run("show"));
 
-		r.OnColorChanged(new Color32(255, 0, 0, 255));
+		app.run("click anytime/setbodycolor");
+		app.run("type UI_ColorPicker/hex FF0000");
+		app.run("click UI_ColorPicker/ok");
+		Assert.Equal(Color.red, g.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>().material.GetColor("_Color"));
 		byte[] b = new byte[0];
 		Assert.True(r.save(ref b));
 		GameObject g2 = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
@@ -417,6 +420,62 @@ public class robottests
 		Assert.Equal(100f, r.driving.hjl.motor.targetVelocity);                   // left 400/8
 		Assert.InRange(r.driving.hjr.motor.targetVelocity, -22f, -20f);           // right: the enemy 10 cm away
 		Assert.True(realtime(() => r.projectilesparents.transform.childCount == 1));
+	}
+
+	// A block program (as blockstests builds one): "Quand le programme démarre", the robot's own blocks in a row, then
+	// "Attendre 10 secondes" to keep it running; each block is its id and its value slots as text
+	static iscratch._iS blocks(params (uint id, string[] v)[] own)
+	{
+		iscratch._iSi b(uint id, int type, string[] v, int after) => new iscratch._iSi { id = id, type = type, name = "", values = new List<string>(v),
+			valuesblock = v.Select(x => -1).ToList(), after = after, after2 = -1, after3 = -1, isnum = new List<int>(), varindex = new List<int>(),
+			pcvalues = new List<double>(), pccvalues = new List<int>() };
+		List<iscratch._iSi> l = new List<iscratch._iSi> { b(0x06000001, iscratch.bt.starter, new string[0], 1) };
+		for (int i = 0; i < own.Length; i++)
+			l.Add(b(own[i].id, iscratch.bt.regular, own[i].v, i + 2));
+		l.Add(b(0x07000001, iscratch.bt.regular, new[] { "", "10", "" }, -1));
+		return new iscratch._iS { _iSis = l, _iVis = new List<iscratch._iVi>() };
+	}
+
+	// Job 1 to 4 by blocks: each robot's own blocks (ids from its getblockdef) run with the editor's run button
+	[Fact]
+	public void codey_dash_tello_and_angel_and_demon_run_their_own_blocks()
+	{
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		string[] names = { "Codey Rocky", "Dash", "Tello", "Angel and Demon" };
+		string[] ids = { "#e000000#Afficher", "#e000008#Mot. droit", "#e000000#Décoller", "#e000007#Tirer" };
+		(uint, string[])[][] progs = {
+			new[] { (0xE000000u, new[] { "", "Hi", "" }) },                                                  // Afficher Hi
+			new[] { (0xE000008u, new[] { "", "50", "", "-30", "" }) },                                       // Mot. droit 50% et gauche -30%
+			new[] { (0xE000000u, new[] { "" }) },                                                           // Décoller
+			new[] { (0xE000008u, new[] { "", "50", "", "20", "" }), (0xE000007u, new[] { "" }) } };          // Mot. 50% et 20%, Tirer
+		GameObject[] g = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			g[i] = RLD.RTPrefabLibDb.Get.SpawnPrefab(names[i]);
+			g[i].transform.position = new Vector3(i * 5, 0, 0);
+		}
+		Host.RunFrames(2);
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.Contains(ids[i], g[i].GetComponent<msystem>().getblockdef());
+			g[i].GetComponent<interpretor>().myiS = blocks(progs[i]);
+		}
+		app.run("click runsim");
+		Host.RunFrames(5);
+		Assert.All(g, o => Assert.True(o.GetComponent<interpretor>().isrunning()));
+		Assert.Equal("Hi", g[0].GetComponent<codeyrocky>().ledmat.curstring);
+		dashanddot dash = g[1].GetComponent<dashanddot>();
+		Assert.Equal(500f, dash.rwheel.motor.targetVelocity);
+		Assert.Equal(-300f, dash.lwheel.motor.targetVelocity);
+		dronemanage d = g[2].GetComponent<dronemanage>();
+		Assert.Equal(1, d.fly_takeoff);
+		Assert.True(d.motors[0].force > 1.2017f);
+		angelanddemon a = g[3].GetComponent<angelanddemon>();
+		Assert.Equal(100f, a.driving.hjl.motor.targetVelocity);   // left 50% (the wheels turn at twice the power)
+		Assert.Equal(-40f, a.driving.hjr.motor.targetVelocity);   // right 20%, the other way round
+		Assert.True(realtime(() => a.projectilesparents.transform.childCount == 1));
 	}
 
 	// Job 5: a manager's Python program starts, selects, hides and counts systems by name prefix, reads a property,

@@ -329,6 +329,7 @@ public class savingtests
         Assert.True(box() && shown("Le fichier est en lecture seule"));
         app.run("click OK");
         Assert.Contains("modele513", scenes("0"));
+        server("D*modele513*0"); // global scenes are listed to every user: leave none to the other tests
     }
 
     // ---- job 4: the selected object's program ----
@@ -411,7 +412,7 @@ public class savingtests
         idle();
         app.run("click load");
         Assert.True(t.fileloaddlg.activeInHierarchy);
-        Assert.True(app.until(() => t.ldd.options.Count == 2));
+        Assert.True(app.until(() => t.ldd.options.Exists(o => o.text == "nouvelle") && t.ldd.options.Exists(o => o.text == "ancienne")));
         app.run("choose ldd " + t.ldd.options.FindIndex(o => o.text == "nouvelle"));
         Assert.Equal("nouvelle", t.filename2.text);
         idle();
@@ -420,7 +421,7 @@ public class savingtests
 
         // delete through the panel
         app.run("click load");
-        Assert.True(app.until(() => t.ldd.options.Count == 2));
+        Assert.True(app.until(() => t.ldd.options.Exists(o => o.text == "ancienne")));
         app.run("choose ldd " + t.ldd.options.FindIndex(o => o.text == "ancienne"));
         idle();
         app.run("click deletefile");
