@@ -215,6 +215,7 @@ public class accountstests
         UnityEngine.Object.FindObjectOfType<xyz>().DecryptString(code, ref back);
         Assert.Equal(id, back);
         Assert.Contains("mailto:?subject=talsaro sharing code (myscene)&body=" + code, app.run("click \"Envoyer par email\""));
+        server("D*global1*0"); // global scenes are listed to every user: leave none to the other tests
     }
 
     [Fact]
