@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -69,6 +70,17 @@ public static class app
         for (int i = 0; i < frames && !condition(); i++)
             Host.Frame();
         return condition();
+    }
+
+    // The editor's messages, and the interaction they disable, last in real time: frames until they have closed
+    public static void settle()
+    {
+        FieldInfo msg = typeof(talsaromain).GetField("msg", BindingFlags.NonPublic | BindingFlags.Instance);
+        talsaromain t = UnityEngine.Object.FindObjectOfType<talsaromain>();
+        Stopwatch w = Stopwatch.StartNew();
+        do Host.Frame();
+        while ((talsaromain.interactdisabled || (UnityEngine.Object)msg.GetValue(t) != null) && w.ElapsedMilliseconds < 8000);
+        Host.RunFrames(2);
     }
 
     static string capture(Action a)

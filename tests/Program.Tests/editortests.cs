@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using RLD;
@@ -18,20 +17,11 @@ public class editortests
     {
         app.signedin("3");
         talsaromainmenu.mode = 0;
-        talsaromain.playermode = false;
-        talsaromain.unity = 0;
         app.load(3);
         settle();
     }
 
-    static void settle()
-    {
-        FieldInfo msg = typeof(talsaromain).GetField("msg", BindingFlags.NonPublic | BindingFlags.Instance);
-        Stopwatch w = Stopwatch.StartNew();
-        do Host.Frame();
-        while ((talsaromain.interactdisabled || (UnityEngine.Object)msg.GetValue(T) != null) && w.ElapsedMilliseconds < 8000);
-        Host.RunFrames(2);
-    }
+    static void settle() => app.settle();
 
     static msystem[] systems() => UnityEngine.Object.FindObjectsOfType<msystem>();
 

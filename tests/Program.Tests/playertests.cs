@@ -32,21 +32,11 @@ public class playertests : IDisposable
     {
         app.signedin(status);
         talsaromainmenu.mode = mode;
-        // statics an earlier test may have left, without the quit that resets them (seteditmode, donewscene)
-        talsaromain.playermode = false;
-        typeof(talsaromain).GetField("multiuserclientsessionid", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         app.load(3);
         settle();
     }
 
-    static void settle()
-    {
-        FieldInfo msg = typeof(talsaromain).GetField("msg", BindingFlags.NonPublic | BindingFlags.Instance);
-        Stopwatch w = Stopwatch.StartNew();
-        do Host.Frame();
-        while ((talsaromain.interactdisabled || (UnityEngine.Object)msg.GetValue(T) != null) && w.ElapsedMilliseconds < 8000);
-        Host.RunFrames(2);
-    }
+    static void settle() => app.settle();
 
     static msystem add(string name)
     {
