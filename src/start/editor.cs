@@ -203,32 +203,32 @@ public static partial class scenebuilders
 
     static GameObject cubeprefab()
     {
-        GameObject g = prop("cube", 0.5f);
-        cube s = g.AddComponent<cube>();
-        GameObject ios = g.GetComponent<msystem>().ios;
-        s.bodycolor = build.ui<Image>(ios, "bodycolor");
-        build.button(ios, "setbodycolor", s.setbodycolor, "Couleur");
-        return g;
+        cube s = prop("cube", 0.5f).AddComponent<cube>();
+        s.bodycolor = colourui(s, s.setbodycolor);
+        return s.gameObject;
     }
 
     static GameObject sphereprefab()
     {
-        GameObject g = prop("sphere", 0.5f);
-        sphere s = g.AddComponent<sphere>();
-        GameObject ios = g.GetComponent<msystem>().ios;
-        s.bodycolor = build.ui<Image>(ios, "bodycolor");
-        build.button(ios, "setbodycolor", s.setbodycolor, "Couleur");
-        return g;
+        sphere s = prop("sphere", 0.5f).AddComponent<sphere>();
+        s.bodycolor = colourui(s, s.setbodycolor);
+        return s.gameObject;
     }
 
     static GameObject stripprefab()
     {
-        GameObject g = prop("strip", 0.01f);
-        strip s = g.AddComponent<strip>();
-        GameObject ios = g.GetComponent<msystem>().ios;
-        s.bodycolor = build.ui<Image>(ios, "bodycolor");
-        build.button(ios, "setbodycolor", s.setbodycolor, "Couleur");
-        return g;
+        strip s = prop("strip", 0.01f).AddComponent<strip>();
+        s.bodycolor = colourui(s, s.setbodycolor);
+        return s.gameObject;
+    }
+
+    // A prop's body colour in its panel: the colour shown, and the button that opens the picker
+    static Image colourui(Component s, UnityAction setbodycolor)
+    {
+        GameObject ios = s.GetComponent<msystem>().ios;
+        Image bodycolor = build.ui<Image>(ios, "bodycolor");
+        build.button(ios, "setbodycolor", setbodycolor, "Couleur");
+        return bodycolor;
     }
 
     static GameObject text3dprefab()
