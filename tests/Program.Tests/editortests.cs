@@ -109,6 +109,24 @@ public class editortests
     }
 
     [Fact]
+    public void centimetres_and_millimetres_agree_with_metres()
+    {
+        open();
+        msystem m = add("cube");
+        select(m);
+        app.run("click settransformtab");
+        app.run("type " + tb + "tab0/position/x 0.4");
+        app.run("click Canvas/edittoolbox/selectcm");
+        Assert.Contains(tb + "tab0/position/x input \"40.0000\"", app.run("show"));
+        app.run("click Canvas/edittoolbox/selectmm");
+        Assert.Contains(tb + "tab0/position/x input \"400.0000\"", app.run("show"));
+        app.run("type " + tb + "tab0/position/x 250");
+        app.run("click Canvas/edittoolbox/selectm");
+        Assert.Contains(tb + "tab0/position/x input \"0.2500\"", app.run("show"));
+        Assert.Equal(2.5f, m.transform.localPosition.x, 3);
+    }
+
+    [Fact]
     public void gizmoselect_cycles_and_a_drag_end_records_the_move()
     {
         open();

@@ -374,6 +374,14 @@ public class playertests : IDisposable
     }
 
     [Fact]
+    public void a_main_user_s_play_stores_no_solution()
+    {
+        open(1);
+        app.run("click Canvas/onlyplaytoolbox/playfromplaymode");
+        Assert.False(app.until(() => xyz.phase22 == 3, 50));
+    }
+
+    [Fact]
     public void a_pupils_solution_saved_on_play_is_opened_by_the_teacher()
     {
         try

@@ -598,7 +598,7 @@ public partial class talsaromain : MonoBehaviour
                 this.xyz.updateclientremotesession(multiuserclientsessionid, remoteclientslot, remotesessionstat, solu);
             }
 
-            if ((talsaromainmenu.subuserid != "") && (multiuserclientconnected == 0))
+            if ((talsaromainmenu.subuserid != null) && (talsaromainmenu.subuserid.Length > 0) && (multiuserclientconnected == 0))
             {
                 this.xyz.savesolution(talsaromainmenu.subuserid, lastsceneid, solutiontobytes());
             }

@@ -925,8 +925,8 @@ public partial class talsaromain : MonoBehaviour
         switch (unity)
         {
             case 0: return f / 10;
-            case 1: return f;
-            case 2: return f * 10;
+            case 1: return f * 10;
+            case 2: return f * 100;
         }
         return 0;
     }
@@ -936,8 +936,8 @@ public partial class talsaromain : MonoBehaviour
         switch (unity)
         {
             case 0: return f * 10;
-            case 1: return f;
-            case 2: return f / 10;
+            case 1: return f / 10;
+            case 2: return f / 100;
         }
         return 0;
 
