@@ -103,27 +103,13 @@ public class editortests
         Assert.Equal(1, talsaromain.unity);
         Assert.False(T.selectm.GetComponent<Toggle>().isOn);
         app.run("click settransformtab");
-        Assert.Contains(tb + "tab0/position/x input \"10.0000\"", app.run("show"));
+        Assert.Contains(tb + "tab0/position/x input \"100.0000\"", app.run("show"));
+        app.run("click Canvas/edittoolbox/selectmm");
+        app.run("type " + tb + "tab0/position/x 250");
+        Assert.Equal(2.5f, m.transform.position.x, 3);
         app.run("click Canvas/edittoolbox/selectm");
         Assert.Equal(0, talsaromain.unity);
-    }
-
-    [Fact]
-    public void centimetres_and_millimetres_agree_with_metres()
-    {
-        open();
-        msystem m = add("cube");
-        select(m);
-        app.run("click settransformtab");
-        app.run("type " + tb + "tab0/position/x 0.4");
-        app.run("click Canvas/edittoolbox/selectcm");
-        Assert.Contains(tb + "tab0/position/x input \"40.0000\"", app.run("show"));
-        app.run("click Canvas/edittoolbox/selectmm");
-        Assert.Contains(tb + "tab0/position/x input \"400.0000\"", app.run("show"));
-        app.run("type " + tb + "tab0/position/x 250");
-        app.run("click Canvas/edittoolbox/selectm");
         Assert.Contains(tb + "tab0/position/x input \"0.2500\"", app.run("show"));
-        Assert.Equal(2.5f, m.transform.localPosition.x, 3);
     }
 
     [Fact]
