@@ -1,5 +1,7 @@
 // Stand-in for RLD's object selection gizmos (move/rotate/scale/box scale/universal/extrude) and RTFocusCamera, modified fork:
-// plain data and events, nothing drawn. Drag() stands for a user's drag on a gizmo: it moves the selection and raises the drag events.
+// plain data and events, nothing drawn. A press on a selected object starts the drag of the gizmo that is on (RTObjectSelection
+// asks before its click-select); each mouse move is a drag step, the release ends it. The fork's hotkeys switch the gizmo.
+using System;
 using UnityEngine;
 
 namespace RLD
@@ -18,26 +20,23 @@ namespace RLD
         public Gizmo(ObjectSelectionGizmoId id) { Id = id; }
         public void SetEnabled(bool enabled) => IsEnabled = enabled;
 
-        // Move/universal: translate by amount; rotation: rotate by amount (Euler degrees); scale/box scale/extrude: multiply local scale.
-        public void Drag(Vector3 amount, int handleId = 0)
+        // A drag step. Move/universal: translate by amount; rotation: rotate by amount (Euler degrees); scale/box scale/extrude: multiply local scale.
+        internal void Drag(Vector3 amount)
         {
-            bool local = RTObjectSelectionGizmos.Get.TransformSpace == GizmoSpace.Local;
             foreach (var o in RTObjectSelection.Get.SelectedObjects)
             {
                 var t = o.transform;
                 switch (Id)
                 {
-                    case ObjectSelectionGizmoId.MoveGizmo: case ObjectSelectionGizmoId.UniversalGizmo:
-                        t.position += local ? t.rotation * amount : amount; break;
-                    case ObjectSelectionGizmoId.RotationGizmo:
-                        t.rotation = local ? t.rotation * Quaternion.Euler(amount) : Quaternion.Euler(amount) * t.rotation; break;
-                    default:
-                        t.localScale = Vector3.Scale(t.localScale, amount); break;
+                    case ObjectSelectionGizmoId.MoveGizmo: case ObjectSelectionGizmoId.UniversalGizmo: t.position += amount; break;
+                    case ObjectSelectionGizmoId.RotationGizmo: t.rotation = Quaternion.Euler(amount) * t.rotation; break;
+                    default: t.localScale = Vector3.Scale(t.localScale, amount); break;
                 }
             }
-            PostDragUpdate?.Invoke(this, handleId);
-            PostDragEnd?.Invoke(this, handleId);
+            PostDragUpdate?.Invoke(this, 0);
         }
+
+        internal void EndDrag() => PostDragEnd?.Invoke(this, 0);
     }
 
     public class RTObjectSelectionGizmos : MonoSingleton<RTObjectSelectionGizmos>
@@ -54,6 +53,55 @@ namespace RLD
             return gizmos[(int)id];
         }
         public void SetTransformSpace(GizmoSpace space) => TransformSpace = space;
+
+        // The fork's hotkeys (off while Hotkeys.disablehotkeys): W move, E rotation, R scale, U universal; the others go off.
+        static readonly KeyCode[] keys = { KeyCode.W, KeyCode.E, KeyCode.R, KeyCode.None, KeyCode.U };
+        Gizmo dragged;
+        Vector3 lastmouse;
+        float depth;
+        bool moved;
+
+        // A press on a selected object (or one of its parts) with a gizmo on: that gizmo's drag starts at the point pressed.
+        internal bool BeginDrag(Ray ray)
+        {
+            GetGizmoById(ObjectSelectionGizmoId.MoveGizmo);
+            Gizmo g = Array.Find(gizmos, x => x.IsEnabled);
+            if (g == null || !Physics.Raycast(ray.origin, ray.direction, out RaycastHit h, 1000f, ~0)) return false;
+            if (!RTObjectSelection.Get.SelectedObjects.Exists(o => h.collider.transform.IsChildOf(o.transform))) return false;
+            dragged = g;
+            lastmouse = Input.mousePosition;
+            depth = Camera.main.WorldToScreenPoint(h.point).z;
+            moved = false;
+            return true;
+        }
+
+        // Each move of the mouse: move follows it at the depth pressed, rotation turns about the vertical by a degree a pixel
+        // across, scale grows by 1% a pixel up. The release ends the drag (PostDragEnd when something moved).
+        void Update()
+        {
+            if (dragged == null)
+            {
+                for (int i = 0; i < keys.Length; i++)
+                    if (keys[i] != KeyCode.None && !Hotkeys.disablehotkeys && Input.GetKeyDown(keys[i]))
+                        for (int j = 0; j < keys.Length; j++) GetGizmoById((ObjectSelectionGizmoId)j).SetEnabled(i == j);
+                return;
+            }
+            Vector3 m = Input.mousePosition, d = m - lastmouse;
+            if (d != Vector3.zero && Camera.main != null)
+            {
+                Camera c = Camera.main;
+                dragged.Drag(dragged.Id == ObjectSelectionGizmoId.MoveGizmo || dragged.Id == ObjectSelectionGizmoId.UniversalGizmo
+                    ? c.ScreenToWorldPoint(new Vector3(m.x, m.y, depth)) - c.ScreenToWorldPoint(new Vector3(lastmouse.x, lastmouse.y, depth))
+                    : dragged.Id == ObjectSelectionGizmoId.RotationGizmo ? new Vector3(0, d.x, 0) : Vector3.one * (1 + d.y / 100f));
+                lastmouse = m;
+                moved = true;
+            }
+            if (!Input.GetMouseButton(0))
+            {
+                if (moved) dragged.EndDrag();
+                dragged = null;
+            }
+        }
     }
 
     public class FocusCameraSettings { public bool CanProcessInput = true; }

@@ -100,6 +100,7 @@ namespace RLD
                 ManipSessionEnd?.Invoke(ObjectSelectionManipSession.SurfaceSnap);
                 return;
             }
+            if (Settings.CanClickSelect && RTObjectSelectionGizmos.Existing != null && RTObjectSelectionGizmos.Existing.BeginDrag(ray)) return;
             if (!Settings.CanClickSelect) return;
             if (Physics.Raycast(ray.origin, ray.direction, out RaycastHit h, 1000f, ~0)) SetSelectedObjects(new List<GameObject> { h.collider.gameObject });
             else ClearSelection();
