@@ -31,7 +31,6 @@ public static partial class scenebuilders
         build.button(c, "onfullscreenmode", m.onfullscreenmode);
         build.button(c, "onquit", m.onquit, "Quitter");
         m.startingpanel = build.panel(c, "startingpanel", "Chargement...");
-        build.fill(l);
         build.fill(x);
         build.fill(m);
     }
@@ -46,7 +45,6 @@ public static partial class scenebuilders
         build.button(c, "sharout", s.sharout, "Partager une scène");
         build.button(c, "sharin", s.sharin, "Importer une scène partagée");
         build.button(c, "home", s.home, "Retour");
-        build.fill(l);
         build.fill(x);
     }
 
@@ -67,7 +65,6 @@ public static partial class scenebuilders
         GameObject models = listui(c, out m.Immporting, out m.loading, out m.colcontent, out m.content, out m.colnamemodel, out m.linemodel, out m.ifmodel);
         m.buttonsemodel = butsmodel(models, "buttonsemodel", true);
         m.buttonsemodel2 = butsmodel(models, "buttonsemodel2", false);
-        build.fill(l);
         build.fill(x);
         build.fill(m);
     }
@@ -86,8 +83,6 @@ public static partial class scenebuilders
         m.togglemodel = cellmodel(build.toggle(models, "togglemodel", false).gameObject);
         m.buttonsemodel = butsmodel(models, "buttonsemodel", true);
         m.buttonsemodel2 = butsmodel(models, "buttonsemodel2", false);
-        m.licensemodel = build.ui(models, "licensemodel");
-        build.fill(l);
         build.fill(x);
         // not build.fill(m): its GameObject[,] GOS, which Unity doesn't serialize, stays null
     }

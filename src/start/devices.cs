@@ -128,9 +128,7 @@ public static partial class scenebuilders
         ed.DeviceTree = build.ui<TreeDiagramAndTreeList.TreeDiagram>(c, "DeviceTree");
 
         // Messages: loadok, saveok, loaderr, saveerr, loading, saving, cloneok, deleting, deleteok, deleteerr
-        ed.msgs = new GameObject[10];
-        for (int i = 0; i < ed.msgs.Length; i++)
-            ed.msgs[i] = build.panel(c, "msg" + i, "");
+        ed.msgs = messages(c, "Chargement du système", "Enregistrement du système");
 
         // The toolboxes: simulation, file, the selected part's actions
         ed.toolbox = build.ui(c, "toolbox");
@@ -174,17 +172,13 @@ public static partial class scenebuilders
         for (int i = 0; i < 9; i++)
             p.editprefabs[i] = Host.Prefab(editor(i, fields[i], buttons[i]));
 
-        // The library: a button spawning each part
+        // The library: a button spawning each part (libraryui)
         ed.library = build.ui(c, "library");
+        ed.library.AddComponent<libraryui>();
         RTPrefabLib lib = db.CreateLib("devices");
         foreach (GameObject g in partprefabs())
-        {
             lib.CreatePrefab(g);
-            string n = g.name;
-            build.button(ed.library, n, () => RTPrefabLibDb.Get.SpawnPrefab(n), n);
-        }
 
-        build.fill(l);
         build.fill(x);
         build.fill(p);
         build.fill(ed);

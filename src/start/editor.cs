@@ -14,7 +14,7 @@ public static partial class scenebuilders
     static void scene3()
     {
         GameObject c = build.canvas("Canvas");
-        language l = c.AddComponent<language>();
+        c.AddComponent<language>();
         xyz x = c.AddComponent<xyz>();
         talsaromain t = c.AddComponent<talsaromain>();
         t.xyz = x;
@@ -35,31 +35,35 @@ public static partial class scenebuilders
         new GameObject("RTFocusCamera").AddComponent<RTFocusCamera>();
         RTPrefabLibDb db = new GameObject("RTPrefabLibDb").AddComponent<RTPrefabLibDb>();
 
-        // The edition toolbox: simulation, gizmos, object actions, scene, library
+        // The edition toolbox: simulation, the toolbox (gizmos, object and scene actions: out of use while a message or an
+        // editor is open), library
         t.edittoolbox = build.panel(c, "edittoolbox", null);
         t.Run = imagebutton(t.edittoolbox, "runsim", t.runsim);
         t.Stop = imagebutton(t.edittoolbox, "stopsim", t.stopsim);
         build.button(t.edittoolbox, "resetsim", t.resetsim, "Reset");
         t.Stop0 = editorsprite("Stop0"); t.Run0 = editorsprite("Run0"); t.Stop1 = editorsprite("Stop1"); t.Run1 = editorsprite("Run1");
         t.ug = editorsprite("ug"); t.sg = editorsprite("sg"); t.rg = editorsprite("rg"); t.tg = editorsprite("tg");
-        t.ogselect = build.ui(t.edittoolbox, "ogselect");
+        t.toolbox = build.ui(t.edittoolbox, "toolbox");
+        t.ogselect = build.ui(t.toolbox, "ogselect");
         t.gselect = imagebutton(t.ogselect, "gizmoselect", t.gizmoselect);
-        build.button(t.edittoolbox, "cloneobject", t.cloneobject, "Dupliquer");
-        build.button(t.edittoolbox, "deleteobject", t.deleteobject, "Supprimer");
-        build.button(t.edittoolbox, "snapobject", t.snapobject, "Aimanter");
-        build.button(t.edittoolbox, "fittoview", t.fittoview, "Cadrer");
-        build.button(t.edittoolbox, "newscene", t.newscene, "Nouvelle scène");
-        t.undobutton = build.button(t.edittoolbox, "popundo", t.popundo, "Annuler").gameObject;
+        build.button(t.toolbox, "cloneobject", t.cloneobject, "Dupliquer");
+        build.button(t.toolbox, "deleteobject", t.deleteobject, "Supprimer");
+        build.button(t.toolbox, "snapobject", t.snapobject, "Aimanter");
+        build.button(t.toolbox, "fittoview", t.fittoview, "Cadrer");
+        build.button(t.toolbox, "newscene", t.newscene, "Nouvelle scène");
+        t.undobutton = build.button(t.toolbox, "popundo", t.popundo, "Annuler").gameObject;
         t.undobutton.SetActive(false);
-        build.button(t.edittoolbox, "quit", t.quit, "Quitter");
+        build.button(t.toolbox, "quit", t.quit, "Quitter");
         t.library = build.ui(t.edittoolbox, "library");
-        t.progdropdownobj = build.ui(t.edittoolbox, "progdropdownobj");
-        t.progdropdown = build.dropdown(t.progdropdownobj, "progdropdown", "Manuel", "Scratch", "Python");
+        t.library.AddComponent<libraryui>();
 
-        // Units
+        // Units: one group, one of them on
+        ToggleGroup units = t.edittoolbox.AddComponent<ToggleGroup>();
         t.selectm = build.toggle(t.edittoolbox, "selectm", true, "m").gameObject;
         t.selectcm = build.toggle(t.edittoolbox, "selectcm", false, "cm").gameObject;
         t.selectmm = build.toggle(t.edittoolbox, "selectmm", false, "mm").gameObject;
+        foreach (GameObject u in new[] { t.selectm, t.selectcm, t.selectmm })
+            u.GetComponent<Toggle>().group = units;
         t.selectm.GetComponent<Toggle>().onValueChanged.AddListener(v => t.onm());
         t.selectcm.GetComponent<Toggle>().onValueChanged.AddListener(v => t.oncm());
         t.selectmm.GetComponent<Toggle>().onValueChanged.AddListener(v => t.onmm());
@@ -104,9 +108,13 @@ public static partial class scenebuilders
             t.tooloboxplayermodetg[i] = build.toggle(t.objecttabs[4], perms[i], false, perms[i]);
             t.tooloboxplayermodetg[i].onValueChanged.AddListener(v => t.refreshobjectfromplayermode());
         }
-        t.progrunning = build.ui(build.ui(t.panelobject, "progrunningrow"), "progrunning");
-        t.prognotrunning = build.ui(build.ui(t.panelobject, "prognotrunningrow"), "prognotrunning");
-        t.progeditbutton = build.button(t.panelobject, "editprog", t.editprog, "Programmer").gameObject;
+        // The program's controls (hidden for an object without a program), the load and save buttons made by savingui
+        t.progpanel = build.ui(t.panelobject, "progpanel");
+        t.progdropdownobj = build.ui(t.progpanel, "progdropdownobj");
+        t.progdropdown = build.dropdown(t.progdropdownobj, "progdropdown", "Manuel", "Scratch", "Python");
+        t.progrunning = build.ui(build.ui(t.progpanel, "progrunningrow"), "progrunning");
+        t.prognotrunning = build.ui(build.ui(t.progpanel, "prognotrunningrow"), "prognotrunning");
+        t.progeditbutton = build.button(t.progpanel, "editprog", t.editprog, "Programmer").gameObject;
 
         // Dialogs and messages
         t.confirmerasecurrent = build.panel(c, "confirmerasecurrent", "La scène courante va être effacée, continuer ?");
@@ -115,9 +123,7 @@ public static partial class scenebuilders
         t.warningquit = build.panel(c, "warningquit", "La scène a été modifiée, quitter quand même ?");
         build.button(t.warningquit, "quitok", t.quitok, "Oui");
         build.button(t.warningquit, "quitcancel", t.quitcancel, "Non");
-        t.msgs = new GameObject[10];
-        for (int i = 0; i < t.msgs.Length; i++)
-            t.msgs[i] = build.panel(c, "msg" + i, "");
+        t.msgs = messages(c, "Chargement de la scène", "Enregistrement de la scène");
         t.colorpicker = build.ui(c, "colorpicker");
         t.licenseinfo = build.text(c, "licenseinfo", "");
         foreach (string p in new[] { "filesavedlg", "fileloaddlg", "filesaveok", "fileloadok", "scenefileoverwritewarning", "progfileoverwritewarning", "mailpanel", "webicon", "webiconclient", "playeronlyloadbutton" })
@@ -126,7 +132,7 @@ public static partial class scenebuilders
         // The player: its toolboxes and the mode buttons (each in a holder the code shows and hides)
         t.playtoolbox = build.panel(c, "playtoolbox", null);
         t.onlyplaytoolbox = build.panel(c, "onlyplaytoolbox", null);
-        t.playerprogpanel = build.panel(c, "playerprogpanel", null);
+        t.playerprogpanel = build.panel(c, "playerprogpanel", null, true);
         t.split = build.slider(c, "split", 0, 1, 0.01f);
         t.split.onValueChanged.AddListener(v => t.fromsplit());
         t.playplaymode = holder(t.playtoolbox, "playfromplaymode", t.playfromplaymode);
@@ -141,25 +147,36 @@ public static partial class scenebuilders
         t.ppythonmode2 = holder(t.onlyplaytoolbox, "playerpythonmode", t.playerpythonmode);
 
         programmingui(t, c);
-        savingui(t, c);
+        savingui(t);
         playerui(t, c);
         t.msubprefabs = partprefabs();
 
-        // The library: the props, then the robots; one entry (a button spawning it) each
+        // The library: the props, then the robots (libraryui gives each a button, and the user's devices that misystems adds)
         List<GameObject> prefabs = new List<GameObject> { cubeprefab(), text3dprefab(), sphereprefab(), stripprefab(), managerprefab(), finishinglineprefab() };
         robotprefabs(prefabs);
         RTPrefabLib lib = db.CreateLib("Systèmes");
         foreach (GameObject p in prefabs)
-        {
             lib.CreatePrefab(Host.Prefab(p));
-            string n = p.name;
-            build.button(t.library, n, () => RTPrefabLibDb.Get.SpawnPrefab(n), n);
-        }
 
-        build.fill(l);
         build.fill(x);
         build.fill(t.MIS);
         build.fill(t);
+    }
+
+    // The messages, in the code's order (MSG_LOADOK ... MSG_DELETEERR): loaded, saved, load and save errors, loading, saving,
+    // cloned, deleting, deleted, delete error; load and save name what the scene loads and saves, all in French through language
+    static GameObject[] messages(GameObject c, string load, string save)
+    {
+        string done = " : " + language.gettranslation("terminé"), failed = language.gettranslation("Echec :") + " ";
+        string delete = language.gettranslation("Supprimer");
+        load = language.gettranslation(load);
+        save = language.gettranslation(save);
+        string[] texts = { load + done, save + done, failed + load, failed + save, language.gettranslation("Chargement en cours..."), save,
+            language.gettranslation("Opération réalisée avec succès"), delete + "...", delete + done, failed + delete };
+        GameObject[] msgs = new GameObject[texts.Length];
+        for (int i = 0; i < texts.Length; i++)
+            msgs[i] = build.panel(c, "msg" + i, texts[i]);
+        return msgs;
     }
 
     static Button imagebutton(GameObject parent, string name, UnityAction onclick)
@@ -276,5 +293,21 @@ public static partial class scenebuilders
             s.cards[i].transform.SetParent(g.transform, false);
         }
         return g;
+    }
+}
+
+// The library's panel as RLD's prefab library shows it: a button spawning each prefab of its libraries, those added later too
+public class libraryui : MonoBehaviour
+{
+    void Update()
+    {
+        RTPrefabLibDb db = RTPrefabLibDb.Get;
+        for (int l = 0; l < db.NumLibs; l++)
+            for (int i = 0; i < db.GetLib(l).NumPrefabs; i++)
+            {
+                RTPrefab p = db.GetLib(l).GetPrefab(i);
+                if (p.UnityPrefab != null && transform.Find(p.UnityPrefab.name) == null)
+                    build.button(gameObject, p.UnityPrefab.name, () => RTPrefabLibDb.Get.SpawnPrefab(p), p.UnityPrefab.name);
+            }
     }
 }

@@ -9,7 +9,6 @@ public static partial class scenebuilders
 {
     static partial void programmingui(talsaromain t, GameObject canvas)
     {
-        canvas.AddComponent<keystats>();
         t.progdropdown.onValueChanged.AddListener(v => t.progmodechange());
 
         // The block editor: its toolbox, the drawing canvas (display) and the script beside it
@@ -77,15 +76,16 @@ public static partial class scenebuilders
         p.gameObject.SetActive(false);
     }
 
-    // An editor's canvas (<kind>canvas) with its toolbox (<kind>toolbox, hidden: run, stop, exit<kind>) and its iseditor
+    // An editor's canvas (<kind>canvas) with its iseditor, which holds its toolbox (<kind>toolbox, hidden: run, stop, exit<kind>)
     static iseditor editorcanvas(talsaromain t, GameObject canvas, string kind, UnityAction onexit, string editor, out Canvas c, out GameObject toolbox)
     {
         c = build.ui<Canvas>(canvas, kind + "canvas");
-        toolbox = build.panel(c.gameObject, kind + "toolbox", null);
+        iseditor e = build.ui<iseditor>(c.gameObject, editor);
+        toolbox = build.panel(e.gameObject, kind + "toolbox", null);
         build.button(toolbox, "runprog", t.runprog, "Lancer");
         build.button(toolbox, "stopprog", t.stopprog, "Arrêter");
         build.button(toolbox, "exit" + kind, onexit, "Sortir");
-        return build.ui<iseditor>(c.gameObject, editor);
+        return e;
     }
 
     static TMP_InputField tmpinput(GameObject parent, string name)

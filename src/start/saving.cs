@@ -9,25 +9,19 @@ using TMPro;
 // before build.fill(t), so that the fields made here are the ones the code uses.
 public static partial class scenebuilders
 {
-    static void savingui(talsaromain t, GameObject canvas)
+    static void savingui(talsaromain t)
     {
-        // The actions (the cloud file browser opens in their place when savedlgmode/loaddlgmode is 1)
-        GameObject tb = t.edittoolbox != null ? t.edittoolbox : canvas;
-        missingbutton(canvas, tb, "save", t.save, "Enregistrer");
-        missingbutton(canvas, tb, "load", t.load, "Charger");
-        GameObject po = t.panelobject != null ? t.panelobject : canvas;
-        missingbutton(canvas, po, "saveprog", t.saveprog, "Enregistrer le programme");
-        missingbutton(canvas, po, "loadprog", t.loadprog, "Charger le programme");
+        // The actions (the cloud file browser opens in their place when savedlgmode/loaddlgmode is 1); the program's in progpanel
+        build.button(t.toolbox, "save", t.save, "Enregistrer");
+        build.button(t.toolbox, "load", t.load, "Charger");
+        t.progsavebutton = build.button(t.progpanel, "saveprog", t.saveprog, "Enregistrer le programme").gameObject;
+        t.progloadbutton = build.button(t.progpanel, "loadprog", t.loadprog, "Charger le programme").gameObject;
 
         // The player's own load button (in the player's toolbox; hidden when a multi-user session is joined)
-        if (t.playeronlyloadbutton.GetComponent<Button>() == null)
-        {
-            if (t.onlyplaytoolbox != null)
-                t.playeronlyloadbutton.transform.SetParent(t.onlyplaytoolbox.transform, false);
-            t.playeronlyloadbutton.AddComponent<Button>().onClick.AddListener(t.load);
-            build.text(t.playeronlyloadbutton, "Text", "Charger");
-            t.playeronlyloadbutton.SetActive(true);
-        }
+        t.playeronlyloadbutton.transform.SetParent(t.onlyplaytoolbox.transform, false);
+        t.playeronlyloadbutton.AddComponent<Button>().onClick.AddListener(t.load);
+        build.text(t.playeronlyloadbutton, "Text", "Charger");
+        t.playeronlyloadbutton.SetActive(true);
 
         // The save panel: the name, the existing files, OK (shown when the name is valid), cancel
         filepanel(t.filesavedlg, "save", "filename", "sdd", t.filesaveok, t.savefilenamechange, t.sddvaluechange, t.saveok, t.savecancel,
@@ -60,26 +54,6 @@ public static partial class scenebuilders
         ok.transform.SetParent(p.transform, false);
         build.button(ok, mode + "ok", onok, "OK");
         build.button(p, mode + "cancel", oncancel, "Annuler");
-    }
-
-    // A button for the handler, unless the scene already has one of that name
-    static void missingbutton(GameObject canvas, GameObject parent, string name, UnityAction onclick, string label)
-    {
-        if (findnamed(canvas.transform, name) == null)
-            build.button(parent, name, onclick, label);
-    }
-
-    static Transform findnamed(Transform t, string name)
-    {
-        if (t.name == name)
-            return t;
-        for (int i = 0; i < t.childCount; i++)
-        {
-            Transform f = findnamed(t.GetChild(i), name);
-            if (f != null)
-                return f;
-        }
-        return null;
     }
 
     static TMP_Dropdown filedropdown(GameObject parent, string name)

@@ -108,26 +108,159 @@ public class editortests
         Assert.Equal(0, talsaromain.unity);
     }
 
+    // A drag with the mouse: pressed on the object, moved by (dx, dy) pixels, released
+    static void drag(msystem m, float dx, float dy)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(m.transform.position);
+        app.run(FormattableString.Invariant($"mouse {p.x} {p.y}"));
+        app.run("press");
+        app.run(FormattableString.Invariant($"mouse {p.x + dx} {p.y + dy}"));
+        app.run("release");
+        app.run("wait 0.2");
+    }
+
+    static string field(string row, string axis) => app.run("show").Split('\n').First(l => l.StartsWith(tb + "tab0/" + row + "/" + axis + " "));
+
     [Fact]
-    public void gizmoselect_cycles_and_a_drag_end_records_the_move()
+    public void job1_the_gizmo_that_is_on_drags_the_selection_and_the_inspector_follows()
     {
         open();
         msystem m = add("cube");
         select(m);
         RTObjectSelectionGizmos g = RTObjectSelectionGizmos.Get;
         Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.UniversalGizmo).IsEnabled);
+        drag(m, 100, 0);
+        Assert.Same(m.gameObject, Assert.Single(talsaromain.selectedObjects));
+        float x = m.transform.position.x;
+        Assert.True(x > 0.1f, "moved to " + x);
+        Assert.Equal(x, m.ipos.x);
+        Assert.Contains(FormattableString.Invariant($"input \"{x / 10:0.0000}\""), field("position", "x"));
         app.run("click gizmoselect");
         Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.MoveGizmo).IsEnabled);
         app.run("click gizmoselect");
         Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.RotationGizmo).IsEnabled);
-        app.run("click gizmoselect");
+        drag(m, 90, 0);
+        Assert.Equal(90f, m.transform.eulerAngles.y, 1);
+        Assert.Contains("input \"90.0", field("rotation", "y"));
+        app.run("key R");
         Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.ScaleGizmo).IsEnabled);
-        app.run("click gizmoselect");
-        Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.UniversalGizmo).IsEnabled);
-        g.GetGizmoById(ObjectSelectionGizmoId.UniversalGizmo).Drag(new Vector3(2, 0, 0));
-        app.run("wait 0.1");
-        Assert.Equal(new Vector3(2, 0.5f, 0), m.ipos);
-        Assert.Contains(tb + "tab0/position/x input \"0.2000\"", app.run("show"));
+        Assert.False(g.GetGizmoById(ObjectSelectionGizmoId.RotationGizmo).IsEnabled);
+        drag(m, 0, 100);
+        Assert.Equal(2f, m.transform.localScale.x, 3);
+        Assert.Contains("input \"2.0000\"", field("scale", "x"));
+    }
+
+    [Fact]
+    public void job2_the_editors_toolboxes_go_with_their_editors()
+    {
+        programeditor.open(2);
+        Host.RunFrames(12);
+        Assert.Contains("pythontoolbox/exitpython button", app.run("show"));
+        app.run("click exitpython");
+        Assert.DoesNotContain("pythontoolbox", app.run("show"));
+        Assert.DoesNotContain("Exception", app.run("click exitpython"));
+        openblocks();
+        Assert.Contains("scratchtoolbox/onblock button", app.run("show"));
+        app.run("click exitscratch");
+        Assert.DoesNotContain("scratchtoolbox", app.run("show"));
+    }
+
+    // The block editor of an mBot: Programmer with "Scratch", then the click's release (on the mBot) opens it
+    static GameObject openblocks()
+    {
+        GameObject g = programeditor.open(1);
+        Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position);
+        app.run(FormattableString.Invariant($"mouse {p.x} {p.y}"));
+        app.run("press");
+        app.run("release");
+        return g;
+    }
+
+    [Fact]
+    public void job3_the_program_controls_show_only_for_a_programmable_object()
+    {
+        open();
+        select(add("cube"));
+        string show = app.run("show");
+        Assert.Contains("panelobjectname", show);
+        foreach (string b in new[] { "progdropdown", "editprog", "saveprog", "loadprog" })
+            Assert.DoesNotContain(b, show);
+        select(add("mBot"));
+        Assert.Contains("progpanel/progdropdownobj/progdropdown dropdown", app.run("show"));
+        app.run("choose progdropdown 1");
+        Assert.Contains("progpanel/editprog button", app.run("show"));
+    }
+
+    [Fact]
+    public void job4_the_toolbox_is_out_of_use_while_an_editor_is_open()
+    {
+        GameObject g = openblocks();
+        Assert.DoesNotContain("toolbox/deleteobject", app.run("show"));
+        app.run("click deleteobject");
+        settle();
+        Assert.True(g != null);
+        app.run("click exitscratch");
+        settle();
+        Assert.Contains("edittoolbox/toolbox/deleteobject", app.run("show"));
+    }
+
+    [Fact]
+    public void job5_one_unit_stays_on()
+    {
+        open();
+        app.run("click selectm");
+        Assert.True(T.selectm.GetComponent<Toggle>().isOn);
+        app.run("click selectmm");
+        Assert.Equal(2, talsaromain.unity);
+        app.run("click selectmm");
+        Assert.True(T.selectmm.GetComponent<Toggle>().isOn);
+        Assert.False(T.selectm.GetComponent<Toggle>().isOn);
+    }
+
+    [Fact]
+    public void job7_a_device_saved_in_the_device_editor_is_added_from_the_scene_editors_library()
+    {
+        app.signedin("2");
+        app.load(4);
+        app.run("click basicbody");
+        talsarodeviceeditor ed = UnityEngine.Object.FindObjectOfType<talsarodeviceeditor>();
+        Assert.True(realtime(() => ed.toolbox.activeInHierarchy));
+        app.run("click save");
+        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
+        app.run("type FileBrowser/filename robot17");
+        app.run("click FileBrowser/ok");
+        Assert.True(realtime(() => ed.msgs[1].activeSelf));
+        talsaromainmenu.mode = 0;
+        app.load(3);
+        settle();
+        Assert.Contains("Canvas/edittoolbox/library/robot17 button", app.run("show"));
+        app.run("click Canvas/edittoolbox/library/robot17");
+        Assert.True(realtime(() => UnityEngine.Object.FindObjectOfType<substub>() != null));
+    }
+
+    // Frames while real time passes (the messages count it), until the condition holds
+    static bool realtime(Func<bool> done)
+    {
+        int end = Environment.TickCount + 8000;
+        while (!done() && Environment.TickCount < end)
+        {
+            Host.RunFrames(1);
+            System.Threading.Thread.Sleep(5);
+        }
+        return done();
+    }
+
+    [Fact]
+    public void job9_nothing_stray_on_the_screens()
+    {
+        open();
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<keystats>());
+        foreach (int scene in new[] { 2, 3, 4, 5, 6, 7 })
+        {
+            app.signedin("2");
+            app.load(scene);
+            Assert.DoesNotContain("passwordIF", app.run("show"));
+        }
     }
 
     [Fact]
@@ -175,7 +308,7 @@ public class editortests
         msystem m = add("cube");
         select(m);
         app.run("type " + tb + "tab0/position/x 1");
-        Assert.Contains("Canvas/edittoolbox/popundo", app.run("show"));
+        Assert.Contains("Canvas/edittoolbox/toolbox/popundo", app.run("show"));
         app.run("click popundo");
         settle();
         msystem back = Assert.Single(systems());

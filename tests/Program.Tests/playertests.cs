@@ -99,6 +99,22 @@ public class playertests : IDisposable
     }
 
     [Fact]
+    public void job8_the_manual_mode_shows_the_robots_controls()
+    {
+        open(0);
+        msystem m = add("mBot");
+        m.playercanselect = true;
+        app.run("click Canvas/edittoolbox/setplayermode");
+        Host.RunFrames(15);
+        selectinplayer(m);
+        press(T.pmanualmode);
+        app.run("click Canvas/playerprogpanel/ios/whenrun/autoimage/setmanual");
+        Assert.Contains("Canvas/playerprogpanel/ios/whenrun/sclm scrollbar", app.run("show"));
+        app.run("slide Canvas/playerprogpanel/ios/whenrun/sclm 1");
+        Assert.NotEqual("0%", m.GetComponent<mbot>().tlm.text);
+    }
+
+    [Fact]
     public void the_player_modes_follow_each_systems_permissions()
     {
         open(0);

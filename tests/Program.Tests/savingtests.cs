@@ -129,6 +129,7 @@ public class savingtests
 
     static void savescene(string name)
     {
+        idle(true);
         app.run("click save");
         pick(name);
         if (box() && shown("Ecraser"))
@@ -210,6 +211,20 @@ public class savingtests
     }
 
     [Fact]
+    public void job6_the_messages_say_what_happened()
+    {
+        editor("517");
+        spawn<cube>(new Vector3(1, 0, 0));
+        app.run("click save");
+        pick("atelier");
+        DateTime end = DateTime.Now.AddSeconds(10);
+        while (DateTime.Now < end && !t.msgs[1].activeSelf)
+            Host.Frame();
+        Assert.Contains("Canvas/msg1/message text \"Enregistrement de la scène : terminé\"", app.run("show"));
+        Assert.Equal("Echec : Enregistrement de la scène", t.msgs[3].GetComponentInChildren<Text>(true).text);
+    }
+
+    [Fact]
     public void saving_over_a_scene_asks_first()
     {
         editor("502");
@@ -218,6 +233,7 @@ public class savingtests
         Assert.True(app.until(() => scenes("502").Contains("atelier")));
         string before = server("Y*502*atelier");
         spawn<sphere>(new Vector3(0, 2, 0));
+        idle(true);
         app.run("click save");
         pick("atelier");
         Assert.True(box() && shown("Ecraser atelier?"));
@@ -385,6 +401,7 @@ public class savingtests
 
         // an existing name: the warning, cancelled, then accepted
         string before = server("Y*509*ancienne");
+        idle(true);
         app.run("click save");
         Assert.True(app.until(() => t.sdd.options.Count == 2));
         app.run("choose sdd " + t.sdd.options.FindIndex(o => o.text == "nouvelle"));
@@ -398,6 +415,7 @@ public class savingtests
         Assert.False(t.scenefileoverwritewarning.activeSelf);
         app.until(() => false, 20);
         Assert.Equal(before, server("Y*509*ancienne"));
+        idle(true);
         app.run("click save");
         Assert.True(app.until(() => t.sdd.options.Count == 2));
         app.run("type filename ancienne");
@@ -420,6 +438,7 @@ public class savingtests
         Assert.True(app.until(() => systems().Length == 1 && systems()[0].transform.position == new Vector3(3, 0, 1)));
 
         // delete through the panel
+        idle(true);
         app.run("click load");
         Assert.True(app.until(() => t.ldd.options.Exists(o => o.text == "ancienne")));
         app.run("choose ldd " + t.ldd.options.FindIndex(o => o.text == "ancienne"));
