@@ -1,6 +1,6 @@
 // Stand-in for RLD's object selection gizmos (move/rotate/scale/box scale/universal/extrude) and RTFocusCamera, modified fork:
 // plain data and events, nothing drawn. A press on a selected object starts the drag of the gizmo that is on (RTObjectSelection
-// asks before its click-select); each mouse move is a drag step, the release ends it. The fork's hotkeys switch the gizmo.
+// asks before its click-select); each mouse move is a drag step, the release ends it. Hotkeys switch the gizmo that is on.
 using System;
 using UnityEngine;
 
@@ -54,7 +54,8 @@ namespace RLD
         }
         public void SetTransformSpace(GizmoSpace space) => TransformSpace = space;
 
-        // The fork's hotkeys (off while Hotkeys.disablehotkeys): W move, E rotation, R scale, U universal; the others go off.
+        // The hotkeys, while a gizmo is on (none is in player mode) and not Hotkeys.disablehotkeys: W move, E rotation, R scale,
+        // U universal; the others go off.
         static readonly KeyCode[] keys = { KeyCode.W, KeyCode.E, KeyCode.R, KeyCode.None, KeyCode.U };
         Gizmo dragged;
         Vector3 lastmouse;
@@ -81,8 +82,10 @@ namespace RLD
         {
             if (dragged == null)
             {
+                if (Hotkeys.disablehotkeys || !Array.Exists(gizmos ?? new Gizmo[0], x => x.IsEnabled))
+                    return;
                 for (int i = 0; i < keys.Length; i++)
-                    if (keys[i] != KeyCode.None && !Hotkeys.disablehotkeys && Input.GetKeyDown(keys[i]))
+                    if (keys[i] != KeyCode.None && Input.GetKeyDown(keys[i]))
                         for (int j = 0; j < keys.Length; j++) GetGizmoById((ObjectSelectionGizmoId)j).SetEnabled(i == j);
                 return;
             }
