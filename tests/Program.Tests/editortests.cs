@@ -108,7 +108,7 @@ public class editortests
         Assert.Equal(0, talsaromain.unity);
     }
 
-    // A drag with the mouse: pressed on the object, moved by (dx, dy) pixels, released
+    // A drag with the mouse: pressed on the object, moved by (dx, dy) pixels, released (a click when not moved)
     static void drag(msystem m, float dx, float dy)
     {
         Vector3 p = Camera.main.WorldToScreenPoint(m.transform.position);
@@ -126,7 +126,7 @@ public class editortests
     {
         open();
         msystem m = add("cube");
-        select(m);
+        drag(m, 0, 0);
         RTObjectSelectionGizmos g = RTObjectSelectionGizmos.Get;
         Assert.True(g.GetGizmoById(ObjectSelectionGizmoId.UniversalGizmo).IsEnabled);
         drag(m, 100, 0);

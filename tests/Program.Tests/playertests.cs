@@ -103,11 +103,10 @@ public class playertests : IDisposable
     {
         open(0);
         msystem m = add("mBot");
-        m.playercanselect = true;
         app.run("click Canvas/edittoolbox/setplayermode");
         Host.RunFrames(15);
         selectinplayer(m);
-        press(T.pmanualmode);
+        app.run("click Canvas/playtoolbox/playermanualmode");
         app.run("click Canvas/playerprogpanel/ios/whenrun/autoimage/setmanual");
         Assert.Contains("Canvas/playerprogpanel/ios/whenrun/sclm scrollbar", app.run("show"));
         app.run("slide Canvas/playerprogpanel/ios/whenrun/sclm 1");
