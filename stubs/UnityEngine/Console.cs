@@ -61,8 +61,8 @@ namespace UnityEngine
                             PointerExit();
                         }
                         break;
-                    case "press": Input.SetMouseButton(0, true); break;
-                    case "release": Input.SetMouseButton(0, false); break;
+                    case "press": if (a.Count > 1) Press(a[1]); else Input.SetMouseButton(0, true); break;
+                    case "release": Release(); break;
                     case "wait": if (Need(a, 2)) Host.Wait(Num(a[1])); return true;
                     case "quit": Application.Quit(); return false;
                     default: Out.WriteLine("error: unknown command " + cmd); return true;
@@ -138,11 +138,43 @@ namespace UnityEngine
                 foreach (GameObject d in Tree(g.transform.GetChild(i).gameObject)) yield return d;
         }
 
+        static IEnumerable<GameObject> Children(GameObject g)
+        {
+            for (int i = 0; i < g.transform.childCount; i++) yield return g.transform.GetChild(i).gameObject;
+        }
+
+        // A name that siblings share gets #2, #3... from its second one on, so that a path names one object alone
+        static string Step(GameObject g, IEnumerable<GameObject> siblings)
+        {
+            int n = siblings.TakeWhile(x => x != g).Count(x => x.name == g.name) + 1;
+            return g.name + (n > 1 ? "#" + n : "");
+        }
+
         static string PathOf(GameObject g)
         {
-            string p = g.name;
-            for (Transform t = g.transform.parent; t != null; t = t.parent) p = t.gameObject.name + "/" + p;
+            string p = null;
+            for (Transform t = g.transform; t != null; t = t.parent)
+                p = Step(t.gameObject, t.parent != null ? Children(t.parent.gameObject) : Roots()) + (p == null ? "" : "/" + p);
             return p;
+        }
+
+        // Every object of the scene with its path, in the order of the tree
+        static List<KeyValuePair<GameObject, string>> Paths()
+        {
+            List<KeyValuePair<GameObject, string>> r = new List<KeyValuePair<GameObject, string>>();
+            void add(List<GameObject> level, string parent)
+            {
+                Dictionary<string, int> seen = new Dictionary<string, int>();
+                foreach (GameObject g in level)
+                {
+                    seen[g.name] = seen.TryGetValue(g.name, out int n) ? n + 1 : 1;
+                    string p = parent + g.name + (seen[g.name] > 1 ? "#" + seen[g.name] : "");
+                    r.Add(new KeyValuePair<GameObject, string>(g, p));
+                    add(Children(g).ToList(), p + "/");
+                }
+            }
+            add(Roots().ToList(), "");
+            return r;
         }
 
         static string Quote(string s) { return "\"" + (s ?? "").Replace("\n", "\\n") + "\""; }
@@ -159,14 +191,12 @@ namespace UnityEngine
             return null;
         }
 
-        // One line for each shown UI element of the object, or null.
-        static string Describe(GameObject g)
+        // One line for each shown UI element of the object, or null (a control whose component is disabled is still drawn).
+        static string Describe(GameObject g, string path)
         {
-            string path = PathOf(g);
-            string off(Selectable s) => s.IsInteractable() ? "" : " (disabled)";
+            string off(Selectable s) => s.enabled && s.IsInteractable() ? "" : " (disabled)";
             foreach (Component c in g.GetComponents<Component>())
             {
-                if (c is Behaviour b && !b.enabled) continue;
                 switch (c)
                 {
                     case Button bt: return path + " button" + (Label(g) != null ? " " + Quote(Label(g)) : "") + off(bt);
@@ -179,7 +209,7 @@ namespace UnityEngine
                     case DropdownBase d:
                         return path + " dropdown " + d.value + " " + Quote(d.value < d.options.Count ? d.options[d.value].text : "")
                             + " [" + string.Join("|", d.options.Select(o => o.text)) + "]" + off(d);
-                    case ISlidable _: return path + " slidable";
+                    case ISlidable sa: return path + " slidable" + (sa is Behaviour b && !b.enabled ? " (disabled)" : "");
                 }
             }
             // Texts, but not those inside the selectables above (labels, captions, field texts).
@@ -188,31 +218,63 @@ namespace UnityEngine
             if (t != null && t.enabled) return path + " text " + Quote(t.text);
             TMP_Text tt = g.GetComponent<TMP_Text>();
             if (tt != null && tt.enabled) return path + " text " + Quote(tt.text);
+            Image im = g.GetComponent<Image>();
+            if (im != null && im.enabled && im.colorset) return path + " image " + im.color;
             return null;
         }
 
         static void Show()
         {
-            foreach (GameObject root in Roots())
-                foreach (GameObject g in Tree(root))
+            List<KeyValuePair<GameObject, string>> all = Paths().Where(p => p.Key.activeInHierarchy).ToList();
+            foreach (KeyValuePair<GameObject, string> p in all)
+            {
+                string s = Describe(p.Key, p.Value);
+                if (s != null) Out.WriteLine(s);
+            }
+            // the 3D view: each visible object that a click reaches, with the mouse position that reaches it
+            Camera cam = Camera.main;
+            if (cam != null)
+                foreach (KeyValuePair<GameObject, string> p in all)
                 {
-                    if (!g.activeInHierarchy) continue;
-                    string s = Describe(g);
-                    if (s != null) Out.WriteLine(s);
+                    Collider c = p.Key.GetComponents<Collider>().FirstOrDefault(x => x.enabled);
+                    Renderer r = c == null ? null : p.Key.GetComponentInChildren<Renderer>();
+                    Vector3? at = r == null || !r.enabled ? null : Reach(cam, c);
+                    if (at != null) Out.WriteLine(p.Value + " 3d at " + at.Value.x + " " + at.Value.y);
                 }
             Host.ShowMore(Out);
+        }
+
+        // A mouse position whose ray hits the collider first: its centre's, else one of a grid over its box on the screen
+        static Vector3? Reach(Camera cam, Collider c)
+        {
+            Bounds b = c.bounds;
+            List<Vector3> corners = Enumerable.Range(0, 8).Select(i => cam.WorldToScreenPoint(new Vector3((i & 1) != 0 ? b.max.x : b.min.x,
+                (i & 2) != 0 ? b.max.y : b.min.y, (i & 4) != 0 ? b.max.z : b.min.z))).Where(v => v.z > 0).ToList();
+            if (corners.Count == 0) return null;
+            float x0 = Mathf.Max(0, corners.Min(v => v.x)), x1 = Mathf.Min(cam.pixelWidth - 1, corners.Max(v => v.x));
+            float y0 = Mathf.Max(0, corners.Min(v => v.y)), y1 = Mathf.Min(cam.pixelHeight - 1, corners.Max(v => v.y));
+            IEnumerable<Vector3> tries = new[] { cam.WorldToScreenPoint(b.center) }
+                .Concat(Enumerable.Range(0, 25).Select(i => new Vector3(x0 + (x1 - x0) * (i % 5 + 0.5f) / 5, y0 + (y1 - y0) * (i / 5 + 0.5f) / 5, 1)));
+            foreach (Vector3 t in tries)
+            {
+                Vector3 m = new Vector3(Mathf.Round(t.x), Mathf.Round(t.y), 0);
+                if (t.z <= 0 || m.x < 0 || m.y < 0 || m.x >= cam.pixelWidth || m.y >= cam.pixelHeight) continue;
+                Ray ray = cam.ScreenPointToRay(m);
+                if (Physics.Raycast(ray.origin, ray.direction, out RaycastHit h, 1000f, ~0) && h.collider == c) return m;
+            }
+            return null;
         }
 
         // ---- finding an object by name or path: active ones first, those with the wanted component first ----
         static GameObject Find(string name, Func<GameObject, bool> wanted)
         {
-            List<GameObject> all = Roots().SelectMany(Tree).ToList();
-            Func<GameObject, bool> full = g => PathOf(g) == name, tail = g => PathOf(g).EndsWith("/" + name) || g.name == name;
-            foreach (Func<GameObject, bool> match in new[] { full, tail })
+            List<KeyValuePair<GameObject, string>> all = Paths();
+            Func<KeyValuePair<GameObject, string>, bool> full = p => p.Value == name, tail = p => p.Value.EndsWith("/" + name) || p.Key.name == name;
+            foreach (Func<KeyValuePair<GameObject, string>, bool> match in new[] { full, tail })
                 foreach (bool active in new[] { true, false })
                 {
-                    GameObject hit = all.FirstOrDefault(g => g.activeInHierarchy == active && match(g) && wanted(g))
-                        ?? all.FirstOrDefault(g => g.activeInHierarchy == active && match(g));
+                    GameObject hit = all.FirstOrDefault(p => p.Key.activeInHierarchy == active && match(p) && wanted(p.Key)).Key
+                        ?? all.FirstOrDefault(p => p.Key.activeInHierarchy == active && match(p)).Key;
                     if (hit != null) return hit;
                 }
             Out.WriteLine("error: no object named " + name);
@@ -221,22 +283,52 @@ namespace UnityEngine
 
         static bool Has<T>(GameObject g) { return g.GetComponent<T>() != null; }
 
-        // A pointer click as the EventSystem makes it: enter, down (which selects), up, click.
-        static void Click(string name)
+        // A control that the user can't operate (its component disabled, or not interactable): a short message, and true
+        static bool Refused(GameObject g)
+        {
+            Selectable s = g.GetComponent<Selectable>();
+            Behaviour b = s ?? g.GetComponent<ISlidable>() as Behaviour;
+            if (b == null || b.enabled && (s == null || s.IsInteractable())) return false;
+            Out.WriteLine("error: " + PathOf(g) + " is disabled");
+            return true;
+        }
+
+        // The mouse pressed over a UI object, as the EventSystem handles it: enter, down (which selects). The pointer stays
+        // over the UI (IsPointerOverGameObject) until the mouse moves, so the press doesn't reach the 3D view.
+        static PointerEventData pressed;
+        static bool Press(string name)
         {
             GameObject g = Find(name, x => Has<IPointerClickHandler>(x) || Has<IPointerDownHandler>(x));
-            if (g == null) return;
+            if (g == null || Refused(g)) return false;
             EventSystem es = EventSystem.current;
-            PointerEventData data = new PointerEventData(es) { position = Input.mousePosition, pressPosition = Input.mousePosition, clickCount = 1 };
-            if (es.pointerObject != g) { PointerExit(); es.pointerObject = data.pointerEnter = g; ExecuteEvents.ExecuteHierarchy(g, data, ExecuteEvents.pointerEnterHandler); }
+            PointerEventData data = new PointerEventData(es) { position = Input.mousePosition, pressPosition = Input.mousePosition, clickCount = 1, pointerEnter = g };
+            if (es.pointerObject != g) { PointerExit(); es.pointerObject = g; ExecuteEvents.ExecuteHierarchy(g, data, ExecuteEvents.pointerEnterHandler); }
             if (ExecuteEvents.GetEventHandler<ISelectHandler>(g) != es.currentSelectedGameObject) es.SetSelectedGameObject(null, data);
             data.pointerPress = ExecuteEvents.ExecuteHierarchy(g, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(g);
-            if (data.pointerPress == null) { Out.WriteLine("error: nothing to click on " + PathOf(g)); return; }
-            Selectable sel = data.pointerPress.GetComponent<Selectable>();
-            if (sel != null && !sel.IsInteractable()) Out.WriteLine("error: " + PathOf(data.pointerPress) + " is disabled");
+            if (data.pointerPress == null) { Out.WriteLine("error: nothing to click on " + PathOf(g)); return false; }
+            Input.SetMouseButton(0, true);
+            pressed = data;
+            return true;
+        }
+
+        // The mouse released: up on what was pressed, and a click if the pointer is still over it
+        static void Release()
+        {
+            Input.SetMouseButton(0, false);
+            PointerEventData data = pressed;
+            pressed = null;
+            if (data == null) return;
             ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            if (data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(g))
+            if (EventSystem.current.pointerObject == data.pointerEnter && data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(data.pointerEnter))
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        // A click: pressed for a frame, then released
+        static void Click(string name)
+        {
+            if (!Press(name)) return;
+            Host.RunFrames(1);
+            Release();
         }
 
         static void PointerExit()
@@ -252,7 +344,8 @@ namespace UnityEngine
             if (g == null) return;
             InputFieldBase f = g.GetComponent<InputFieldBase>();
             if (f == null) { Out.WriteLine("error: " + PathOf(g) + " is not an input field"); return; }
-            if (f.readOnly || !f.IsInteractable() || !f.isActiveAndEnabled) { Out.WriteLine("error: " + PathOf(g) + " is not editable"); return; }
+            if (Refused(g)) return;
+            if (f.readOnly || !f.isActiveAndEnabled) { Out.WriteLine("error: " + PathOf(g) + " is not editable"); return; }
             f.Type(text);
         }
 
@@ -262,16 +355,16 @@ namespace UnityEngine
             if (g == null) return;
             DropdownBase d = g.GetComponent<DropdownBase>();
             if (d == null) { Out.WriteLine("error: " + PathOf(g) + " is not a dropdown"); return; }
+            if (Refused(g)) return;
             if (!int.TryParse(which, out int i)) i = d.options.FindIndex(o => o.text == which);
             if (i < 0 || i >= d.options.Count) { Out.WriteLine("error: " + PathOf(g) + " has no option " + which); return; }
-            if (!d.IsInteractable()) { Out.WriteLine("error: " + PathOf(g) + " is disabled"); return; }
             d.Choose(i);
         }
 
         static void Slide(string name, string value)
         {
             GameObject g = Find(name, x => Has<Slider>(x) || Has<Scrollbar>(x) || Has<ISlidable>(x));
-            if (g == null) return;
+            if (g == null || Refused(g)) return;
             float v = Num(value);
             Slider s = g.GetComponent<Slider>();
             Scrollbar sb = g.GetComponent<Scrollbar>();

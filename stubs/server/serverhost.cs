@@ -16,6 +16,7 @@ public static class serverhost
 {
     static readonly List<httpserver> servers = new List<httpserver>();
     public static int MaxScenes = int.MaxValue; // a user's scene quota: a new scene beyond it is refused with *NO1002
+    public static int Delay; // milliseconds before each answer (a slow server)
 
     public static int Start(string folder, int port = 0)
     {

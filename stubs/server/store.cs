@@ -21,12 +21,14 @@ class store
     static readonly JsonSerializerOptions opt = new JsonSerializerOptions { IncludeFields = true };
     readonly string file;
     readonly db d;
+    string saved; // db.json as last written
 
     public store(string folder)
     {
         Directory.CreateDirectory(folder);
         file = Path.Combine(folder, "db.json");
         d = File.Exists(file) ? JsonSerializer.Deserialize<db>(File.ReadAllText(file), opt) : new db();
+        saved = JsonSerializer.Serialize(d, opt);
     }
 
     static string now => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -39,13 +41,21 @@ class store
     // a string is sent crypted, bytes as they are
     public object Run(bool xyz5, string cmd, Dictionary<string, byte[]> fields)
     {
+        System.Threading.Thread.Sleep(serverhost.Delay);
         lock (this)
         {
             var f = cmd.Split('*');
             string a(int i) => i < f.Length ? f[i] : "";
             byte[] bin = fields.TryGetValue("bindata", out var bd) ? bd : new byte[0];
             object answer = xyz5 ? session(f, a, bin) : cloud(f, a, fields, bin);
-            File.WriteAllText(file, JsonSerializer.Serialize(d, opt));
+            // only after a change, to a temporary file moved into place: a write cut short leaves db.json as it was
+            string json = JsonSerializer.Serialize(d, opt);
+            if (json != saved)
+            {
+                File.WriteAllText(file + ".tmp", json);
+                File.Move(file + ".tmp", file, true);
+                saved = json;
+            }
             return answer;
         }
     }

@@ -25,40 +25,42 @@ public class accountstests
     static int scene => SceneManager.GetActiveScene().buildIndex;
     static bool shown(string text) => app.run("show").Contains(text);
 
-    // A command straight to the server (to seed rows), and its decrypted answer
-    static string server(string cmd)
+    // A command straight to the server (to seed rows), or to another one on this machine, and its decrypted answer
+    static string server(string cmd, int port = 0)
     {
         xyz x = UnityEngine.Object.FindObjectOfType<xyz>();
         string r = "", a = "";
         x.CryptString(cmd, ref r);
-        string body = new HttpClient().GetStringAsync(xyz.endpoint + "?r=" + r).Result;
+        HttpClient h = port == 0 ? new HttpClient() : new HttpClient(new HttpClientHandler { UseProxy = false });
+        string body = h.GetStringAsync((port == 0 ? xyz.endpoint : "http://127.0.0.1:" + port + "/xyz/xyz2.php") + "?r=" + r).Result;
         x.DecryptString(body.Substring(1, body.Length - 2), ref a);
         return a;
     }
 
-    // The rows of a list share their names, which the console can't tell apart: act on one as the console does
-    static void type(GameObject g, string text)
-    {
-        EventSystem.current.SetSelectedGameObject(g);
-        InputField f = g.GetComponent<InputField>();
-        f.text = text;
-        f.onEndEdit.Invoke(text);
-    }
-
-    static void press(GameObject g)
-    {
-        EventSystem.current.SetSelectedGameObject(g);
-        g.GetComponent<Button>().onClick.Invoke();
-    }
-
     static string cell(GameObject g) => g.GetComponent<InputField>().text;
+
+    // The list's lines by the paths that show gives them (the last one is the blank line); a line's input cell, toggle and buttons
+    static string[] lines() => app.run("show").Split('\n').Where(l => l.StartsWith("Canvas/content/"))
+        .Select(l => string.Join("/", l.Split('/').Take(3))).Distinct().ToArray();
+    static string nth(string name, int i) => name + (i > 0 ? "#" + (i + 1) : "");
+    static string cellof(string line, int col) => line + "/" + nth("ifmodel(Clone)", col);
+    static string toggleof(string line, int i) => line + "/" + nth("togglemodel(Clone)", i);
+    static string val(string line) => line + "/buttonsemodel(Clone)/val";
 
     // ---- the sub-users' list ----
     static GameObject[,] subs => mainscript.GOS;
     static bool listed() => app.until(() => mainscript.GOS != null && GameObject.Find("Canvas/loading") == null);
     static int last => subs.GetLength(0) - 1;
     static string[] names() => Enumerable.Range(0, last).Where(i => subs[i, 0] != null && cell(subs[i, 0]) != "").Select(i => cell(subs[i, 0])).ToArray();
-    static GameObject val(GameObject[,] g, int row, int col) => g[row, col].GetComponent<buts>().val;
+
+    // A new sub-user typed on the blank line and validated
+    static void addsub(string name, string pw)
+    {
+        string blank = lines().Last();
+        app.run("type " + cellof(blank, 0) + " " + name);
+        app.run("type " + cellof(blank, 1) + " " + pw);
+        app.run("click " + val(blank));
+    }
 
     // After an answer: the box says it, then the list comes again
     static bool answered(string message)
@@ -90,11 +92,11 @@ public class accountstests
         app.load(2);
         app.run("type muif ABC123");
         app.run("type mualiasif bob");
-        press(GameObject.Find("Canvas/playerpanel/onplay"));
+        app.run("click onplay");
         Assert.Equal(1, talsaromainmenu.mode);
-        Assert.Equal("ABC123", talsaromainmenu.multiusercode);
-        Assert.Equal("bob", talsaromainmenu.multiuserdisplayname);
         Assert.True(app.until(() => scene == 3));
+        Assert.True(app.until(() => shown("Code de session multi utilisateurs non valide"), 20)); // the player read the code
+        Assert.Equal("bob", talsaromainmenu.multiuserdisplayname);
     }
 
     [Fact]
@@ -262,6 +264,21 @@ public class accountstests
         Assert.Equal("*OKI*", server("V*35"));
     }
 
+    // ---- the server keeps its data: db.json written after a change only, whole, and read again by a new start ----
+    [Fact]
+    public void the_server_writes_its_data_after_a_change_only_and_starts_again_on_it()
+    {
+        user("61");
+        app.load(6);
+        string folder = Path.Combine(app.data, "own");
+        int port = serverhost.Start(folder);
+        Assert.Equal("*OKI*", server("T*61", port));
+        Assert.False(File.Exists(Path.Combine(folder, "db.json")));
+        Assert.Equal("*OKI", server("t*61*alice*a", port));
+        Assert.Equal(new[] { "db.json" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+        Assert.Contains("alice", server("T*61", serverhost.Start(folder)));
+    }
+
     // ---- job 3: sub-users ----
     [Fact]
     public void sub_users_are_added_edited_and_deleted()
@@ -270,23 +287,26 @@ public class accountstests
         app.load(6);
         Assert.True(listed());
         Assert.Empty(names());
-        type(subs[last, 0], "alice");
-        type(subs[last, 1], "pw1");
-        press(val(subs, last, 6));
+        addsub("alice", "pw1");
         Assert.True(answered("Opération réalisée avec succès"));
         Assert.True(listed());
-        Assert.Equal(new[] { "alice" }, names());
+        addsub("bob", "pwb");
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.True(listed());
+        Assert.Equal(new[] { "alice", "bob" }, names());
         Assert.Equal("pw1", cell(subs[0, 1]));
-        type(subs[0, 1], "pw2");
-        press(val(subs, 0, 6));
+        Assert.StartsWith("*OKI", server("O*41*bob*pwb"));
+        string first = lines()[0];
+        app.run("type " + cellof(first, 1) + " pw2");
+        app.run("click " + val(first));
         Assert.True(answered("Opération réalisée avec succès"));
         Assert.StartsWith("*OKI", server("O*41*alice*pw2"));
-        press(subs[0, 6].GetComponent<buts>().del);
+        app.run("click " + first + "/buttonsemodel(Clone)/del");
         Assert.True(shown("Effacer définitivement l'utilisateur alice ?"));
         app.run("click Oui");
         Assert.True(answered("Opération réalisée avec succès"));
         Assert.True(listed());
-        Assert.Empty(names());
+        Assert.Equal(new[] { "bob" }, names());
     }
 
     [Fact]
@@ -297,15 +317,11 @@ public class accountstests
         server("t*42*alice*a");
         app.run("click refresh");
         Assert.True(listed());
-        type(subs[last, 1], "pw");
-        press(val(subs, last, 6));
+        addsub("", "pw");
         Assert.True(answered("La zone Nom ne peut pas être vide"));
-        type(subs[last, 0], "alice");
-        press(val(subs, last, 6));
+        addsub("alice", "pw");
         Assert.True(answered("Ce nom existe déjà"));
-        type(subs[last, 0], "bob");
-        type(subs[last, 1], "");
-        press(val(subs, last, 6));
+        addsub("bob", "");
         Assert.True(answered("La zone Mot de passe ne peut pas être vide"));
         Assert.DoesNotContain("bob", server("T*42"));
     }
@@ -320,9 +336,7 @@ public class accountstests
         app.run("type filter bo");
         Assert.True(listed());
         Assert.Equal(new[] { "bob" }, names());
-        type(subs[last, 0], "alice");
-        type(subs[last, 1], "x");
-        press(val(subs, last, 6));
+        addsub("alice", "x");
         Assert.True(answered("Echec : *NO1"));
     }
 
@@ -382,8 +396,8 @@ public class accountstests
         server("o*" + sub + "*" + sceneid);
         app.run("click refresh");
         Assert.True(listed());
-        Assert.Equal("Ouvrir", val(subs, 1, 6).GetComponentInChildren<Text>().text);
-        press(val(subs, 1, 6));
+        Assert.True(shown(lines()[1] + "/buttonsemodel2(Clone)/val button \"Ouvrir\""));
+        app.run("click " + lines()[1] + "/buttonsemodel2(Clone)/val");
         Assert.Equal(0, talsaromainmenu.mode);
         Assert.Equal("alice", mainscript.pleaseopensubusername);
         Assert.Equal(sub, mainscript.pleaseopensubuserid);
@@ -397,38 +411,45 @@ public class accountstests
     static mainscriptgrps grps => UnityEngine.Object.FindObjectOfType<mainscriptgrps>();
     static bool grplisted() => app.until(() => grps.GOS != null && GameObject.Find("Canvas/loading") == null);
 
+    // A new group typed on the blank line, its two rights ticked as asked, and validated
+    static void addgrp(string name, string scenes, bool ed, bool de)
+    {
+        string blank = lines().Last();
+        app.run("type " + cellof(blank, 0) + " " + name);
+        app.run("type " + cellof(blank, 1) + " " + scenes);
+        if (ed)
+            app.run("click " + toggleof(blank, 0));
+        if (de)
+            app.run("click " + toggleof(blank, 1));
+        app.run("click " + val(blank));
+    }
+
     [Fact]
     public void groups_are_added_edited_and_deleted()
     {
         user("51");
         app.load(7);
         Assert.True(grplisted());
-        GameObject[,] g = grps.GOS;
-        int n = g.GetLength(0) - 1;
-        type(g[n, 0], "grpA");
-        type(g[n, 1], "scene1;scene2");
-        EventSystem.current.SetSelectedGameObject(g[n, 2]);
-        g[n, 2].GetComponent<Toggle>().isOn = true;
-        press(val(g, n, 4));
+        addgrp("grpA", "scene1;scene2", true, true);
         Assert.True(answered("Opération réalisée avec succès"));
-        Assert.Equal("*OKI$scene1;scene2$1$0", server("3*51*grpA"));
         Assert.True(grplisted());
-        g = grps.GOS;
-        Assert.Equal("grpA", cell(g[0, 0]));
-        Assert.True(g[0, 2].GetComponent<Toggle>().isOn);
-        Assert.False(g[0, 3].GetComponent<Toggle>().isOn);
-        type(g[0, 1], "scene3");
-        EventSystem.current.SetSelectedGameObject(g[0, 3]);
-        g[0, 3].GetComponent<Toggle>().isOn = true;
-        press(val(g, 0, 4));
+        addgrp("grpB", "scene3", true, true);
         Assert.True(answered("Opération réalisée avec succès"));
-        Assert.Equal("*OKI$scene3$1$1", server("3*51*grpA"));
+        Assert.Equal("*OKI$scene1;scene2$1$1", server("3*51*grpA"));
         Assert.True(grplisted());
-        press(grps.GOS[0, 4].GetComponent<buts>().del);
+        string second = lines()[1];
+        Assert.True(shown(toggleof(second, 1) + " toggle on"));
+        app.run("type " + cellof(second, 1) + " scene4");
+        app.run("click " + toggleof(second, 1));
+        app.run("click " + val(second));
+        Assert.True(answered("Opération réalisée avec succès"));
+        Assert.Equal("*OKI$scene4$1$0", server("3*51*grpB"));
+        Assert.True(grplisted());
+        app.run("click " + lines()[0] + "/buttonsemodel(Clone)/del");
         Assert.True(shown("Effacer définitivement le groupe grpA ?"));
         app.run("click Oui");
         Assert.True(answered("Opération réalisée avec succès"));
-        Assert.Equal("*OKI*", server("6*51"));
+        Assert.Equal("*NOK", server("3*51*grpA"));
     }
 
     [Fact]
@@ -439,13 +460,9 @@ public class accountstests
         server("7*52*grpA*s*0*0");
         app.run("click refresh");
         Assert.True(grplisted());
-        GameObject[,] g = grps.GOS;
-        int n = g.GetLength(0) - 1;
-        type(g[n, 1], "scene1");
-        press(val(g, n, 4));
+        addgrp("", "scene1", false, false);
         Assert.True(answered("La zone Nom ne peut pas être vide"));
-        type(g[n, 0], "grpA");
-        press(val(g, n, 4));
+        addgrp("grpA", "scene1", false, false);
         Assert.True(answered("Ce nom existe déjà"));
         Assert.Single(server("6*52").Split('§'));
     }

@@ -55,9 +55,23 @@ public class starttests
         app.run("click _login");
         Assert.Equal(code, login.lastconnectioncode);
         Assert.True(app.until(() => GameObject.Find("Canvas/failedpanel") != null));
-        app.run("click logincancel");
-        Assert.Equal(10, xyz.phase13);
-        Assert.Null(GameObject.Find("Canvas/waitpanel"));
+    }
+
+    [Fact]
+    public void the_wait_panel_shows_while_the_server_is_slow_and_logincancel_cancels_the_wait()
+    {
+        app.load(1);
+        serverhost.Delay = 3000;
+        try
+        {
+            app.run("type Canvas/name prof");
+            app.run("click _login");
+            Assert.Contains("Canvas/waitpanel/logincancel button", app.run("show"));
+            app.run("click logincancel");
+            Assert.Equal(10, xyz.phase13);
+            Assert.DoesNotContain("waitpanel", app.run("show"));
+        }
+        finally { serverhost.Delay = 0; }
     }
 
     [Fact]

@@ -22,7 +22,8 @@ namespace UnityEngine.Networking
         public Result result { get; private set; }
         public string error { get; private set; }
         public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
+        volatile int arrived = -1; // the frame during which the answer came
+        public bool isDone => arrived >= 0 && Time.frameCount > arrived;
         WWWForm form;
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
@@ -46,7 +47,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var http = Client();
-            var task = Task.Run(async () =>
+            Task.Run(async () =>
             {
                 try
                 {
@@ -64,10 +65,10 @@ namespace UnityEngine.Networking
                     result = Result.ConnectionError;
                     error = e.Message;
                 }
-                isDone = true;
+                arrived = Time.frameCount;
             });
-            // the first poll waits for the reply (local server, bounded by the timeout), so a request always ends on the frame after it was sent
-            return new UnityWebRequestAsyncOperation { webRequest = this, doneCheck = () => { task.Wait(); return true; } };
+            // the request runs while the frames go on: done from the first frame after the answer came
+            return new UnityWebRequestAsyncOperation { webRequest = this, doneCheck = () => isDone };
         }
 
         public void Dispose() { }

@@ -5,7 +5,9 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        public Color color = Color.white;
+        [SerializeField] Color m_Color = Color.white;
+        internal bool colorset; // the code set the colour: the console's show lists such an Image
+        public Color color { get { return m_Color; } set { m_Color = value; colorset = true; } }
         public bool raycastTarget = true;
     }
 
