@@ -80,7 +80,7 @@ namespace RLD
 
         void Update()
         {
-            if (!Input.GetMouseButtonDown(0) || Camera.main == null) return;
+            if (!Input.GetMouseButtonDown(0) || Camera.main == null || UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) return;
             var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             if (Hotkeys.globalactivekey != KeyCode.None && selected.Exists(o => o != null))
             {

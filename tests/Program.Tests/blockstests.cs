@@ -10,19 +10,33 @@ static class programeditor
 	// (progdropdown 1: blocks ("Scratch"), 2: Python); returns the mBot
 	internal static GameObject open(int progmode)
 	{
+		GameObject g = mbot();
+		app.run($"choose progdropdown {progmode}");
+		app.run("click editprog");
+		return g;
+	}
+
+	// The scene editor, an mBot from the library selected with the mouse
+	internal static GameObject mbot()
+	{
 		app.run("release");
 		iseditor.disable = false;
 		app.signedin("3");
 		app.load(3);
-		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
-		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
-		Host.RunFrames(2);
-		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
-		RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g }, false);
-		Host.RunFrames(2);
-		app.run($"choose progdropdown {progmode}");
-		app.run("click editprog");
-		return g;
+		app.settle();
+		app.run("click mBot");
+		app.settle();
+		select("mBot(Clone)");
+		return GameObject.Find("mBot(Clone)");
+	}
+
+	// A click on an object of the 3D view, where show says that a click reaches it
+	internal static void select(string path)
+	{
+		string[] at = app.run("show").Split('\n').First(l => l.StartsWith(path + " 3d at ")).Split(' ');
+		app.run($"mouse {at[^2]} {at[^1]}");
+		app.run("press");
+		app.run("release");
 	}
 }
 
@@ -34,18 +48,8 @@ public class blockstests
 	static GameObject openblocks()
 	{
 		GameObject g = programeditor.open(1);
-		uiclick();
 		Host.RunFrames(2);
 		return g;
-	}
-
-	// The mouse pressed and released over the UI (where a click doesn't select in the 3D view)
-	static void uiclick()
-	{
-		RLD.RTObjectSelection.Get.Settings.CanClickSelect = false;
-		app.run("press");
-		app.run("release");
-		RLD.RTObjectSelection.Get.Settings.CanClickSelect = !talsaromain.interactdisabled;
 	}
 
 	// Where a string of the block canvas was drawn, in mouse coordinates (the last one of that text)
@@ -151,6 +155,34 @@ public class blockstests
 		Assert.Equal(saved, again);
 		app.run("click exitscratch");
 		Assert.False(Object.FindObjectOfType<talsaromain>().iscratcheditor.gameObject.activeSelf);
+	}
+
+	// What the screen draws: the program dropdown locked once the mBot has a program (choose refuses it), the body colour
+	[Fact]
+	public void show_lists_the_locked_program_dropdown_which_choose_refuses_and_the_body_colour()
+	{
+		openblocks();
+		startermotor("Quand le programme");
+		app.run("click exitscratch");
+		app.settle();
+		Assert.Contains("progdropdown dropdown 1 \"Scratch\" [Manuel|Scratch|Python] (disabled)", app.run("show"));
+		Assert.Contains("progdropdown is disabled", app.run("choose progdropdown 2"));
+		Assert.Equal(1, Object.FindObjectOfType<talsaromain>().progdropdown.value);
+		app.run("click setiostab");
+		Assert.Contains("ios/anytime/bodycolor image RGBA(0.200, 0.502, 0.902, 1.000)", app.run("show"));
+	}
+
+	// A click over the UI doesn't reach the 3D view: with the mouse left over the empty scene, the mBot stays selected
+	[Fact]
+	public void a_click_on_a_button_leaves_the_mbot_selected()
+	{
+		GameObject g = programeditor.mbot();
+		Assert.Equal(new[] { g }, RLD.RTObjectSelection.Get.SelectedObjects);
+		app.run("mouse 2 2");
+		app.run("click fittoview");
+		app.run("press");
+		app.run("release");
+		Assert.Equal(new[] { g }, RLD.RTObjectSelection.Get.SelectedObjects);
 	}
 
 	[Fact]

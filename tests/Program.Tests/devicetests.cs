@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -51,17 +52,11 @@ public class devicetests
         Assert.True(items >= 10, "tree items " + items);
     }
 
-    // The inspector's editor for a property (by its French title), named so that the console reaches it
-    static string prop(string title, string name)
+    // The inspector's editor for a property (by its French title): its row's path, as show gives it
+    static string prop(string title)
     {
-        foreach (uiprop u in Object.FindObjectsOfType<uiprop>())
-            if (u.title.text == title)
-            {
-                u.gameObject.name = name;
-                return "Canvas/inspect/scroll/viewport/content/" + name;
-            }
-        Assert.Fail("no property " + title);
-        return null;
+        string line = app.run("show").Split('\n').First(l => l.Contains("/content/prop") && l.EndsWith("/title text \"" + title + "\""));
+        return line.Substring(0, line.LastIndexOf("/title text "));
     }
 
     [Fact]
@@ -72,32 +67,36 @@ public class devicetests
         GameObject s = add(b, "basicrotation");
         GameObject led = add(b, "ledonecolor");
         select(b);
-        app.run("type " + prop("Position (m)", "pos") + "/x 1.5");
-        app.run("type Canvas/inspect/scroll/viewport/content/pos/z -2");
+        string pos = prop("Position (m)");
+        app.run("type " + pos + "/x 1.5");
+        app.run("type " + pos + "/z -2");
         Assert.Equal(new Vector3(15, 0, -20), b.transform.localPosition); // metres typed, 1 unit = 10 cm
-        app.run("type " + prop("Rotation (degrés)", "rot") + "/y 90");
+        app.run("type " + prop("Rotation (degrés)") + "/y 90");
         Assert.Equal(90, b.transform.localEulerAngles.y, 2);
-        app.run("type " + prop("Masse (Kg)", "mass") + "/value 2.5");
+        app.run("type " + prop("Masse (Kg)") + "/value 2.5");
         Assert.Equal(2.5f, b.GetComponent<Rigidbody>().mass);
-        app.run("type " + prop("Nom", "name") + "/value Rover");
+        app.run("type " + prop("Nom") + "/value Rover");
         Assert.Equal("Rover", b.GetComponent<midevice>().devicename);
-        app.run("click " + prop("Visible", "visible") + "/value");
+        string visible = prop("Visible");
+        app.run("click " + visible + "/value");
         Assert.False(b.GetComponent<msubsystem>().visibility);
-        app.run("click Canvas/inspect/scroll/viewport/content/visible/value");
+        app.run("click " + visible + "/value");
         Assert.True(b.GetComponent<msubsystem>().visibility);
-        app.run("type " + prop("Echelle", "scale") + "/x 2");
+        app.run("type " + prop("Echelle") + "/x 2");
         Assert.Equal(2, b.transform.localScale.x, 3);
 
         select(w);
-        app.run("type " + prop("Vitesse maximale (degrés/s)", "speed") + "/value 120");
+        app.run("click " + prop("Motorisé") + "/value");
+        Assert.True(w.GetComponent<subbasicwheel>().usemotor);
+        app.run("type " + prop("Vitesse maximale (degrés/s)") + "/value 120");
         Assert.Equal(120, w.GetComponent<subbasicwheel>().maxspeed);
-        app.run("type " + prop("Nom", "name") + "/value left");
+        app.run("type " + prop("Nom") + "/value left");
         Assert.Equal("left", w.GetComponent<misubdevice>().subdevicename);
         select(s);
-        app.run("type " + prop("Angle", "angle") + "/value 45");
+        app.run("type " + prop("Angle") + "/value 45");
         Assert.Equal(45, s.GetComponent<subbasicrotation>().targetposition);
         select(led);
-        app.run("click " + prop("Couleur", "color") + "/getcolor");
+        app.run("click " + prop("Couleur") + "/getcolor");
         app.run("type UI_ColorPicker/hex 00FF00");
         app.run("click UI_ColorPicker/ok");
         Color32 c = led.GetComponent<subledonecolor>().ledcolor;
@@ -145,18 +144,18 @@ public class devicetests
     {
         GameObject b = body();
         select(b);
-        app.run("click " + prop("Charger la vignette", "vignette") + "/onbutton2");
+        app.run("click " + prop("Charger la vignette") + "/onbutton2");
         app.run("type FileBrowser/filename " + png(new Color32(10, 20, 30, 255)));
         app.run("click FileBrowser/ok");
         Assert.NotNull(subbasicbody.vignette);
         Assert.Equal((100, 100), (subbasicbody.vignette.width, subbasicbody.vignette.height));
         Assert.Equal(new Color32(10, 20, 30, 255), subbasicbody.vignette.GetPixels32()[5]);
-        Assert.Equal(100, GameObject.Find("Canvas/inspect/scroll/viewport/content/vignette/vignette").GetComponent<UnityEngine.UI.RawImage>().texture.width);
+        Assert.Equal(100, Object.FindObjectsOfType<uiprop>().First(u => u.title.text == "Charger la vignette").GetComponentInChildren<UnityEngine.UI.RawImage>().texture.width);
 
         GameObject g = add(b, "geometrycustom");
         int before = g.GetComponent<MeshFilter>().sharedMesh.vertexCount;
         select(g);
-        app.run("click " + prop("Charger la géométrie", "geometry") + "/onbutton");
+        app.run("click " + prop("Charger la géométrie") + "/onbutton");
         app.run("type FileBrowser/filename " + glb());
         app.run("click FileBrowser/ok");
         Host.RunFrames(2);
@@ -269,7 +268,8 @@ public class devicetests
         return done();
     }
 
-    static bool idle() => realtime(() => ed.toolbox.activeInHierarchy && GameObject.Find("FileBrowser") == null);
+    static bool idle() => realtime(() => ed.toolbox.activeInHierarchy && GameObject.Find("FileBrowser") == null
+        && (Object)typeof(talsarodeviceeditor).GetField("msg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ed) == null);
 
     [Fact]
     public void job6_a_device_is_saved_listed_loaded_and_deleted_on_the_server()
