@@ -239,7 +239,7 @@ namespace UnityEngine
                     Collider c = p.Key.GetComponents<Collider>().FirstOrDefault(x => x.enabled);
                     Renderer r = c == null ? null : p.Key.GetComponentInChildren<Renderer>();
                     Vector3? at = r == null || !r.enabled ? null : Reach(cam, c);
-                    if (at != null) Out.WriteLine(p.Value + " 3d at " + at.Value.x + " " + at.Value.y);
+                    if (at != null) Out.WriteLine(p.Value + " 3d at " + (int)at.Value.x + " " + (int)at.Value.y);
                 }
             Host.ShowMore(Out);
         }
