@@ -266,6 +266,7 @@ public static partial class scenebuilders
 		r.tb = build.text(w, "tb", "");
 		r.radialsliderrotatesensors = build.ui<KreliStudio.UIRadialSlider>(r.anytime, "radialsliderrotatesensors");
 		ps.radialsliderrotatesensors = r.radialsliderrotatesensors;
+		r.radialsliderrotatesensors.onValueChanged.AddListener(call(r.radialsliderrotatesensors.gameObject, ps, "rotatesensors").callfloat);
 		return root;
 	}
 

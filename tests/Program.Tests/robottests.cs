@@ -302,6 +302,16 @@ public class robottests
 		Assert.Contains("textnedistance text \"" + r.sne.distance + " cm\"", app.run("show"));
 	}
 
+	// Issue 18, job 2: the sensor-rotation radial slider turns the sensor cylinder (348° at 0, 180° less at 100)
+	[Fact]
+	public void codey_rocky_turns_its_sensors_with_the_radial_slider()
+	{
+		GameObject g = spawn("Codey Rocky");
+		Transform cyl = g.GetComponentInChildren<processsensor>().sensorcylinder.transform;
+		app.run("slide radialsliderrotatesensors 50");
+		Assert.InRange(Quaternion.Angle(cyl.localRotation, Quaternion.Euler(258, 0, 0)), 0, 0.1f);
+	}
+
 	[Fact]
 	public void codey_rocky_reads_the_colour_and_light_of_what_is_in_front()
 	{
