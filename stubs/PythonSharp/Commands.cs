@@ -109,7 +109,6 @@ namespace PythonSharp.Commands
                     done = true;
                     Dispose();
                     if (error == null) return false;
-                    Cout(error.Message + "\n");
                     throw error;
                 }
                 if (sleepFor >= 0) { sleeping = true; sleepUntil = Time.time + sleepFor; sleepFor = -1; }

@@ -69,6 +69,19 @@ public class pythontests
 		Assert.True(app.until(() => console().Contains("no mbot module imported"), 100), console());
 	}
 
+	// Issue 18, job 7: a runtime error comes once in the console, without the stand-in's stack
+	[Fact]
+	public void a_runtime_error_is_printed_once()
+	{
+		openpython();
+		app.run("type pythonprog \"import mbot\\nmbot.mot(1)\\n\"");
+		app.run("click runsim");
+		app.run("click pythontoolbox/runprog");
+		Assert.True(app.until(() => console().Contains("expect"), 100));
+		Host.RunFrames(5);
+		Assert.Equal(" mbot.mot expect 2 arguments", console());
+	}
+
 	[Fact]
 	public void the_program_text_is_kept_with_the_object()
 	{
