@@ -530,6 +530,24 @@ public class robottests
 		Assert.True(tx.GetComponent<text3d>().TM.gameObject.activeSelf);
 	}
 
+	// Issue 18, job 6: the challenge shows its steps, its end and its loss with the abort message in a message panel
+	[Fact]
+	public void the_challenge_shows_its_state_on_the_screen()
+	{
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		Host.RunFrames(2);
+		run();
+		python(man, "import manager\nmanager.setstepnumbers(1)\nmanager.endstep(1)\ntime.sleep(0.5)\n"
+			+ "manager.setstepnumbers(2)\nmanager.endstep(1)\nmanager.abort(\"trop tard\")\n");
+		Assert.Contains("message text \"Défi : 1[x] Défi terminé !\"", app.run("show"));
+		string s = app.run("wait 0.6") + app.run("show");
+		Assert.Contains("message text \"Défi : 1[x] 2[ ] Perdu : trop tard\"", s);
+		Assert.DoesNotContain("terminé", s);
+	}
+
 	// Job 6: the finishing line's cards, knocked over while running, go back to their places on reset
 	[Fact]
 	public void the_finishing_line_puts_its_cards_back_on_reset()

@@ -7,6 +7,7 @@ public static class challengehandle
     public static bool aborted = false;
     public static bool finished = false;
     public static string message = "";
+    static EasyMessageBox box;
 
     public static void initialize(int nbsteps)
     {
@@ -40,5 +41,7 @@ public static class challengehandle
         if (finished) s += " " + language.gettranslation("Défi terminé !");
         if (aborted) s += " " + language.gettranslation("Perdu") + " : " + message;
         Debug.Log(s);
+        if (box) Object.Destroy(box.gameObject);
+        box = EasyMessageBox.Show(s);
     }
 }
