@@ -218,6 +218,8 @@ public static partial class scenebuilders
     static GameObject stripprefab()
     {
         strip s = prop("strip", 0.01f).AddComponent<strip>();
+        s.gameObject.layer = 8;   // the layer that the mBot's line sensors look at
+        s.GetComponent<BoxCollider>().size = new Vector3(1, 0.02f, 1);
         s.bodycolor = colourui(s, s.setbodycolor);
         return s.gameObject;
     }

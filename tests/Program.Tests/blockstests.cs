@@ -259,9 +259,9 @@ public class blockstests
 		GameObject wall = new GameObject("wall");
 		wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
 		wall.transform.position = g.transform.position + new Vector3(0, 0.4f, 3);
-		GameObject line = new GameObject("line") { layer = 8 };                      // under the left line sensor only
-		line.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.2f, 0.5f);
-		line.transform.position = g.transform.position + new Vector3(-0.15f, -0.5f, 0.6f);
+		GameObject line = RLD.RTPrefabLibDb.Get.SpawnPrefab("strip");              // the library's strip, under the left line sensor only
+		line.transform.localScale = new Vector3(0.1f, 1, 0.5f);
+		line.transform.position = g.transform.position + new Vector3(-0.15f, 0.01f, 0.6f);
 		string[] green = { "", "0", "", "100", "", "0", "" }, red = { "", "100", "", "0", "", "0", "" };
 		inter.myiS = program(new string[0],
 			block(0x06000001, iscratch.bt.starter, new string[0], after: 1),          // 0 Quand le programme démarre
