@@ -232,10 +232,10 @@ public static partial class scenebuilders
 		codeyrocky r = robotroot<codeyrocky>("Codey Rocky", new Vector3(1, 1, 1.2f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
 		solid(root, "body", new Vector3(0, 0.5f, 0), Vector3.zero, "body", new Color(0.9f, 0.9f, 0.9f));
-		GameObject lw = solid(root, "lwheel", new Vector3(-0.5f, 0.2f, 0), Vector3.zero, "wheel", Color.black);
-		lw.AddComponent<Rigidbody>();
-		GameObject rw = solid(root, "rwheel", new Vector3(0.5f, 0.2f, 0), Vector3.zero, "wheel", Color.black);
-		rw.AddComponent<Rigidbody>();
+		// the speeds that the script writes into values reach the wheels' motors through Driving
+		Driving d = root.AddComponent<Driving>();
+		wheels(root, 0.5f, 0.2f, out d.hjl, out d.hjr);
+		d.hjr.axis = new Vector3(-1, 0, 0);   // Driving turns the right wheel the other way round
 
 		GameObject lm = part(root, "ledmatrix", new Vector3(0, 0.8f, 0.5f));
 		lm.AddComponent<ledmatrix>();
@@ -408,6 +408,7 @@ public static partial class scenebuilders
 		r.driving = root.AddComponent<Driving>();
 		r.driving.hjl = lw;
 		r.driving.hjr = rw;
+		rw.axis = new Vector3(-1, 0, 0);
 		r.hjs = new HingeJoint[] { lw, rw, tj, lj, rj };
 		r.gsavepos = new GameObject[] { r.torso, r.larm, r.rarm, r.lwheel, r.rwheel };
 

@@ -14,7 +14,8 @@ public class values : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        
+        Driving d = GetComponentInParent<Driving>();
+        if (d) d.Drive(rspeed / 10, lspeed / 10);
     }
 
 
