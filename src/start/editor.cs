@@ -34,6 +34,7 @@ public static partial class scenebuilders
         new GameObject("RTObjectSelectionGizmos").AddComponent<RTObjectSelectionGizmos>();
         new GameObject("RTFocusCamera").AddComponent<RTFocusCamera>();
         RTPrefabLibDb db = new GameObject("RTPrefabLibDb").AddComponent<RTPrefabLibDb>();
+        floor(new Vector3(0, 0, 0));
 
         // The edition toolbox: simulation, gizmos, object actions, scene, library
         t.edittoolbox = build.panel(c, "edittoolbox", null);
@@ -160,6 +161,14 @@ public static partial class scenebuilders
         build.fill(x);
         build.fill(t.MIS);
         build.fill(t);
+    }
+
+    // The floor of the scene file (named floor: the drone lands on it), its top at the given point
+    static void floor(Vector3 top)
+    {
+        GameObject f = new GameObject("floor");
+        f.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+        f.transform.position = top - new Vector3(0, 0.5f, 0);
     }
 
     static Button imagebutton(GameObject parent, string name, UnityAction onclick)

@@ -60,7 +60,9 @@ public static partial class scenebuilders
 		m.console = build.ui<TMPro.TMP_InputField>(m.miniconsole, "console");
 		m.console.readOnly = true;
 		m.miniconsole.SetActive(false);
-		root.AddComponent<BoxCollider>().size = size;
+		BoxCollider body = root.AddComponent<BoxCollider>();
+		body.size = size;
+		body.center = new Vector3(0, size.y / 2, 0);   // the robot stands on its origin
 		return script;
 	}
 
@@ -86,10 +88,11 @@ public static partial class scenebuilders
 		return g;
 	}
 
-	// A wheel on a motorised HingeJoint joined to the body
+	// A wheel on a motorised HingeJoint joined to the body, its collider reaching down to the robot's origin
 	static HingeJoint wheel(GameObject root, string name, Vector3 localpos)
 	{
 		GameObject w = solid(root, name, localpos, Vector3.zero, "wheel", Color.black);
+		w.AddComponent<SphereCollider>().radius = localpos.y;
 		w.AddComponent<Rigidbody>();
 		HingeJoint hj = w.AddComponent<HingeJoint>();
 		hj.connectedBody = root.GetComponent<Rigidbody>();

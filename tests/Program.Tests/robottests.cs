@@ -9,7 +9,7 @@ using Xunit;
 public class robottests
 {
 	// The scene editor behind the licence check, one robot spawned from the library and selected, its ios tab shown
-	static GameObject spawn(string name)
+	internal static GameObject spawn(string name)
 	{
 		app.signedin("3");
 		app.load(3);
@@ -25,7 +25,7 @@ public class robottests
 	}
 
 	// The editor has loaded (its loading message gone): the scene takes the user's actions again
-	static bool ready()
+	internal static bool ready()
 	{
 		int calm = 0;
 		for (int i = 0; i < 600 && calm < 20; i++)
@@ -37,7 +37,7 @@ public class robottests
 	}
 
 	// The editor's run (talsaromain.runsim): the simulation on, each system warmed up
-	static void run()
+	internal static void run()
 	{
 		talsaromain t = Object.FindObjectOfType<talsaromain>();
 		if (t)
@@ -52,7 +52,7 @@ public class robottests
 	}
 
 	// Frames with real time passing (the eyes, the catapult and the drone count Environment.TickCount)
-	static bool realtime(System.Func<bool> done, int ms = 3000)
+	internal static bool realtime(System.Func<bool> done, int ms = 3000)
 	{
 		int end = System.Environment.TickCount + ms;
 		while (!done() && System.Environment.TickCount < end)
@@ -344,7 +344,7 @@ public class robottests
 	}
 
 	// A Python program run on the robot (its editor's run button does ip.run()), kept alive by a closing loop
-	static ipython python(GameObject g, string prog, int frames = 5)
+	internal static ipython python(GameObject g, string prog, int frames = 5)
 	{
 		ipython ip = g.GetComponent<ipython>();
 		ip.prog = prog + "while True:\n    time.sleep(0.1)\n";
@@ -424,7 +424,7 @@ public class robottests
 
 	// A block program (as blockstests builds one): "Quand le programme démarre", the robot's own blocks in a row, then
 	// "Attendre 10 secondes" to keep it running; each block is its id and its value slots as text
-	static iscratch._iS blocks(params (uint id, string[] v)[] own)
+	internal static iscratch._iS blocks(params (uint id, string[] v)[] own)
 	{
 		iscratch._iSi b(uint id, int type, string[] v, int after) => new iscratch._iSi { id = id, type = type, name = "", values = new List<string>(v),
 			valuesblock = v.Select(x => -1).ToList(), after = after, after2 = -1, after3 = -1, isnum = new List<int>(), varindex = new List<int>(),

@@ -1,4 +1,4 @@
-// Stand-in for Unity's colliders and PhysicMaterial (plain: each collider is a box in its local space; world bounds and ray tests from the transform), written from this project's callers.
+// Stand-in for Unity's colliders and PhysicMaterial (plain: each collider is a box in its local space for ray tests; world bounds from the transform, those of a sphere, capsule or mesh kept as they turn), written from this project's callers.
 namespace UnityEngine
 {
     public enum PhysicMaterialCombine { Average, Minimum, Multiply, Maximum }
@@ -29,7 +29,7 @@ namespace UnityEngine
         }
         internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.one);
 
-        public Bounds bounds
+        public virtual Bounds bounds
         {
             get
             {
@@ -89,6 +89,8 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         internal override Bounds LocalBox => new Bounds(center, Vector3.one * radius * 2);
+        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * radius * 2 * MaxScale(transform));
+        internal static float MaxScale(Transform t) { var s = t.lossyScale; return Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); }
     }
 
     public class CapsuleCollider : Collider
@@ -97,6 +99,17 @@ namespace UnityEngine
         public float radius = 0.5f, height = 2;
         public int direction = 1;
         internal override Bounds LocalBox { get { var s = Vector3.one * radius * 2; s[direction] = Mathf.Max(height, radius * 2); return new Bounds(center, s); } }
+        public override Bounds bounds
+        {
+            get
+            {
+                var a = Vector3.zero; a[direction] = Mathf.Max(0, height / 2 - radius);
+                var b = new Bounds(transform.TransformPoint(center - a), Vector3.zero);
+                b.Encapsulate(transform.TransformPoint(center + a));
+                b.Expand(radius * 2 * SphereCollider.MaxScale(transform));
+                return b;
+            }
+        }
     }
 
     public class MeshCollider : Collider
@@ -109,6 +122,17 @@ namespace UnityEngine
             {
                 var m = sharedMesh ?? GetComponent<MeshFilter>()?.sharedMesh;
                 return m != null && m.vertexCount > 0 ? m.bounds : new Bounds(Vector3.zero, Vector3.one);
+            }
+        }
+        public override Bounds bounds
+        {
+            get
+            {
+                var m = sharedMesh ?? GetComponent<MeshFilter>()?.sharedMesh;
+                if (m == null || m.vertexCount == 0) return base.bounds;
+                var v = m.vertices; var b = new Bounds(transform.TransformPoint(v[0]), Vector3.zero);
+                foreach (var p in v) b.Encapsulate(transform.TransformPoint(p));
+                return b;
             }
         }
     }

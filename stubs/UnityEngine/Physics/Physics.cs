@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Physics (plain: ray and bounds tests, velocity integration, trigger/collision messages; no physics engine), written from this project's callers.
+// Stand-in for Unity's UnityEngine.Physics (plain, colliders by their bounds: ray and bounds tests; gravity, forces through joints, rolling wheels, contacts that push out; trigger/collision messages; no physics engine), written from this project's callers.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -105,16 +105,132 @@ namespace UnityEngine
             return list;
         }
 
+        // One step: forces through joints to the body they are fixed to, gravity and forces, wheels rolling their body,
+        // the joints, the messages of what overlaps, then each free body pushed out of what it went into
         internal static void Step(float dt)
         {
+            var bodies = new List<Rigidbody>(); var joints = new List<Joint>();
             foreach (var go in GameObject.all.ToArray())
             {
                 if (!go || !go.activeInHierarchy) continue;
                 var rb = go.GetComponent<Rigidbody>();
-                if (rb) rb.Integrate(dt);
-                foreach (var j in go.GetComponents<Joint>()) if (j) j.Step(dt);
+                if (rb) bodies.Add(rb);
+                foreach (var j in go.GetComponents<Joint>()) if (j) joints.Add(j);
             }
+            var mass = new Dictionary<Rigidbody, float>();
+            foreach (var rb in bodies)
+            {
+                rb.lastForce = rb.force + rb.impulse / dt; rb.lastTorque = rb.torque + rb.angImpulse / dt;
+                rb.root = RootOf(rb);
+            }
+            foreach (var rb in bodies)
+            {
+                mass[rb.root] = (mass.TryGetValue(rb.root, out var m) ? m : 0) + rb.mass;
+                if (rb.root != rb) rb.PassTo(rb.root);
+            }
+            var solids = Solids();
+            foreach (var rb in bodies)
+                if (rb.root == rb)
+                {
+                    rb.Accelerate(dt, mass[rb]);
+                    if (!rb.isKinematic) Roll(rb, joints, solids);
+                    rb.Move(dt);
+                }
+            foreach (var j in joints) if (j) j.Step(dt);
             Contacts();
+            Separate(bodies);
+        }
+
+        // The body that a body's joints fix it to, through a chain of joints
+        static Rigidbody RootOf(Rigidbody rb)
+        {
+            for (int n = 0; n < 8; n++)
+            {
+                Rigidbody next = null;
+                foreach (var j in rb.GetComponents<Joint>())
+                    if (j && j.connectedBody && j.connectedBody != rb && j.connectedBody.gameObject.activeInHierarchy) { next = j.connectedBody; break; }
+                if (next == null) break;
+                rb = next;
+            }
+            return rb;
+        }
+        static Rigidbody RootOf(Collider c) { var rb = c.attachedRigidbody; return rb ? (rb.root ? rb.root : rb) : null; }
+
+        class Solid { public Collider c; public Bounds b; public Rigidbody root; }
+        static List<Solid> Solids()
+        {
+            var list = new List<Solid>();
+            foreach (var c in Colliders()) if (!c.isTrigger) list.Add(new Solid { c = c, b = c.bounds, root = RootOf(c) });
+            return list;
+        }
+
+        // Motorised hinge wheels that touch a surface move their body along the ground: each its centre at the wheel's
+        // radius times its angular speed; the body takes their mean speed and the turn that their differences give
+        static void Roll(Rigidbody rb, List<Joint> joints, List<Solid> solids)
+        {
+            Vector3 n = Physics.gravity == Vector3.zero ? Vector3.up : -Physics.gravity.normalized;
+            var ps = new List<Vector3>(); var vs = new List<Vector3>();
+            foreach (var j in joints)
+            {
+                if (!j || !(j is HingeJoint h) || !h.useMotor) continue;
+                var wb = j.GetComponent<Rigidbody>(); var wc = j.GetComponent<Collider>();
+                if (!wb || wb.root != rb || !wc || !wc.enabled || wc.isTrigger) continue;
+                Bounds b = wc.bounds, near = b; near.Expand(0.05f);
+                if (!solids.Exists(s => s.root != rb && s.b.Intersects(near))) continue;
+                ps.Add(b.center);
+                vs.Add(Vector3.Cross(j.transform.TransformDirection(j.axis).normalized, n) * (h.motor.targetVelocity * Mathf.Deg2Rad * b.extents.y));
+            }
+            if (ps.Count == 0) return;
+            Vector3 pm = Vector3.zero, vm = Vector3.zero;
+            for (int i = 0; i < ps.Count; i++) { pm += ps[i] / ps.Count; vm += vs[i] / ps.Count; }
+            float num = 0, den = 0;
+            for (int i = 0; i < ps.Count; i++)
+            {
+                Vector3 d = Vector3.ProjectOnPlane(ps[i] - pm, n);
+                num += Vector3.Dot(Vector3.Cross(d, vs[i] - vm), n); den += d.sqrMagnitude;
+            }
+            rb.velocity = Vector3.ProjectOnPlane(vm, n) + n * Vector3.Dot(rb.velocity, n);
+            rb.angularVelocity = den > 1e-6f ? n * (num / den) : Vector3.zero;
+        }
+
+        // A free body that went into another collider is pushed out the shortest way (half of it each if the other is
+        // a free body too) and loses its speed into the surface
+        static void Separate(List<Rigidbody> bodies)
+        {
+            var solids = Solids();
+            foreach (var rb in bodies)
+            {
+                if (rb.root != rb || rb.isKinematic) continue;
+                foreach (var a in solids)
+                {
+                    if (a.root != rb) continue;
+                    foreach (var o in solids)
+                    {
+                        if (o.root == rb || !a.b.Intersects(o.b)) continue;
+                        Vector3 push = Vector3.zero; float best = float.MaxValue;
+                        for (int i = 0; i < 3; i++)
+                        {
+                            float up = o.b.max[i] - a.b.min[i], down = a.b.max[i] - o.b.min[i];
+                            if (up < best) { best = up; push = Vector3.zero; push[i] = up; }
+                            if (down < best) { best = down; push = Vector3.zero; push[i] = -down; }
+                        }
+                        if (best <= 0) continue;
+                        Rigidbody other = o.root != null && !o.root.isKinematic ? o.root : null;
+                        if (other) push *= 0.5f;
+                        Move(solids, rb, push);
+                        if (other) Move(solids, other, -push);
+                    }
+                }
+            }
+        }
+
+        static void Move(List<Solid> solids, Rigidbody rb, Vector3 push)
+        {
+            rb.transform.position += push;
+            foreach (var s in solids) if (s.root == rb) s.b.center += push;
+            Vector3 n = push.normalized;
+            float into = Vector3.Dot(rb.velocity, n);
+            if (into < 0) rb.velocity -= n * into;
         }
 
         static void Contacts()
@@ -127,8 +243,8 @@ namespace UnityEngine
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Collider a = cols[i], c = cols[j];
-                    Rigidbody ra = a.attachedRigidbody, rc = c.attachedRigidbody;
-                    if ((ra == null && rc == null) || (ra != null && ra == rc) || Jointed(ra, rc) || Jointed(rc, ra) || !b[i].Intersects(b[j])) continue;
+                    Rigidbody ra = RootOf(a), rc = RootOf(c);
+                    if ((ra == null && rc == null) || ra == rc || !b[i].Intersects(b[j])) continue;
                     var key = a.id < c.id ? (a, c) : (c, a);
                     now.Add(key);
                     Send(key, touching.Contains(key) ? "Stay" : "Enter");
@@ -137,13 +253,6 @@ namespace UnityEngine
                 if (!now.Contains(key) && key.Item1 && key.Item2) Send(key, "Exit");
             touching.Clear();
             touching.UnionWith(now);
-        }
-
-        static bool Jointed(Rigidbody a, Rigidbody b)
-        {
-            if (a == null || b == null) return false;
-            foreach (var j in a.GetComponents<Joint>()) if (j.connectedBody == b && !j.enableCollision) return true;
-            return false;
         }
 
         static void Send((Collider, Collider) k, string phase)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Rigidbody (plain: velocity and added forces move it each step; no gravity, no contacts), written from this project's callers.
+// Stand-in for Unity's UnityEngine.Rigidbody (plain: gravity, the forces that code adds and those passed through its joints move it each step; inertia as data), written from this project's callers.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -9,8 +9,9 @@ namespace UnityEngine
         public RigidbodyConstraints constraints;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
-        Vector3 accel, dv, angAccel, dw;
+        internal Vector3 force, torque, impulse, angImpulse;   // world forces (N) and impulses (N.s) added since the last step
         internal Vector3 lastForce, lastTorque;
+        internal Rigidbody root;   // the body that its joints fix it to (itself if none), set each step
         bool sleeping;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -29,10 +30,10 @@ namespace UnityEngine
             sleeping = false;
             switch (mode)
             {
-                case ForceMode.Force: accel += f / mass; break;
-                case ForceMode.Acceleration: accel += f; break;
-                case ForceMode.Impulse: dv += f / mass; break;
-                default: dv += f; break;
+                case ForceMode.Force: force += f; break;
+                case ForceMode.Acceleration: force += f * mass; break;
+                case ForceMode.Impulse: impulse += f; break;
+                default: impulse += f * mass; break;
             }
         }
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
@@ -42,10 +43,10 @@ namespace UnityEngine
             sleeping = false;
             switch (mode)
             {
-                case ForceMode.Force: angAccel += t / mass; break;
-                case ForceMode.Acceleration: angAccel += t; break;
-                case ForceMode.Impulse: dw += t / mass; break;
-                default: dw += t; break;
+                case ForceMode.Force: torque += t; break;
+                case ForceMode.Acceleration: torque += Vector3.Scale(t, inertiaTensor); break;
+                case ForceMode.Impulse: angImpulse += t; break;
+                default: angImpulse += Vector3.Scale(t, inertiaTensor); break;
             }
         }
         public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
@@ -53,22 +54,42 @@ namespace UnityEngine
         public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force)
         {
             AddForce(f, mode);
-            AddTorque(Vector3.Cross(p - worldCenterOfMass, f), mode);
+            AddTorque(Vector3.Cross(p - worldCenterOfMass, f), mode == ForceMode.Acceleration ? ForceMode.Force : mode == ForceMode.VelocityChange ? ForceMode.Impulse : mode);
         }
 
-        internal void Integrate(float dt)
+        // A body fixed to another hands it its forces and torques (those of its forces about the other's centre too)
+        internal void PassTo(Rigidbody r)
         {
-            lastForce = (accel + dv / dt) * mass; lastTorque = (angAccel + dw / dt) * mass;
-            if (isKinematic || sleeping) { accel = dv = angAccel = dw = Vector3.zero; return; }
-            velocity = (velocity + accel * dt + dv) * Mathf.Max(0, 1 - drag * dt);
-            angularVelocity = (angularVelocity + angAccel * dt + dw) * Mathf.Max(0, 1 - angularDrag * dt);
-            accel = dv = angAccel = dw = Vector3.zero;
-            if (angularVelocity.magnitude > maxAngularVelocity) angularVelocity = angularVelocity.normalized * maxAngularVelocity;
+            Vector3 arm = worldCenterOfMass - r.worldCenterOfMass;
+            r.force += force; r.impulse += impulse;
+            r.torque += torque + Vector3.Cross(arm, force); r.angImpulse += angImpulse + Vector3.Cross(arm, impulse);
+            force = torque = impulse = angImpulse = Vector3.zero;
+            velocity = r.velocity; angularVelocity = r.angularVelocity;
+        }
+
+        // The velocities from gravity and the forces on the whole (its mass: its own and that of the bodies fixed to it)
+        internal void Accelerate(float dt, float totalmass)
+        {
+            if (!isKinematic && !sleeping)
+            {
+                velocity = (velocity + ((useGravity ? Physics.gravity : Vector3.zero) + force / totalmass) * dt + impulse / totalmass) * Mathf.Max(0, 1 - drag * dt);
+                var dw = torque * dt + angImpulse;
+                angularVelocity = (angularVelocity + new Vector3(dw.x / inertiaTensor.x, dw.y / inertiaTensor.y, dw.z / inertiaTensor.z)) * Mathf.Max(0, 1 - angularDrag * dt);
+                if (angularVelocity.magnitude > maxAngularVelocity) angularVelocity = angularVelocity.normalized * maxAngularVelocity;
+            }
+            force = torque = impulse = angImpulse = Vector3.zero;
+        }
+
+        internal void Move(float dt)
+        {
+            if (isKinematic || sleeping) return;
             var c = constraints;
             if ((c & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0;
             if ((c & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
             if ((c & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
-            if (freezeRotation || (c & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation) angularVelocity = Vector3.zero;
+            if (freezeRotation || (c & RigidbodyConstraints.FreezeRotationX) != 0) angularVelocity.x = 0;
+            if (freezeRotation || (c & RigidbodyConstraints.FreezeRotationY) != 0) angularVelocity.y = 0;
+            if (freezeRotation || (c & RigidbodyConstraints.FreezeRotationZ) != 0) angularVelocity.z = 0;
             if (velocity != Vector3.zero) transform.position += velocity * dt;
             float w = angularVelocity.magnitude;
             if (w > 0) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;
