@@ -271,6 +271,7 @@ public static partial class scenebuilders
         contactmanager cm = g.AddComponent<contactmanager>();
         cm.collider = g.GetComponent<Collider>();
         cm.collider.isTrigger = true;   // the zone counts what enters it (OnTriggerEnter)
+        g.GetComponent<Rigidbody>().isKinematic = true;   // the zone stays where it is put
         g.AddComponent<interpretor>();
         g.AddComponent<ipython>();
         return g;
@@ -280,11 +281,18 @@ public static partial class scenebuilders
     {
         GameObject g = prop("finishingline", 0.01f);
         finishingline s = g.AddComponent<finishingline>();
+        // the line stays where it is put; its zone counts the systems that cross it (contactmanager)
+        g.GetComponent<Rigidbody>().isKinematic = true;
+        BoxCollider zone = g.GetComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(4, 1, 0.5f);
+        zone.center = new Vector3(0, 0.5f, 0);
+        g.AddComponent<contactmanager>().collider = zone;
         s.cards = new GameObject[4];
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < 4; i++)   // four cards standing across the line, each a body of its own
         {
-            s.cards[i] = new GameObject("card" + i);
-            s.cards[i].transform.SetParent(g.transform, false);
+            s.cards[i] = solid(g, "card" + i, new Vector3(i - 1.5f, 0.59f, 0), new Vector3(0.9f, 1.2f, 0.05f), "card", Color.white);
+            s.cards[i].AddComponent<Rigidbody>();
         }
         return g;
     }

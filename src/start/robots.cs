@@ -387,18 +387,20 @@ public static partial class scenebuilders
 	{
 		angelanddemon r = robotroot<angelanddemon>("Angel and Demon", new Vector3(1.4f, 0.6f, 1.6f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
+		root.layer = 9;   // another Angel and Demon's enemy sensor sees its body
 		Rigidbody rootrb = root.GetComponent<Rigidbody>();
 		r.torso = solid(root, "torso", new Vector3(0, 0.8f, 0), Vector3.zero, "body", new Color(0.9f, 0.3f, 0.3f));
+		r.torso.transform.localRotation = Quaternion.Euler(0, -90, 0);   // its x forward: the catapult throws along the arm's right, forward
 		r.torso.AddComponent<Rigidbody>();
 		HingeJoint tj = r.torso.AddComponent<HingeJoint>();
 		tj.connectedBody = rootrb;
 		tj.axis = new Vector3(0, 1, 0);
 
-		r.larm = solid(r.torso, "larm", new Vector3(-0.6f, 0.2f, 0), Vector3.zero, "arm", Color.gray);
+		r.larm = solid(r.torso, "larm", new Vector3(0, 0.2f, 0.6f), Vector3.zero, "arm", Color.gray);
 		r.larm.AddComponent<Rigidbody>();
 		HingeJoint lj = r.larm.AddComponent<HingeJoint>();
 		lj.connectedBody = r.torso.GetComponent<Rigidbody>();
-		r.rarm = solid(r.torso, "rarm", new Vector3(0.6f, 0.2f, 0), Vector3.zero, "arm", Color.gray);
+		r.rarm = solid(r.torso, "rarm", new Vector3(0, 0.2f, -0.6f), Vector3.zero, "arm", Color.gray);
 		r.rarm.AddComponent<Rigidbody>();
 		r.rarm.transform.localRotation = Quaternion.Euler(0, 0, 90);
 		HingeJoint rj = r.rarm.AddComponent<HingeJoint>();
