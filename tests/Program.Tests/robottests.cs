@@ -302,6 +302,24 @@ public class robottests
 		Assert.Contains("textnedistance text \"" + r.sne.distance + " cm\"", app.run("show"));
 	}
 
+	// Issue 18, job 1: the speeds that Codey Rocky writes into values reach its wheels: its sliders and its program drive it
+	[Fact]
+	public void codey_rocky_drives_by_hand_and_from_its_program()
+	{
+		GameObject g = spawn("Codey Rocky");
+		run();
+		app.run("click autoimage/setmanual");
+		app.run("click onlink");   // the two sliders move together
+		app.run("slide sclm 1");
+		app.run("wait 1");
+		Assert.InRange(g.transform.position.z, 0.5f, 1f);   // straight ahead at 200°/s on wheels of radius 0.2
+		Assert.InRange(g.transform.position.x, -0.01f, 0.01f);
+		app.run("click manualimage/setauto");
+		python(g, "import rocky\nrocky.drive(50,-50)\n");
+		app.run("wait 0.5");
+		Assert.True(Quaternion.Angle(g.transform.rotation, Quaternion.identity) > 10);
+	}
+
 	// Issue 18, job 2: the sensor-rotation radial slider turns the sensor cylinder (348° at 0, 180° less at 100)
 	[Fact]
 	public void codey_rocky_turns_its_sensors_with_the_radial_slider()
@@ -310,6 +328,35 @@ public class robottests
 		Transform cyl = g.GetComponentInChildren<processsensor>().sensorcylinder.transform;
 		app.run("slide radialsliderrotatesensors 50");
 		Assert.InRange(Quaternion.Angle(cyl.localRotation, Quaternion.Euler(258, 0, 0)), 0, 0.1f);
+	}
+
+	// Issue 18, job 3: Angel and Demon reads another Angel and Demon ahead and a cube behind it, drives straight on equal
+	// motors, and its catapult throws forward
+	[Fact]
+	public void angel_and_demon_sees_an_enemy_and_a_cube_drives_straight_and_throws_forward()
+	{
+		GameObject g = spawn("Angel and Demon");
+		angelanddemon r = g.GetComponent<angelanddemon>();
+		RLD.RTPrefabLibDb.Get.SpawnPrefab("Angel and Demon").transform.position = new Vector3(0, 0, 3);
+		RLD.RTPrefabLibDb.Get.SpawnPrefab("cube").transform.position = new Vector3(0, 0.5f, 5);
+		run();
+		string s = app.run("show");
+		Assert.Contains("textedistance text \"13 cm\"", s);    // from the sensor, 0.9 ahead, to the other's body, 0.8 before its middle
+		Assert.Contains("textnedistance text \"36 cm\"", s);   // to the cube's face at 4.5
+		app.run("click autoimage/setmanual");
+		app.run("click onlink");
+		app.run("slide sclm 0.25");
+		app.run("wait 1");
+		Assert.True(g.transform.position.z < -0.3f);
+		Assert.InRange(g.transform.position.x, -0.01f, 0.01f);
+		Assert.InRange(Quaternion.Angle(g.transform.rotation, Quaternion.identity), 0, 0.5f);
+		app.run("click dofire");
+		Assert.True(realtime(() => r.projectilesparents.transform.childCount == 1));
+		Transform shot = r.projectilesparents.transform.GetChild(0);
+		Vector3 p = shot.position;
+		app.run("wait 0.5");
+		Assert.True(shot.position.z > p.z + 1);
+		Assert.InRange(shot.position.x, p.x - 0.01f, p.x + 0.01f);
 	}
 
 	[Fact]
@@ -565,6 +612,41 @@ public class robottests
 		g.GetComponent<msystem>().reset();
 		Assert.Equal(p, f.cards[2].transform.position);
 		Assert.Equal(q, f.cards[2].transform.rotation);
+	}
+
+	// Issue 18, job 4: an mBot driven across the finishing line pushes its cards off their places and is counted by the line's
+	// contact manager (a manager's program ends its challenge on it); reset stands the cards again
+	[Fact]
+	public void a_robot_crossing_the_finishing_line_is_counted_and_reset_stands_the_cards_again()
+	{
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		GameObject line = RLD.RTPrefabLibDb.Get.SpawnPrefab("finishingline");
+		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		GameObject mb = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		Host.RunFrames(2);
+		// each placed by its position in the object toolbox, in metres
+		foreach ((GameObject o, string axis, string metres) in new[] { (line, "z", "0.2"), (man, "x", "1") })
+		{
+			RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { o }, false);
+			Host.RunFrames(2);
+			app.run("type Canvas/panelobject/objecttoolbox/tab0/position/" + axis + " " + metres);
+		}
+		Assert.Equal(2f, line.transform.position.z, 3);
+		finishingline f = line.GetComponent<finishingline>();
+		Vector3 p = f.cards[1].transform.position;
+		mb.GetComponent<ipython>().prog = "import mbot\nmbot.mot(100,100)\nwhile True:\n    time.sleep(0.1)\n";
+		man.GetComponent<ipython>().prog = "import manager\nmanager.setstepnumbers(1)\n"
+			+ "while manager.numberofobjectscomeintocontact(\"mB\", \"finishingline\") == 0:\n    time.sleep(0.1)\nmanager.endstep(1)\n";
+		app.run("click runsim");
+		Assert.True(app.until(() => challengehandle.finished, 300));
+		Assert.Contains("Défi terminé", app.run("show"));
+		app.run("wait 1");
+		Assert.True(f.cards[1].transform.position.z > p.z + 0.2f);
+		app.run("click stopsim");
+		app.run("click resetsim");
+		Assert.Equal(p, f.cards[1].transform.position);
 	}
 
 	// Job 7: the five robots with their extension data (Codey's sensor angle, the mBot's colour) and programs, in a scene
