@@ -29,7 +29,7 @@ public static partial class scenebuilders
         build.ui<TMP_InputField>(build.ui(mc, "panel"), "console");
 
         subbasicwheel wheel = part<subbasicwheel>("basicwheel", PrimitiveType.Cylinder, true, all, out w);
-        wheel.gameObject.AddComponent<HingeJoint>();
+        wheel.gameObject.AddComponent<HingeJoint>().axis = Vector3.up;   // the cylinder's axis
         wheel.scm = build.ui<Scrollbar>(w, "power");
         wheel.tm = build.text(w, "powertext", "");
 
@@ -65,7 +65,10 @@ public static partial class scenebuilders
         prox.TG = build.toggle(w, "near", false);
 
         foreach (MonoBehaviour s in new MonoBehaviour[] { dist, line, col, prox })
+        {
             s.GetComponent<Collider>().isTrigger = true;
+            s.GetComponent<Rigidbody>().isKinematic = true;   // carried by the part they are on
+        }
 
         subbasicsphere sph = part<subbasicsphere>("basicsphere", PrimitiveType.Sphere, true, all, out w);
         sph.gameObject.AddComponent<FixedJoint>();
@@ -125,6 +128,7 @@ public static partial class scenebuilders
         new GameObject("RTObjectSelectionGizmos").AddComponent<RTObjectSelectionGizmos>();
         new GameObject("RTFocusCamera").AddComponent<RTFocusCamera>();
         RTPrefabLibDb db = new GameObject("RTPrefabLibDb").AddComponent<RTPrefabLibDb>();
+        floor(new Vector3(0, -0.5f, 0));   // under the body, that the editor puts at the origin
         ed.DeviceTree = build.ui<TreeDiagramAndTreeList.TreeDiagram>(c, "DeviceTree");
 
         // Messages: loadok, saveok, loaderr, saveerr, loading, saving, cloneok, deleting, deleteok, deleteerr

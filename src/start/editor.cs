@@ -227,6 +227,7 @@ public static partial class scenebuilders
     static GameObject stripprefab()
     {
         strip s = prop("strip", 0.01f).AddComponent<strip>();
+        s.GetComponent<BoxCollider>().size = new Vector3(1, 0.02f, 1);   // flat on the floor
         s.bodycolor = colourui(s, s.setbodycolor);
         return s.gameObject;
     }
@@ -269,6 +270,7 @@ public static partial class scenebuilders
         contactmanager cm = g.AddComponent<contactmanager>();
         cm.collider = g.GetComponent<Collider>();
         cm.collider.isTrigger = true;   // the zone counts what enters it (OnTriggerEnter)
+        g.GetComponent<Rigidbody>().isKinematic = true;   // the zone stays where it is put
         g.AddComponent<interpretor>();
         g.AddComponent<ipython>();
         return g;
@@ -277,6 +279,7 @@ public static partial class scenebuilders
     static GameObject finishinglineprefab()
     {
         GameObject g = prop("finishingline", 0.01f);
+        g.GetComponent<BoxCollider>().size = new Vector3(1, 0.02f, 1);   // flat on the floor
         finishingline s = g.AddComponent<finishingline>();
         s.cards = new GameObject[4];
         for (int i = 0; i < 4; i++)

@@ -306,12 +306,18 @@ public static partial class scenebuilders
 	}
 
 	// ---- Tello ----
-	// The root is the flying body (dronemanage and its Rigidbody); the four motors carry their thrust and torque as data
-	// on kinematic bodies (the stand-in has no joint solver to pass them to the body).
+	// The root is the flying body (dronemanage and its Rigidbody); the four motors are bodies fixed to it that pass it
+	// their thrust and torque. Its origin stands 0.3 above the floor (dronemanage's altitude 0); it stays level.
 	static GameObject robottello()
 	{
 		tellodrone r = robotroot<tellodrone>("Tello", new Vector3(1, 0.4f, 1), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
+		m.defaulthigh = 0.3f;
+		root.GetComponent<BoxCollider>().center = new Vector3(0, -0.1f, 0);
+		Rigidbody body = root.GetComponent<Rigidbody>();
+		body.mass = 0.29f;   // with the motors, the 0.49 kg that dronemanage's balance thrust (4 x 1.2017) holds up
+		body.drag = 1.5f;
+		body.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
 		dronemanage d = root.AddComponent<dronemanage>();
 		r.DM = d;
 		d.audios = root.AddComponent<AudioSource>();
@@ -328,10 +334,11 @@ public static partial class scenebuilders
 			d.rh[i] = part(d.subdrone, "blur" + i, p);
 			d.rh[i].SetActive(false);
 			GameObject mo = part(root, "motor" + i, p);
-			mo.AddComponent<Rigidbody>().isKinematic = true;
+			mo.AddComponent<Rigidbody>().mass = 0.05f;
+			mo.AddComponent<FixedJoint>().connectedBody = body;
 			d.motors[i] = mo.AddComponent<drone>();
 		}
-		d.pid = new PID { kp = 20, ki = 1, kd = 10 };
+		d.pid = new PID { kp = 20, ki = 0, kd = 10 };
 		d.pidrotation = new PID { kp = 50, ki = 0, kd = 10 };
 		d.pidx = new PID { kp = 5, ki = 0, kd = 5 };
 		d.pidz = new PID { kp = 5, ki = 0, kd = 5 };
@@ -405,6 +412,7 @@ public static partial class scenebuilders
 		rj.axis = new Vector3(0, 0, 1);
 
 		wheels(root, 0.7f, 0.3f, out HingeJoint lw, out HingeJoint rw);
+		rw.axis = new Vector3(-1, 0, 0);   // the right wheel turns the other way round (Driving)
 		r.lwheel = lw.gameObject;
 		r.rwheel = rw.gameObject;
 		r.driving = root.AddComponent<Driving>();

@@ -231,7 +231,8 @@ public class devicetests
         // an object in front: a red system that the sensors see
         GameObject target = GameObject.CreatePrimitive(PrimitiveType.Cube);
         target.AddComponent<msystem>();
-        target.AddComponent<Rigidbody>();
+        target.AddComponent<Rigidbody>().isKinematic = true;
+        target.GetComponent<Collider>().isTrigger = true;   // it stays where it is put, in the sensors (a solid one would push the device away)
         target.GetComponent<Renderer>().material.SetColor("_Color", Color.red);
         target.transform.position = new Vector3(0, 0, 0.3f);
 

@@ -138,7 +138,7 @@ namespace UnityEngine
                 }
             foreach (var j in joints) if (j) j.Step(dt);
             Contacts();
-            Separate(bodies);
+            Separate(bodies, dt);
         }
 
         // The body that a body's joints fix it to, through a chain of joints
@@ -195,7 +195,7 @@ namespace UnityEngine
 
         // A free body that went into another collider is pushed out the shortest way (half of it each if the other is
         // a free body too) and loses its speed into the surface
-        static void Separate(List<Rigidbody> bodies)
+        static void Separate(List<Rigidbody> bodies, float dt)
         {
             var solids = Solids();
             foreach (var rb in bodies)
@@ -217,27 +217,33 @@ namespace UnityEngine
                         if (best <= 0) continue;
                         Rigidbody other = o.root != null && !o.root.isKinematic ? o.root : null;
                         if (other) push *= 0.5f;
-                        Move(solids, rb, push);
-                        if (other) Move(solids, other, -push);
+                        Move(solids, rb, push, dt);
+                        if (other) Move(solids, other, -push, dt);
                     }
                 }
             }
         }
 
-        static void Move(List<Solid> solids, Rigidbody rb, Vector3 push)
+        // (on what bears it, friction slows its sliding and turning by 0.6 g)
+        static void Move(List<Solid> solids, Rigidbody rb, Vector3 push, float dt)
         {
             rb.transform.position += push;
             foreach (var s in solids) if (s.root == rb) s.b.center += push;
             Vector3 n = push.normalized;
             float into = Vector3.Dot(rb.velocity, n);
             if (into < 0) rb.velocity -= n * into;
+            float slow = 0.6f * Physics.gravity.magnitude * dt;
+            if (Vector3.Dot(n, Physics.gravity) >= 0) return;
+            Vector3 vt = Vector3.ProjectOnPlane(rb.velocity, n);
+            rb.velocity -= vt.magnitude > slow ? vt.normalized * slow : vt;
+            rb.angularVelocity = rb.angularVelocity.magnitude > slow ? rb.angularVelocity - rb.angularVelocity.normalized * slow : Vector3.zero;
         }
 
         static void Contacts()
         {
             var cols = Colliders();
             var b = new Bounds[cols.Count];
-            for (int i = 0; i < cols.Count; i++) b[i] = cols[i].bounds;
+            for (int i = 0; i < cols.Count; i++) { b[i] = cols[i].bounds; b[i].Expand(cols[i].contactOffset * 2); }   // within their contact offsets, as Unity
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
