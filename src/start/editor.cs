@@ -228,7 +228,7 @@ public static partial class scenebuilders
     {
         strip s = prop("strip", 0.01f).AddComponent<strip>();
         s.gameObject.layer = 8;   // the layer that the mBot's line sensors look at
-        s.GetComponent<BoxCollider>().size = new Vector3(1, 0.02f, 1);
+        s.GetComponent<BoxCollider>().size = new Vector3(1, 0.02f, 1);   // flat on the floor
         s.bodycolor = colourui(s, s.setbodycolor);
         return s.gameObject;
     }
