@@ -416,6 +416,7 @@ public static partial class scenebuilders
 
 		wheels(root, 0.7f, 0.3f, out HingeJoint lw, out HingeJoint rw);
 		rw.axis = new Vector3(-1, 0, 0);   // the right wheel turns the other way round (Driving)
+		lw.gameObject.layer = rw.gameObject.layer = 9;
 		r.lwheel = lw.gameObject;
 		r.rwheel = rw.gameObject;
 		r.driving = root.AddComponent<Driving>();
