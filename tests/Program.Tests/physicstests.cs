@@ -13,7 +13,7 @@ public class physicstests
 		app.run("click \"Canvas/edittoolbox/library/" + name + "\"");
 		app.settle();
 		GameObject g = Object.FindObjectsOfType<msystem>().Last(m => m.internalname == name).gameObject;
-		Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position + new Vector3(0, 0.3f, 0));
+		Vector3 p = Camera.main.WorldToScreenPoint(g.GetComponent<Collider>().bounds.center);
 		app.run(System.FormattableString.Invariant($"mouse {p.x} {p.y}"));
 		app.run("press");
 		app.run("release");
@@ -150,5 +150,31 @@ public class physicstests
 		Assert.Equal(-5f, dash.transform.position.x, 1);
 		Assert.Equal(5f, aandd.transform.position.x, 1);
 		Assert.Equal(0f, dev.transform.position.x, 1);
+	}
+
+	// Tello's altitude 1 m is 10 units above its resting level; it starts 1 m to the left of the manager's zone, where it lands
+	[Fact]
+	public void job4_tello_takes_off_turns_moves_and_lands_in_the_managers_zone()
+	{
+		editor();
+		GameObject g = add("Tello", "x", "-1");
+		app.run("click Canvas/edittoolbox/library/manager");
+		GameObject man = Object.FindObjectOfType<manager>().gameObject;
+		dronemanage d = g.GetComponent<dronemanage>();
+		g.GetComponent<ipython>().prog = "import tello\ntello.takeoff()\ntime.sleep(5)\ntello.turncw(90)\ntime.sleep(2.5)\ntello.forward(100)\n"
+			+ "time.sleep(4)\ntello.land()\nwhile True:\n    time.sleep(0.1)\n";
+		app.run("click runsim");
+		app.run("click setiostab");
+		app.run("wait 5");
+		Assert.Matches("high text \"(1\\.0|0\\.9[5-9])", app.run("show"));
+		Assert.InRange(g.transform.position.y, 10f, 10.8f);
+		app.run("wait 2.5");
+		Assert.Contains("rot text \"90deg\"", app.run("show"));
+		app.run("wait 4");
+		Assert.Equal(0f, g.transform.position.x, 0);
+		Assert.Empty(man.GetComponent<contactmanager>().entered);
+		Assert.True(app.until(() => d.high.text.StartsWith("0.00m") && d.motors[0].force == 0, 300));
+		Assert.Equal(0.3f, g.transform.position.y, 2);
+		Assert.Equal(new[] { g }, man.GetComponent<contactmanager>().entered);
 	}
 }
