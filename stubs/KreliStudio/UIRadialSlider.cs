@@ -1,5 +1,5 @@
-// Stand-in for KreliStudio's UIRadialSlider (a round UI slider): its Value as data; the console's `slide` sets it and raises
-// the change, as the real slider does when the user turns it.
+// Stand-in for KreliStudio's UIRadialSlider (a round UI slider): its Value as data; setting it (the console's `slide`, a
+// load) raises the change, as the real slider does when it is turned.
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -7,8 +7,9 @@ namespace KreliStudio
 {
     public class UIRadialSlider : MonoBehaviour, ISlidable
     {
-        public float Value;
+        float value;
+        public float Value { get => value; set { this.value = value; onValueChanged.Invoke(value); } }
         public UnityEvent<float> onValueChanged = new UnityEvent<float>();
-        public void Slide(float value) { Value = value; onValueChanged.Invoke(value); }
+        public void Slide(float value) => Value = value;
     }
 }

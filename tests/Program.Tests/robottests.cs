@@ -680,6 +680,8 @@ public class robottests
 		foreach (msystem m in all())
 			Assert.Equal("# " + m.internalname + "\n", m.GetComponent<ipython>().prog);
 		Assert.Equal(45f, Object.FindObjectOfType<codeyrocky>().radialsliderrotatesensors.Value);
+		Transform cyl = Object.FindObjectOfType<processsensor>().sensorcylinder.transform;   // the loaded angle turns the sensors
+		Assert.InRange(Quaternion.Angle(cyl.localRotation, Quaternion.Euler(267, 0, 0)), 0, 0.1f);
 		Color32 red = new Color32(255, 0, 0, 255);
 		Color32 colour(mbot b) => (Color32)b.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>().material.GetColor("_Color");
 		Assert.Equal(red, colour(Object.FindObjectOfType<mbot>()));
