@@ -194,7 +194,7 @@ public class editortests
         Assert.True(Physics.autoSimulation);
         Assert.True(m.isruning);
         Assert.Equal("Run1", T.Run.image.sprite.name);
-        m.GetComponent<Rigidbody>().velocity = new Vector3(1, 0, 0);
+        m.GetComponent<Rigidbody>().velocity = new Vector3(4, 0, 0);   // it slides on the floor: friction stops it after 1.4
         app.run("wait 1");
         Assert.True(m.transform.position.x > 0.5f);
         app.run("click stopsim");

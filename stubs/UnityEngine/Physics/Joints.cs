@@ -1,4 +1,4 @@
-// Stand-in for Unity's joints (plain: data, a hinge motor or spring turns its body about the axis, the joint breaks when the force on its body passes breakForce), written from this project's callers.
+// Stand-in for Unity's joints (plain: data, a hinge motor or spring turns its body about the axis, the joint breaks when the force on its body passes breakForce; Physics passes a joined body's forces to the body it is joined to and rolls motorised wheels), written from this project's callers.
 namespace UnityEngine
 {
     public struct JointMotor { public float targetVelocity, force; public bool freeSpin; }

@@ -194,7 +194,7 @@ namespace UnityEngine
         }
 
         // A free body that went into another collider is pushed out the shortest way (half of it each if the other is
-        // a free body too) and loses its speed into the surface
+        // a free body too) and loses its speed into the surface; on what bears it, friction (0.6 g) slows its sliding and turning
         static void Separate(List<Rigidbody> bodies, float dt)
         {
             var solids = Solids();
@@ -224,7 +224,6 @@ namespace UnityEngine
             }
         }
 
-        // (on what bears it, friction slows its sliding and turning by 0.6 g)
         static void Move(List<Solid> solids, Rigidbody rb, Vector3 push, float dt)
         {
             rb.transform.position += push;
@@ -232,8 +231,8 @@ namespace UnityEngine
             Vector3 n = push.normalized;
             float into = Vector3.Dot(rb.velocity, n);
             if (into < 0) rb.velocity -= n * into;
-            float slow = 0.6f * Physics.gravity.magnitude * dt;
             if (Vector3.Dot(n, Physics.gravity) >= 0) return;
+            float slow = 0.6f * Physics.gravity.magnitude * dt;
             Vector3 vt = Vector3.ProjectOnPlane(rb.velocity, n);
             rb.velocity -= vt.magnitude > slow ? vt.normalized * slow : vt;
             rb.angularVelocity = rb.angularVelocity.magnitude > slow ? rb.angularVelocity - rb.angularVelocity.normalized * slow : Vector3.zero;
