@@ -34,6 +34,7 @@ public static partial class scenebuilders
         new GameObject("RTObjectSelectionGizmos").AddComponent<RTObjectSelectionGizmos>();
         new GameObject("RTFocusCamera").AddComponent<RTFocusCamera>();
         RTPrefabLibDb db = new GameObject("RTPrefabLibDb").AddComponent<RTPrefabLibDb>();
+        floor(new Vector3(0, 0, 0));
 
         // The edition toolbox: simulation, the toolbox (gizmos, object and scene actions: out of use while a message or an
         // editor is open), library
@@ -179,6 +180,14 @@ public static partial class scenebuilders
         return msgs;
     }
 
+    // The floor of the scene file (named floor: the drone lands on it), its top at the given point
+    static void floor(Vector3 top)
+    {
+        GameObject f = new GameObject("floor");
+        f.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
+        f.transform.position = top - new Vector3(0, 0.5f, 0);
+    }
+
     static Button imagebutton(GameObject parent, string name, UnityAction onclick)
     {
         Button b = build.button(parent, name, onclick);
@@ -235,6 +244,8 @@ public static partial class scenebuilders
     static GameObject stripprefab()
     {
         strip s = prop("strip", 0.01f).AddComponent<strip>();
+        s.gameObject.layer = 8;   // the layer that the mBot's line sensors look at
+        s.GetComponent<BoxCollider>().size = new Vector3(1, 0.02f, 1);   // flat on the floor
         s.bodycolor = colourui(s, s.setbodycolor);
         return s.gameObject;
     }
@@ -277,6 +288,7 @@ public static partial class scenebuilders
         contactmanager cm = g.AddComponent<contactmanager>();
         cm.collider = g.GetComponent<Collider>();
         cm.collider.isTrigger = true;   // the zone counts what enters it (OnTriggerEnter)
+        g.GetComponent<Rigidbody>().isKinematic = true;   // the zone stays where it is put
         g.AddComponent<interpretor>();
         g.AddComponent<ipython>();
         return g;
@@ -286,11 +298,18 @@ public static partial class scenebuilders
     {
         GameObject g = prop("finishingline", 0.01f);
         finishingline s = g.AddComponent<finishingline>();
+        // the line stays where it is put; its zone counts the systems that cross it (contactmanager)
+        g.GetComponent<Rigidbody>().isKinematic = true;
+        BoxCollider zone = g.GetComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(4, 1, 0.5f);
+        zone.center = new Vector3(0, 0.5f, 0);
+        g.AddComponent<contactmanager>().collider = zone;
         s.cards = new GameObject[4];
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < 4; i++)   // four cards standing across the line, each a body of its own
         {
-            s.cards[i] = new GameObject("card" + i);
-            s.cards[i].transform.SetParent(g.transform, false);
+            s.cards[i] = solid(g, "card" + i, new Vector3(i - 1.5f, 0.59f, 0), new Vector3(0.9f, 1.2f, 0.05f), "card", Color.white);
+            s.cards[i].AddComponent<Rigidbody>();
         }
         return g;
     }

@@ -60,7 +60,9 @@ public static partial class scenebuilders
 		m.console = build.ui<TMPro.TMP_InputField>(m.miniconsole, "console");
 		m.console.readOnly = true;
 		m.miniconsole.SetActive(false);
-		root.AddComponent<BoxCollider>().size = size;
+		BoxCollider body = root.AddComponent<BoxCollider>();
+		body.size = size;
+		body.center = new Vector3(0, size.y / 2, 0);   // the robot stands on its origin
 		return script;
 	}
 
@@ -86,10 +88,11 @@ public static partial class scenebuilders
 		return g;
 	}
 
-	// A wheel on a motorised HingeJoint joined to the body
+	// A wheel on a motorised HingeJoint joined to the body, its collider reaching down to the robot's origin
 	static HingeJoint wheel(GameObject root, string name, Vector3 localpos)
 	{
 		GameObject w = solid(root, name, localpos, Vector3.zero, "wheel", Color.black);
+		w.AddComponent<SphereCollider>().radius = localpos.y;
 		w.AddComponent<Rigidbody>();
 		HingeJoint hj = w.AddComponent<HingeJoint>();
 		hj.connectedBody = root.GetComponent<Rigidbody>();
@@ -232,10 +235,10 @@ public static partial class scenebuilders
 		codeyrocky r = robotroot<codeyrocky>("Codey Rocky", new Vector3(1, 1, 1.2f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
 		solid(root, "body", new Vector3(0, 0.5f, 0), Vector3.zero, "body", new Color(0.9f, 0.9f, 0.9f));
-		GameObject lw = solid(root, "lwheel", new Vector3(-0.5f, 0.2f, 0), Vector3.zero, "wheel", Color.black);
-		lw.AddComponent<Rigidbody>();
-		GameObject rw = solid(root, "rwheel", new Vector3(0.5f, 0.2f, 0), Vector3.zero, "wheel", Color.black);
-		rw.AddComponent<Rigidbody>();
+		// the speeds that the script writes into values reach the wheels' motors through Driving
+		Driving d = root.AddComponent<Driving>();
+		wheels(root, 0.5f, 0.2f, out d.hjl, out d.hjr);
+		d.hjr.axis = new Vector3(-1, 0, 0);   // Driving turns the right wheel the other way round
 
 		GameObject lm = part(root, "ledmatrix", new Vector3(0, 0.8f, 0.5f));
 		lm.AddComponent<ledmatrix>();
@@ -266,6 +269,7 @@ public static partial class scenebuilders
 		r.tb = build.text(w, "tb", "");
 		r.radialsliderrotatesensors = build.ui<KreliStudio.UIRadialSlider>(r.anytime, "radialsliderrotatesensors");
 		ps.radialsliderrotatesensors = r.radialsliderrotatesensors;
+		r.radialsliderrotatesensors.onValueChanged.AddListener(call(r.radialsliderrotatesensors.gameObject, ps, "rotatesensors").callfloat);
 		return root;
 	}
 
@@ -303,12 +307,18 @@ public static partial class scenebuilders
 	}
 
 	// ---- Tello ----
-	// The root is the flying body (dronemanage and its Rigidbody); the four motors carry their thrust and torque as data
-	// on kinematic bodies (the stand-in has no joint solver to pass them to the body).
+	// The root is the flying body (dronemanage and its Rigidbody); the four motors are bodies fixed to it that pass it
+	// their thrust and torque. Its origin stands 0.3 above the floor (dronemanage's altitude 0); it stays level.
 	static GameObject robottello()
 	{
 		tellodrone r = robotroot<tellodrone>("Tello", new Vector3(1, 0.4f, 1), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
+		m.defaulthigh = 0.3f;
+		root.GetComponent<BoxCollider>().center = new Vector3(0, -0.1f, 0);
+		Rigidbody body = root.GetComponent<Rigidbody>();
+		body.mass = 0.29f;   // with the motors, the 0.49 kg that dronemanage's balance thrust (4 x 1.2017) holds up
+		body.drag = 1.5f;
+		body.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
 		dronemanage d = root.AddComponent<dronemanage>();
 		r.DM = d;
 		d.audios = root.AddComponent<AudioSource>();
@@ -325,10 +335,11 @@ public static partial class scenebuilders
 			d.rh[i] = part(d.subdrone, "blur" + i, p);
 			d.rh[i].SetActive(false);
 			GameObject mo = part(root, "motor" + i, p);
-			mo.AddComponent<Rigidbody>().isKinematic = true;
+			mo.AddComponent<Rigidbody>().mass = 0.05f;
+			mo.AddComponent<FixedJoint>().connectedBody = body;
 			d.motors[i] = mo.AddComponent<drone>();
 		}
-		d.pid = new PID { kp = 20, ki = 1, kd = 10 };
+		d.pid = new PID { kp = 20, ki = 0, kd = 10 };
 		d.pidrotation = new PID { kp = 50, ki = 0, kd = 10 };
 		d.pidx = new PID { kp = 5, ki = 0, kd = 5 };
 		d.pidz = new PID { kp = 5, ki = 0, kd = 5 };
@@ -383,18 +394,20 @@ public static partial class scenebuilders
 	{
 		angelanddemon r = robotroot<angelanddemon>("Angel and Demon", new Vector3(1.4f, 0.6f, 1.6f), out msystem m, out GameObject ios);
 		GameObject root = r.gameObject;
+		root.layer = 9;   // another Angel and Demon's enemy sensor sees its body
 		Rigidbody rootrb = root.GetComponent<Rigidbody>();
 		r.torso = solid(root, "torso", new Vector3(0, 0.8f, 0), Vector3.zero, "body", new Color(0.9f, 0.3f, 0.3f));
+		r.torso.transform.localRotation = Quaternion.Euler(0, -90, 0);   // its x forward: the catapult throws along the arm's right, forward
 		r.torso.AddComponent<Rigidbody>();
 		HingeJoint tj = r.torso.AddComponent<HingeJoint>();
 		tj.connectedBody = rootrb;
 		tj.axis = new Vector3(0, 1, 0);
 
-		r.larm = solid(r.torso, "larm", new Vector3(-0.6f, 0.2f, 0), Vector3.zero, "arm", Color.gray);
+		r.larm = solid(r.torso, "larm", new Vector3(0, 0.2f, 0.6f), Vector3.zero, "arm", Color.gray);
 		r.larm.AddComponent<Rigidbody>();
 		HingeJoint lj = r.larm.AddComponent<HingeJoint>();
 		lj.connectedBody = r.torso.GetComponent<Rigidbody>();
-		r.rarm = solid(r.torso, "rarm", new Vector3(0.6f, 0.2f, 0), Vector3.zero, "arm", Color.gray);
+		r.rarm = solid(r.torso, "rarm", new Vector3(0, 0.2f, -0.6f), Vector3.zero, "arm", Color.gray);
 		r.rarm.AddComponent<Rigidbody>();
 		r.rarm.transform.localRotation = Quaternion.Euler(0, 0, 90);
 		HingeJoint rj = r.rarm.AddComponent<HingeJoint>();
@@ -402,6 +415,8 @@ public static partial class scenebuilders
 		rj.axis = new Vector3(0, 0, 1);
 
 		wheels(root, 0.7f, 0.3f, out HingeJoint lw, out HingeJoint rw);
+		rw.axis = new Vector3(-1, 0, 0);   // the right wheel turns the other way round (Driving)
+		lw.gameObject.layer = rw.gameObject.layer = 9;
 		r.lwheel = lw.gameObject;
 		r.rwheel = rw.gameObject;
 		r.driving = root.AddComponent<Driving>();

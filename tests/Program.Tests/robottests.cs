@@ -9,7 +9,7 @@ using Xunit;
 public class robottests
 {
 	// The scene editor behind the licence check, one robot spawned from the library and selected, its ios tab shown
-	static GameObject spawn(string name)
+	internal static GameObject spawn(string name)
 	{
 		app.signedin("3");
 		app.load(3);
@@ -25,7 +25,7 @@ public class robottests
 	}
 
 	// The editor has loaded (its loading message gone): the scene takes the user's actions again
-	static bool ready()
+	internal static bool ready()
 	{
 		int calm = 0;
 		for (int i = 0; i < 600 && calm < 20; i++)
@@ -37,7 +37,7 @@ public class robottests
 	}
 
 	// The editor's run (talsaromain.runsim): the simulation on, each system warmed up
-	static void run()
+	internal static void run()
 	{
 		talsaromain t = Object.FindObjectOfType<talsaromain>();
 		if (t)
@@ -52,7 +52,7 @@ public class robottests
 	}
 
 	// Frames with real time passing (the eyes, the catapult and the drone count Environment.TickCount)
-	static bool realtime(System.Func<bool> done, int ms = 3000)
+	internal static bool realtime(System.Func<bool> done, int ms = 3000)
 	{
 		int end = System.Environment.TickCount + ms;
 		while (!done() && System.Environment.TickCount < end)
@@ -302,6 +302,63 @@ public class robottests
 		Assert.Contains("textnedistance text \"" + r.sne.distance + " cm\"", app.run("show"));
 	}
 
+	// Issue 18, job 1: the speeds that Codey Rocky writes into values reach its wheels: its sliders and its program drive it
+	[Fact]
+	public void codey_rocky_drives_by_hand_and_from_its_program()
+	{
+		GameObject g = spawn("Codey Rocky");
+		run();
+		app.run("click autoimage/setmanual");
+		app.run("click onlink");   // the two sliders move together
+		app.run("slide sclm 1");
+		app.run("wait 1");
+		Assert.InRange(g.transform.position.z, 0.5f, 1f);   // straight ahead at 200°/s on wheels of radius 0.2
+		Assert.InRange(g.transform.position.x, -0.01f, 0.01f);
+		app.run("click manualimage/setauto");
+		python(g, "import rocky\nrocky.drive(50,-50)\n");
+		app.run("wait 0.5");
+		Assert.True(Quaternion.Angle(g.transform.rotation, Quaternion.identity) > 10);
+	}
+
+	// Issue 18, job 2: the sensor-rotation radial slider turns the sensor cylinder (348° at 0, 180° less at 100)
+	[Fact]
+	public void codey_rocky_turns_its_sensors_with_the_radial_slider()
+	{
+		GameObject g = spawn("Codey Rocky");
+		Transform cyl = g.GetComponentInChildren<processsensor>().sensorcylinder.transform;
+		app.run("slide radialsliderrotatesensors 50");
+		Assert.InRange(Quaternion.Angle(cyl.localRotation, Quaternion.Euler(258, 0, 0)), 0, 0.1f);
+	}
+
+	// Issue 18, job 3: Angel and Demon reads another Angel and Demon ahead and a cube behind it, drives straight on equal
+	// motors, and its catapult throws forward
+	[Fact]
+	public void angel_and_demon_sees_an_enemy_and_a_cube_drives_straight_and_throws_forward()
+	{
+		GameObject g = spawn("Angel and Demon");
+		angelanddemon r = g.GetComponent<angelanddemon>();
+		RLD.RTPrefabLibDb.Get.SpawnPrefab("Angel and Demon").transform.position = new Vector3(0, 0, 3);
+		RLD.RTPrefabLibDb.Get.SpawnPrefab("cube").transform.position = new Vector3(0, 0.5f, 5);
+		run();
+		string s = app.run("show");
+		Assert.Contains("textedistance text \"13 cm\"", s);    // from the sensor, 0.9 ahead, to the other's body, 0.8 before its middle
+		Assert.Contains("textnedistance text \"36 cm\"", s);   // to the cube's face at 4.5
+		app.run("click autoimage/setmanual");
+		app.run("click onlink");
+		app.run("slide sclm 0.25");
+		app.run("wait 1");
+		Assert.True(g.transform.position.z < -0.3f);
+		Assert.InRange(g.transform.position.x, -0.01f, 0.01f);
+		Assert.InRange(Quaternion.Angle(g.transform.rotation, Quaternion.identity), 0, 0.5f);
+		app.run("click dofire");
+		Assert.True(realtime(() => r.projectilesparents.transform.childCount == 1));
+		Transform shot = r.projectilesparents.transform.GetChild(0);
+		Vector3 p = shot.position;
+		app.run("wait 0.5");
+		Assert.True(shot.position.z > p.z + 1);
+		Assert.InRange(shot.position.x, p.x - 0.01f, p.x + 0.01f);
+	}
+
 	[Fact]
 	public void codey_rocky_reads_the_colour_and_light_of_what_is_in_front()
 	{
@@ -344,7 +401,7 @@ public class robottests
 	}
 
 	// A Python program run on the robot (its editor's run button does ip.run()), kept alive by a closing loop
-	static ipython python(GameObject g, string prog, int frames = 5)
+	internal static ipython python(GameObject g, string prog, int frames = 5)
 	{
 		ipython ip = g.GetComponent<ipython>();
 		ip.prog = prog + "while True:\n    time.sleep(0.1)\n";
@@ -424,7 +481,7 @@ public class robottests
 
 	// A block program (as blockstests builds one): "Quand le programme démarre", the robot's own blocks in a row, then
 	// "Attendre 10 secondes" to keep it running; each block is its id and its value slots as text
-	static iscratch._iS blocks(params (uint id, string[] v)[] own)
+	internal static iscratch._iS blocks(params (uint id, string[] v)[] own)
 	{
 		iscratch._iSi b(uint id, int type, string[] v, int after) => new iscratch._iSi { id = id, type = type, name = "", values = new List<string>(v),
 			valuesblock = v.Select(x => -1).ToList(), after = after, after2 = -1, after3 = -1, isnum = new List<int>(), varindex = new List<int>(),
@@ -520,6 +577,24 @@ public class robottests
 		Assert.True(tx.GetComponent<text3d>().TM.gameObject.activeSelf);
 	}
 
+	// Issue 18, job 6: the challenge shows its steps, its end and its loss with the abort message in a message panel
+	[Fact]
+	public void the_challenge_shows_its_state_on_the_screen()
+	{
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		Host.RunFrames(2);
+		run();
+		python(man, "import manager\nmanager.setstepnumbers(1)\nmanager.endstep(1)\ntime.sleep(0.5)\n"
+			+ "manager.setstepnumbers(2)\nmanager.endstep(1)\nmanager.abort(\"trop tard\")\n");
+		Assert.Contains("message text \"Défi : 1[x] Défi terminé !\"", app.run("show"));
+		string s = app.run("wait 0.6") + app.run("show");
+		Assert.Contains("message text \"Défi : 1[x] 2[ ] Perdu : trop tard\"", s);
+		Assert.DoesNotContain("terminé", s);
+	}
+
 	// Job 6: the finishing line's cards, knocked over while running, go back to their places on reset
 	[Fact]
 	public void the_finishing_line_puts_its_cards_back_on_reset()
@@ -537,6 +612,41 @@ public class robottests
 		g.GetComponent<msystem>().reset();
 		Assert.Equal(p, f.cards[2].transform.position);
 		Assert.Equal(q, f.cards[2].transform.rotation);
+	}
+
+	// Issue 18, job 4: an mBot driven across the finishing line pushes its cards off their places and is counted by the line's
+	// contact manager (a manager's program ends its challenge on it); reset stands the cards again
+	[Fact]
+	public void a_robot_crossing_the_finishing_line_is_counted_and_reset_stands_the_cards_again()
+	{
+		app.signedin("3");
+		app.load(3);
+		Assert.True(ready());
+		GameObject line = RLD.RTPrefabLibDb.Get.SpawnPrefab("finishingline");
+		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		GameObject mb = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		Host.RunFrames(2);
+		// each placed by its position in the object toolbox, in metres
+		foreach ((GameObject o, string axis, string metres) in new[] { (line, "z", "0.2"), (man, "x", "1") })
+		{
+			RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { o }, false);
+			Host.RunFrames(2);
+			app.run("type Canvas/panelobject/objecttoolbox/tab0/position/" + axis + " " + metres);
+		}
+		Assert.Equal(2f, line.transform.position.z, 3);
+		finishingline f = line.GetComponent<finishingline>();
+		Vector3 p = f.cards[1].transform.position;
+		mb.GetComponent<ipython>().prog = "import mbot\nmbot.mot(100,100)\nwhile True:\n    time.sleep(0.1)\n";
+		man.GetComponent<ipython>().prog = "import manager\nmanager.setstepnumbers(1)\n"
+			+ "while manager.numberofobjectscomeintocontact(\"mB\", \"finishingline\") == 0:\n    time.sleep(0.1)\nmanager.endstep(1)\n";
+		app.run("click runsim");
+		Assert.True(app.until(() => challengehandle.finished, 300));
+		Assert.Contains("Défi terminé", app.run("show"));
+		app.run("wait 1");
+		Assert.True(f.cards[1].transform.position.z > p.z + 0.2f);
+		app.run("click stopsim");
+		app.run("click resetsim");
+		Assert.Equal(p, f.cards[1].transform.position);
 	}
 
 	// Job 7: the five robots with their extension data (Codey's sensor angle, the mBot's colour) and programs, in a scene
@@ -570,6 +680,8 @@ public class robottests
 		foreach (msystem m in all())
 			Assert.Equal("# " + m.internalname + "\n", m.GetComponent<ipython>().prog);
 		Assert.Equal(45f, Object.FindObjectOfType<codeyrocky>().radialsliderrotatesensors.Value);
+		Transform cyl = Object.FindObjectOfType<processsensor>().sensorcylinder.transform;   // the loaded angle turns the sensors
+		Assert.InRange(Quaternion.Angle(cyl.localRotation, Quaternion.Euler(267, 0, 0)), 0, 0.1f);
 		Color32 red = new Color32(255, 0, 0, 255);
 		Color32 colour(mbot b) => (Color32)b.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>().material.GetColor("_Color");
 		Assert.Equal(red, colour(Object.FindObjectOfType<mbot>()));
