@@ -614,7 +614,7 @@ public class robottests
 		Assert.Equal(q, f.cards[2].transform.rotation);
 	}
 
-	// Issue 18, job 4: an mBot driven across the finishing line pushes its cards off their places and is counted by the line's
+	// Issue 18, job 4: an mBot driven across the finishing line knocks its cards over and is counted by the line's
 	// contact manager (a manager's program ends its challenge on it); reset stands the cards again
 	[Fact]
 	public void a_robot_crossing_the_finishing_line_is_counted_and_reset_stands_the_cards_again()
@@ -636,6 +636,7 @@ public class robottests
 		Assert.Equal(2f, line.transform.position.z, 3);
 		finishingline f = line.GetComponent<finishingline>();
 		Vector3 p = f.cards[1].transform.position;
+		Quaternion q = f.cards[1].transform.rotation;
 		mb.GetComponent<ipython>().prog = "import mbot\nmbot.mot(100,100)\nwhile True:\n    time.sleep(0.1)\n";
 		man.GetComponent<ipython>().prog = "import manager\nmanager.setstepnumbers(1)\n"
 			+ "while manager.numberofobjectscomeintocontact(\"mB\", \"finishingline\") == 0:\n    time.sleep(0.1)\nmanager.endstep(1)\n";
@@ -644,9 +645,12 @@ public class robottests
 		Assert.Contains("Défi terminé", app.run("show"));
 		app.run("wait 1");
 		Assert.True(f.cards[1].transform.position.z > p.z + 0.2f);
+		Assert.True(Vector3.Angle(f.cards[1].transform.up, Vector3.up) > 45);   // knocked over: lying, lower
+		Assert.True(f.cards[1].transform.position.y < p.y - 0.3f);
 		app.run("click stopsim");
 		app.run("click resetsim");
 		Assert.Equal(p, f.cards[1].transform.position);
+		Assert.Equal(q, f.cards[1].transform.rotation);
 	}
 
 	// Job 7: the five robots with their extension data (Codey's sensor angle, the mBot's colour) and programs, in a scene

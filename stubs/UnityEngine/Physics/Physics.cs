@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Physics (plain, colliders by their bounds: ray and bounds tests; gravity, forces through joints, rolling wheels, contacts that push out; trigger/collision messages; no physics engine), written from this project's callers.
+// Stand-in for Unity's UnityEngine.Physics (plain, colliders by their bounds: ray and bounds tests; gravity, forces through joints, rolling wheels, contacts that push out, a pushed box that tips over about what it stands on; trigger/collision messages; no physics engine), written from this project's callers.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -106,7 +106,7 @@ namespace UnityEngine
         }
 
         // One step: forces through joints to the body they are fixed to, gravity and forces, wheels rolling their body,
-        // the joints, the messages of what overlaps, then each free body pushed out of what it went into
+        // the joints, the messages of what overlaps, then each free body pushed out of what it went into, and a box tipping
         internal static void Step(float dt)
         {
             var bodies = new List<Rigidbody>(); var joints = new List<Joint>();
@@ -139,6 +139,7 @@ namespace UnityEngine
             foreach (var j in joints) if (j) j.Step(dt);
             Contacts();
             Separate(bodies, dt);
+            foreach (var rb in bodies) Tip(rb, dt);
         }
 
         // The body that a body's joints fix it to, through a chain of joints
@@ -198,6 +199,7 @@ namespace UnityEngine
         static void Separate(List<Rigidbody> bodies, float dt)
         {
             var solids = Solids();
+            foreach (var rb in bodies) rb.bearing = false;
             foreach (var rb in bodies)
             {
                 if (rb.root != rb || rb.isKinematic) continue;
@@ -217,25 +219,79 @@ namespace UnityEngine
                         if (best <= 0) continue;
                         Rigidbody other = o.root != null && !o.root.isKinematic ? o.root : null;
                         if (other) push *= 0.5f;
-                        Move(solids, rb, push, dt);
-                        if (other) Move(solids, other, -push, dt);
+                        Vector3 at = (Vector3.Max(a.b.min, o.b.min) + Vector3.Min(a.b.max, o.b.max)) / 2;   // the middle of what overlaps
+                        Move(solids, rb, push, at, dt);
+                        if (other) Move(solids, other, -push, at, dt);
                     }
                 }
             }
         }
 
-        static void Move(List<Solid> solids, Rigidbody rb, Vector3 push, float dt)
+        static void Move(List<Solid> solids, Rigidbody rb, Vector3 push, Vector3 at, float dt)
         {
             rb.transform.position += push;
             foreach (var s in solids) if (s.root == rb) s.b.center += push;
             Vector3 n = push.normalized;
             float into = Vector3.Dot(rb.velocity, n);
             if (into < 0) rb.velocity -= n * into;
+            if (Mathf.Abs(Vector3.Dot(n, Physics.gravity.normalized)) < 0.5f) { rb.shove += push * rb.mass / dt; rb.shoveat = at; }
             if (Vector3.Dot(n, Physics.gravity) >= 0) return;
+            rb.bearing = true;
             float slow = 0.6f * Physics.gravity.magnitude * dt;
             Vector3 vt = Vector3.ProjectOnPlane(rb.velocity, n);
             rb.velocity -= vt.magnitude > slow ? vt.normalized * slow : vt;
             rb.angularVelocity = rb.angularVelocity.magnitude > slow ? rb.angularVelocity - rb.angularVelocity.normalized * slow : Vector3.zero;
+        }
+
+        // A free body of one box that stands on something tips about what it stands on (p: its lowest edge or corner; on a
+        // face, the face's edge toward a push, else the point under its centre of mass): a sideways push above p turns it
+        // (lever × impulse, no more impulse than friction holds the foot with, over its inertia about an edge: 4/3 m r²), as
+        // gravity does once its centre of mass is past p; on a face it does not turn into the face, and it lands flat
+        static void Tip(Rigidbody rb, float dt)
+        {
+            Vector3 j = rb.shove; rb.shove = Vector3.zero;
+            var box = rb.GetComponent<BoxCollider>();
+            if (rb.root != rb || rb.isKinematic || rb.freezeRotation || (rb.constraints & (RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ)) != 0
+                || !box || !box.enabled || box.isTrigger || rb.GetComponentsInChildren<Collider>().Length != 1) { rb.tipw = Vector3.zero; return; }
+            if (!rb.bearing) { rb.pivot = rb.centerOfMass; return; }
+            Vector3 up = -Physics.gravity.normalized, com = rb.worldCenterOfMass, pl = Vector3.zero;
+            Transform t = box.transform; Bounds lb = box.LocalBox;
+            j = Vector3.ProjectOnPlane(j, up);
+            bool[] flat = new bool[3]; int k = 0, edges = 0; float most = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                Vector3 e = Vector3.zero; e[i] = lb.size[i];
+                float h = Vector3.Dot(t.TransformVector(e), up), d = Mathf.Abs(Vector3.Dot(t.TransformDirection(e.normalized), up));
+                if (d > most) { most = d; k = i; }
+                flat[i] = Mathf.Abs(h) < 0.001f;
+                pl[i] = flat[i] ? lb.center[i] : h > 0 ? lb.min[i] : lb.max[i];
+                if (!flat[i]) edges++;
+            }
+            Vector3 q = t.InverseTransformPoint(com - up * Vector3.Dot(com - t.TransformPoint(pl), up));   // under the centre of mass
+            for (int i = 0; i < 3; i++)
+                if (flat[i])
+                {
+                    Vector3 e = Vector3.zero; e[i] = 1;
+                    float toward = Vector3.Dot(t.TransformDirection(e), j);
+                    pl[i] = Mathf.Abs(toward) > 1e-6f ? (toward > 0 ? lb.max[i] : lb.min[i]) : Mathf.Clamp(q[i], lb.min[i], lb.max[i]);
+                }
+            Vector3 p = t.TransformPoint(pl), r = com - p;
+            if (r.sqrMagnitude < 1e-8f) { rb.tipw = Vector3.zero; return; }
+            float hold = 0.6f * rb.mass * Physics.gravity.magnitude * dt;
+            if (j.magnitude > hold) j = j.normalized * hold;
+            Vector3 w = Vector3.ProjectOnPlane(rb.tipw + (Vector3.Cross(rb.shoveat - p, j) + Vector3.Cross(r, rb.mass * Physics.gravity) * dt) / (4f / 3 * rb.mass * r.sqrMagnitude), up);
+            if (edges == 1 && Vector3.Dot(Vector3.Cross(w, r), up) <= 0) w = Vector3.zero;   // on a face: not into it
+            Vector3 ak = Vector3.zero; ak[k] = 1; ak = t.TransformDirection(ak);
+            if (Vector3.Dot(ak, up) < 0) ak = -ak;   // the axis of the face nearest to lying flat
+            if (Vector3.Dot(Vector3.Cross(w, ak), up) > 0 && Mathf.Acos(Mathf.Min(1, most)) <= w.magnitude * dt)
+            {
+                Quaternion s = Quaternion.FromToRotation(ak, up);   // it lands flat on that face
+                rb.transform.rotation = s * rb.transform.rotation;
+                rb.transform.position = p + s * (rb.transform.position - p);
+                w = Vector3.zero;
+            }
+            rb.tipw = w;
+            rb.pivot = rb.transform.InverseTransformPoint(p);
         }
 
         static void Contacts()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Rigidbody (plain: gravity, the forces that code adds and those passed through its joints move it each step; inertia as data), written from this project's callers.
+// Stand-in for Unity's UnityEngine.Rigidbody (plain: gravity, the forces that code adds and those passed through its joints move it each step, and it turns about the edge it tips over; inertia as data), written from this project's callers.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -12,6 +12,8 @@ namespace UnityEngine
         internal Vector3 force, torque, impulse, angImpulse;   // world forces (N) and impulses (N.s) added since the last step
         internal Vector3 lastForce, lastTorque;
         internal Rigidbody root;   // the body that its joints fix it to (itself if none), set each step
+        internal Vector3 shove, shoveat, tipw, pivot;   // sideways pushes (N.s) and where; its tipping about the edge it stands on (pivot, local)
+        internal bool bearing;   // something bore it in the last step
         bool sleeping;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -93,6 +95,14 @@ namespace UnityEngine
             if (velocity != Vector3.zero) transform.position += velocity * dt;
             float w = angularVelocity.magnitude;
             if (w > 0) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity / w) * transform.rotation;
+            w = tipw.magnitude;
+            if (w > 0)
+            {
+                Vector3 o = transform.TransformPoint(pivot);
+                Quaternion q = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, tipw / w);
+                transform.rotation = q * transform.rotation;
+                transform.position = o + q * (transform.position - o);
+            }
         }
     }
 }
