@@ -64,6 +64,40 @@ public static class app
     // One console command, and what it printed
     public static string run(string command) => capture(() => Host.Execute(command));
 
+    // An object's path as `show` prints it: from the scene root, a name that siblings share with #2, #3... from its second one on
+    public static string path(GameObject g)
+    {
+        Transform p = g.transform.parent;
+        IEnumerable<GameObject> siblings = p == null ? UnityEngine.Object.FindObjectsOfType<GameObject>(true).Where(x => x.transform.parent == null)
+            : Enumerable.Range(0, p.childCount).Select(i => p.GetChild(i).gameObject);
+        int n = siblings.TakeWhile(x => x != g).Count(x => x.name == g.name) + 1;
+        return (p == null ? "" : path(p.gameObject) + "/") + g.name + (n > 1 ? "#" + n : "");
+    }
+
+    // A click on an object of the 3D view (or, if it has no collider of its own, on one of its parts), where `show` says
+    // that a click reaches it
+    public static void select(GameObject g)
+    {
+        run("wait 0.3");
+        string p = path(g);
+        string[] lines = run("show").Split('\n');
+        string line = lines.FirstOrDefault(l => l.StartsWith(p + " 3d at ")) ?? lines.FirstOrDefault(l => l.StartsWith(p + "/") && l.Contains(" 3d at "));
+        Assert.True(line != null, p + " not in the 3D view: " + string.Join(", ", lines.Where(l => l.Contains(" 3d at "))));
+        string[] at = line.Trim().Split(' ');
+        run($"mouse {at[^2]} {at[^1]}");
+        run("press");
+        run("release");
+    }
+
+    // A click on the sky at the top of the view: RLD's click-select clears the selection (a new object's fit to view then
+    // leaves the camera where it is)
+    public static void deselect()
+    {
+        run($"mouse {Screen.width / 2} {Screen.height - 5}");
+        run("press");
+        run("release");
+    }
+
     // Frames until the condition holds (the server answers on a later frame)
     public static bool until(Func<bool> condition, int frames = 300)
     {
