@@ -10,9 +10,12 @@ public class devicetests
 {
     static talsarodeviceeditor ed => Object.FindObjectOfType<talsarodeviceeditor>();
 
-    static void select(GameObject g)
+    // A click on the part's node in the device tree (the editor's camera starts inside the body: show gives no 3D position)
+    internal static void select(GameObject g)
     {
-        RLD.RTObjectSelection.Get.SetSelectedObjects(g == null ? new List<GameObject>() : new List<GameObject> { g }, false);
+        string id = "" + talsarodeviceeditor.mdevices.FindIndex(d => d.o == g);
+        string n = ed.DeviceTree.data.series.SelectMany(s => s.dataList).First(d => d.id == id).name;
+        app.run("click \"Canvas/DeviceTree/" + (ed.DeviceTree.transform.Find(n + "#" + id) != null ? n + "#" + id : n) + "\"");
         Host.RunFrames(3);
     }
 
@@ -348,7 +351,8 @@ public class devicetests
         talsaromain t = Object.FindObjectOfType<talsaromain>();
 
         // spawned: misystems.spawn -> xyz.loaddevice -> the parts from lands' format, under a substub
-        RLD.RTPrefabLibDb.Get.SpawnPrefab(pf);
+        app.settle();
+        app.run("click Canvas/edittoolbox/library/robot7");
         Assert.True(app.until(() => Object.FindObjectOfType<substub>() != null));
         substub ss = Object.FindObjectOfType<substub>();
         msystem ms = ss.GetComponent<msystem>();
