@@ -27,6 +27,7 @@ public class editortests
 
     static msystem add(string name)
     {
+        app.deselect();
         app.run("click Canvas/edittoolbox/library/" + name);
         settle();
         return systems().Last(m => m.internalname == name);
@@ -34,7 +35,7 @@ public class editortests
 
     static void select(msystem m)
     {
-        RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { m.gameObject });
+        app.select(m.gameObject);
         app.run("wait 0.1");
     }
 
@@ -348,6 +349,7 @@ public class editortests
         open();
         msystem c = add("cube");
         select(c);
+        app.run("type " + tb + "tab0/position/x 0.5");   // put aside: the next objects come at the same place
         app.run("click setiostab");
         app.run("click setbodycolor");
         app.run("type UI_ColorPicker/hex FF0000");
@@ -357,6 +359,9 @@ public class editortests
         Assert.Equal(Color.red, c.GetComponent<cube>().bodycolor.color);
         msystem t = add("text3d");
         select(t);
+        app.run("click settransformtab");
+        app.run("type " + tb + "tab0/position/x -0.5");
+        app.run("click setiostab");
         app.run("type thetext Bonjour");
         Assert.Equal("Bonjour", t.GetComponent<text3d>().TM.text);
         app.run("click setbodycolor");
@@ -367,6 +372,9 @@ public class editortests
         {
             msystem s = add(p);
             select(s);
+            app.run("click settransformtab");
+            app.run("type " + tb + "tab0/position/z 0.5");
+            app.run("click setiostab");
             app.run("click setbodycolor");
             app.run("type UI_ColorPicker/hex 0000FF");
             app.run("click UI_ColorPicker/ok");
