@@ -10,13 +10,11 @@ public class physicstests
 	// An object from the editor's library, clicked in the view to select it, its position typed in metres in the toolbox
 	static GameObject add(string name, string axis = null, string metres = null)
 	{
+		app.deselect();
 		app.run("click \"Canvas/edittoolbox/library/" + name + "\"");
 		app.settle();
 		GameObject g = Object.FindObjectsOfType<msystem>().Last(m => m.internalname == name).gameObject;
-		Vector3 p = Camera.main.WorldToScreenPoint(g.GetComponent<Collider>().bounds.center);
-		app.run(System.FormattableString.Invariant($"mouse {p.x} {p.y}"));
-		app.run("press");
-		app.run("release");
+		app.select(g);
 		Assert.Equal(g, Assert.Single(talsaromain.selectedObjects));
 		if (axis != null)
 			app.run("type " + tb + "tab0/position/" + axis + " " + metres);
@@ -103,8 +101,7 @@ public class physicstests
 		b.GetComponent<midevice>().devicename = "Car";
 		foreach (string side in new[] { "left", "right" })
 		{
-			RLD.RTObjectSelection.Get.SetSelectedObjects(new System.Collections.Generic.List<GameObject> { b }, false);
-			Host.RunFrames(3);
+			devicetests.select(b);
 			app.run("click Canvas/library/basicwheel");
 			Host.RunFrames(3);
 			talsarodeviceeditor.mdevices.Last().o.GetComponent<misubdevice>().subdevicename = side;
@@ -134,7 +131,7 @@ public class physicstests
 		GameObject dash = add("Dash", "x", "-0.5");
 		GameObject aandd = add("Angel and Demon", "x", "0.5");
 		Assert.True(app.until(() => misystems.prefabs != null && System.Array.Exists(misystems.prefabs, p => p.UnityPrefab.name == "car16")));
-		RLD.RTPrefabLibDb.Get.SpawnPrefab(System.Array.Find(misystems.prefabs, p => p.UnityPrefab.name == "car16"));
+		app.run("click Canvas/edittoolbox/library/car16");
 		Assert.True(app.until(() => Object.FindObjectOfType<substub>() != null && Object.FindObjectOfType<substub>().GetComponentsInChildren<subbasicwheel>().Length == 2));
 		GameObject dev = Object.FindObjectOfType<substub>().gameObject;
 		Host.RunFrames(5);
