@@ -14,13 +14,21 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(name);
-		Assert.NotNull(g);
-		Host.RunFrames(2);
-		RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g }, false);
-		Host.RunFrames(2);
+		GameObject g = add(name);
+		app.select(g);
 		Assert.True(g.GetComponent<msystem>().monitoredios);
 		app.run("click setiostab");
+		return g;
+	}
+
+	// An object from the editor's library (its button clicked), once its loading message has closed
+	internal static GameObject add(string name)
+	{
+		app.settle();
+		string said = app.run("click \"Canvas/edittoolbox/library/" + name + "\"");
+		app.settle();
+		GameObject g = Object.FindObjectsOfType<msystem>().LastOrDefault(m => m.internalname == name)?.gameObject;
+		Assert.True(g != null, name + ": " + said);
 		return g;
 	}
 
@@ -70,8 +78,7 @@ public class robottests
 		app.load(3);
 		foreach (string n in new[] { "mBot", "Codey Rocky", "Dash", "Tello", "Angel and Demon" })
 		{
-			GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(n);
-			Assert.NotNull(g);
+			GameObject g = add(n);
 			Assert.Equal(n, g.GetComponent<msystem>().internalname);
 			Assert.NotNull(g.GetComponent<interpretor>());
 			Assert.NotNull(g.GetComponent<ipython>());
@@ -123,7 +130,7 @@ public class robottests
 		Assert.Equal(Color.red, g.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>().material.GetColor("_Color"));
 		byte[] b = new byte[0];
 		Assert.True(r.save(ref b));
-		GameObject g2 = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		GameObject g2 = add("mBot");
 		Host.RunFrames(2);
 		int pos = 4;
 		Assert.True(g2.GetComponent<mbot>().load(ref b, ref pos));
@@ -337,8 +344,8 @@ public class robottests
 	{
 		GameObject g = spawn("Angel and Demon");
 		angelanddemon r = g.GetComponent<angelanddemon>();
-		RLD.RTPrefabLibDb.Get.SpawnPrefab("Angel and Demon").transform.position = new Vector3(0, 0, 3);
-		RLD.RTPrefabLibDb.Get.SpawnPrefab("cube").transform.position = new Vector3(0, 0.5f, 5);
+		add("Angel and Demon").transform.position = new Vector3(0, 0, 3);
+		add("cube").transform.position = new Vector3(0, 0.5f, 5);
 		run();
 		string s = app.run("show");
 		Assert.Contains("textedistance text \"13 cm\"", s);    // from the sensor, 0.9 ahead, to the other's body, 0.8 before its middle
@@ -383,10 +390,10 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject m1 = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
-		GameObject m2 = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
-		GameObject d = RLD.RTPrefabLibDb.Get.SpawnPrefab("Dash");
-		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		GameObject m1 = add("mBot");
+		GameObject m2 = add("mBot");
+		GameObject d = add("Dash");
+		GameObject man = add("manager");
 		Host.RunFrames(2);
 		System.Reflection.MethodInfo select = typeof(manager).GetMethod("selectsystems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		select.Invoke(man.GetComponent<manager>(), new object[] { "mBot" });
@@ -510,7 +517,7 @@ public class robottests
 		GameObject[] g = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			g[i] = RLD.RTPrefabLibDb.Get.SpawnPrefab(names[i]);
+			g[i] = add(names[i]);
 			g[i].transform.position = new Vector3(i * 5, 0, 0);
 		}
 		Host.RunFrames(2);
@@ -543,10 +550,10 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
-		GameObject mb = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
-		GameObject da = RLD.RTPrefabLibDb.Get.SpawnPrefab("Dash");
-		GameObject tx = RLD.RTPrefabLibDb.Get.SpawnPrefab("text3d");
+		GameObject man = add("manager");
+		GameObject mb = add("mBot");
+		GameObject da = add("Dash");
+		GameObject tx = add("text3d");
 		Host.RunFrames(2);
 		man.transform.position = Vector3.zero;
 		mb.transform.position = new Vector3(0, 0, -10);
@@ -584,7 +591,7 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
+		GameObject man = add("manager");
 		Host.RunFrames(2);
 		run();
 		python(man, "import manager\nmanager.setstepnumbers(1)\nmanager.endstep(1)\ntime.sleep(0.5)\n"
@@ -601,7 +608,7 @@ public class robottests
 	{
 		app.signedin("3");
 		app.load(3);
-		GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab("finishingline");
+		GameObject g = add("finishingline");
 		Host.RunFrames(2);
 		finishingline f = g.GetComponent<finishingline>();
 		Vector3 p = f.cards[2].transform.position;
@@ -622,17 +629,16 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject line = RLD.RTPrefabLibDb.Get.SpawnPrefab("finishingline");
-		GameObject man = RLD.RTPrefabLibDb.Get.SpawnPrefab("manager");
-		GameObject mb = RLD.RTPrefabLibDb.Get.SpawnPrefab("mBot");
+		GameObject line = add("finishingline");
+		GameObject man = add("manager");
 		Host.RunFrames(2);
-		// each placed by its position in the object toolbox, in metres
+		// each placed by its position in the object toolbox, in metres (before the mBot comes: it would hide the manager)
 		foreach ((GameObject o, string axis, string metres) in new[] { (line, "z", "0.2"), (man, "x", "1") })
 		{
-			RLD.RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { o }, false);
-			Host.RunFrames(2);
+			app.select(o);
 			app.run("type Canvas/panelobject/objecttoolbox/tab0/position/" + axis + " " + metres);
 		}
+		GameObject mb = add("mBot");
 		Assert.Equal(2f, line.transform.position.z, 3);
 		finishingline f = line.GetComponent<finishingline>();
 		Vector3 p = f.cards[1].transform.position;
@@ -660,7 +666,7 @@ public class robottests
 		Assert.True(ready());
 		for (int i = 0; i < names.Length; i++)
 		{
-			GameObject g = RLD.RTPrefabLibDb.Get.SpawnPrefab(names[i]);
+			GameObject g = add(names[i]);
 			g.transform.position = new Vector3(i * 5, 0, 0);
 			g.GetComponent<ipython>().prog = "# " + names[i] + "\n";
 		}
