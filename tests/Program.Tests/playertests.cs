@@ -88,13 +88,12 @@ public class playertests : IDisposable
     static void press(GameObject o)
     {
         Button b = o.transform.parent.GetComponent<Button>() ?? o.GetComponent<Button>();
-        b.onClick.Invoke();
-        Host.RunFrames(2);
+        app.run("click \"" + app.path(b.gameObject) + "\"");
     }
 
     static void selectinplayer(msystem m)
     {
-        RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { m.gameObject });
+        app.select(m.gameObject);
         app.run("wait 0.2");
     }
 
@@ -136,7 +135,7 @@ public class playertests : IDisposable
         Assert.Same(T.playerprogpanel.transform, m.ios.transform.parent);
         // without permissions: manual mode only
         m.playercanusepython = false;
-        RTObjectSelection.Get.ClearSelection(true);
+        app.deselect();
         app.run("wait 0.1");
         selectinplayer(m);
         Assert.True(T.pmanualmode.activeSelf);
@@ -306,9 +305,8 @@ public class playertests : IDisposable
 
     static void answer(GameObject box, string button, string input = null)
     {
-        if (input != null) box.transform.Find("input1").GetComponent<InputField>().text = input;
-        box.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        Host.RunFrames(2);
+        if (input != null) app.run("type \"" + app.path(box) + "/input1\" " + input);
+        app.run("click \"" + app.path(box) + "/" + button + "\"");
     }
 
     // The program as master (Premium): a system named (REMOTE:1), the simulation run, the server typed in the box
