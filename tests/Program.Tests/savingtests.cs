@@ -111,8 +111,7 @@ public class savingtests
     static void select(GameObject g)
     {
         idle(true);
-        RTObjectSelection.Get.SetSelectedObjects(new List<GameObject> { g });
-        Host.RunFrames(2);
+        app.select(g);
         Assert.Equal(g, talsaromain.selectedObjects.FirstOrDefault());
     }
 
