@@ -26,17 +26,9 @@ static class programeditor
 		app.settle();
 		app.run("click mBot");
 		app.settle();
-		select("mBot(Clone)");
-		return GameObject.Find("mBot(Clone)");
-	}
-
-	// A click on an object of the 3D view, where show says that a click reaches it
-	internal static void select(string path)
-	{
-		string[] at = app.run("show").Split('\n').First(l => l.StartsWith(path + " 3d at ")).Split(' ');
-		app.run($"mouse {at[^2]} {at[^1]}");
-		app.run("press");
-		app.run("release");
+		GameObject g = GameObject.Find("mBot(Clone)");
+		app.select(g);
+		return g;
 	}
 }
 
