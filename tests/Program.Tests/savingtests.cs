@@ -91,7 +91,7 @@ public class savingtests
         throw new Exception("no " + typeof(T).Name + " in the library");
     }
 
-    // A prop spawned as the library spawns it, then placed where the gizmo's drag end would record it
+    // A prop from its library button, then placed where the gizmo's drag end would record it
     static GameObject spawn<T>(Vector3 at) where T : Component
     {
         RTPrefab rt = null;
@@ -99,8 +99,10 @@ public class savingtests
             for (int p = 0; p < RTPrefabLibDb.Get.GetLib(l).NumPrefabs; p++)
                 if (RTPrefabLibDb.Get.GetLib(l).GetPrefab(p).UnityPrefab.GetComponent<T>() != null) { rt = RTPrefabLibDb.Get.GetLib(l).GetPrefab(p); break; }
         Assert.NotNull(rt);
-        GameObject g = RTPrefabLibDb.Get.SpawnPrefab(rt);
-        Host.RunFrames(3);
+        idle(true);
+        app.run("click \"Canvas/edittoolbox/library/" + rt.UnityPrefab.name + "\"");
+        idle(true);
+        GameObject g = UnityEngine.Object.FindObjectsOfType<T>().Last().gameObject;
         g.transform.position = at;
         g.GetComponent<msystem>().saveinitial();
         return g;
