@@ -44,12 +44,12 @@ public class robottests
 		return calm >= 20;
 	}
 
-	// The editor's run (talsaromain.runsim): the simulation on, each system warmed up
+	// The editor's run (its runsim button): the simulation on, each system warmed up
 	internal static void run()
 	{
 		talsaromain t = Object.FindObjectOfType<talsaromain>();
 		if (t)
-			t.runsim();
+			app.run("click runsim");
 		else
 		{
 			Physics.autoSimulation = true;
