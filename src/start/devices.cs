@@ -123,6 +123,7 @@ public static partial class scenebuilders
         ed.xyz = x;
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 1, -10);   // looking at the body, as in scene 3
         cam.AddComponent<Camera>();
         new GameObject("RTObjectSelection").AddComponent<RTObjectSelection>();
         new GameObject("RTObjectSelectionGizmos").AddComponent<RTObjectSelectionGizmos>();

@@ -10,7 +10,7 @@ public class devicetests
 {
     static talsarodeviceeditor ed => Object.FindObjectOfType<talsarodeviceeditor>();
 
-    // A click on the part's node in the device tree (the editor's camera starts inside the body: show gives no 3D position)
+    // A click on the part's node in the device tree
     internal static void select(GameObject g)
     {
         string id = "" + talsarodeviceeditor.mdevices.FindIndex(d => d.o == g);

@@ -602,25 +602,6 @@ public class robottests
 		Assert.DoesNotContain("terminé", s);
 	}
 
-	// Job 6: the finishing line's cards, knocked over while running, go back to their places on reset
-	[Fact]
-	public void the_finishing_line_puts_its_cards_back_on_reset()
-	{
-		app.signedin("3");
-		app.load(3);
-		GameObject g = add("finishingline");
-		Host.RunFrames(2);
-		finishingline f = g.GetComponent<finishingline>();
-		Vector3 p = f.cards[2].transform.position;
-		Quaternion q = f.cards[2].transform.rotation;
-		run();
-		f.cards[2].transform.position = p + new Vector3(1, 0, 2);
-		f.cards[2].transform.rotation = Quaternion.Euler(90, 0, 0);
-		g.GetComponent<msystem>().reset();
-		Assert.Equal(p, f.cards[2].transform.position);
-		Assert.Equal(q, f.cards[2].transform.rotation);
-	}
-
 	// Issue 18, job 4: an mBot driven across the finishing line knocks its cards over and is counted by the line's
 	// contact manager (a manager's program ends its challenge on it); reset stands the cards again
 	[Fact]
