@@ -330,18 +330,25 @@ public class devicetests
     public void job7_the_custom_device_is_in_the_scene_editors_library_spawns_and_answers_programs()
     {
         GameObject b = body();
-        b.GetComponent<midevice>().devicename = "My Robot";
-        b.GetComponent<midevice>().catname = "robots";
         GameObject w = add(b, "basicwheel");
-        w.GetComponent<misubdevice>().subdevicename = "left";
-        w.GetComponent<subbasicwheel>().usemotor = true;
-        w.GetComponent<msubsystem>().refresh();
-        add(b, "sensordistance").GetComponent<misubdevice>().subdevicename = "front";
-        subbasicbody.doloadvignette(png(new Color32(1, 2, 3, 255)), true, false, false, 0);
-        ed.filename2.text = "robot7";
-        ed.dosave();
-        Assert.True(app.until(() => ed.msgs[1].activeSelf || ed.msgs[3].activeSelf));
-        Assert.True(ed.msgs[1].activeSelf);
+        GameObject d = add(b, "sensordistance");
+        select(b);
+        app.run("type " + prop("Nom") + "/value \"My Robot\"");
+        app.run("type " + prop("Catégorie") + "/value robots");
+        app.run("click " + prop("Charger la vignette") + "/onbutton2");
+        app.run("type FileBrowser/filename " + png(new Color32(1, 2, 3, 255)));
+        app.run("click FileBrowser/ok");
+        select(w);
+        app.run("click " + prop("Motorisé") + "/value");
+        app.run("type " + prop("Nom") + "/value left");
+        select(d);
+        app.run("type " + prop("Nom") + "/value front");
+        Assert.True(idle());
+        app.run("click save");
+        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
+        app.run("type FileBrowser/filename robot7");
+        app.run("click FileBrowser/ok");
+        Assert.True(realtime(() => ed.msgs[1].activeSelf)); // saveok
 
         // the scene editor lists it (misystems.load/doload) in its category, with its icon
         app.load(3);
