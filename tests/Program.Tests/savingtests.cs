@@ -91,7 +91,7 @@ public class savingtests
         throw new Exception("no " + typeof(T).Name + " in the library");
     }
 
-    // A prop from its library button, then placed where the gizmo's drag end would record it
+    // A prop from its library button, selected and placed through the toolbox's position (metres: 1 unit = 10 cm)
     static GameObject spawn<T>(Vector3 at) where T : Component
     {
         RTPrefab rt = null;
@@ -100,12 +100,27 @@ public class savingtests
                 if (RTPrefabLibDb.Get.GetLib(l).GetPrefab(p).UnityPrefab.GetComponent<T>() != null) { rt = RTPrefabLibDb.Get.GetLib(l).GetPrefab(p); break; }
         Assert.NotNull(rt);
         idle(true);
+        app.deselect();
         app.run("click \"Canvas/edittoolbox/library/" + rt.UnityPrefab.name + "\"");
         idle(true);
         GameObject g = UnityEngine.Object.FindObjectsOfType<T>().Last().gameObject;
-        g.transform.position = at;
-        g.GetComponent<msystem>().saveinitial();
+        select(g);
+        app.run("click settransformtab");
+        app.run(FormattableString.Invariant($"type {tb}position/x {at.x / 10}"));
+        app.run(FormattableString.Invariant($"type {tb}position/y {at.y / 10}"));
+        app.run(FormattableString.Invariant($"type {tb}position/z {at.z / 10}"));
         return g;
+    }
+
+    const string tb = "Canvas/panelobject/objecttoolbox/tab0/";
+
+    // The selected prop's colour, through its Couleur button and the colour picker
+    static void paint(string hex)
+    {
+        app.run("click setiostab");
+        app.run("click setbodycolor");
+        app.run("type UI_ColorPicker/hex " + hex);
+        app.run("click UI_ColorPicker/ok");
     }
 
     static msystem[] systems() => UnityEngine.Object.FindObjectsOfType<msystem>();
@@ -121,6 +136,7 @@ public class savingtests
     static GameObject programmable(Vector3 at, string python)
     {
         GameObject g = spawn<manager>(at);
+        app.deselect();   // its program is set below: a later selection shows it
         g.GetComponent<interpretor>().is_initprog();
         g.GetComponent<ipython>().prog = python;
         Host.RunFrames(2);
@@ -268,14 +284,13 @@ public class savingtests
     public void a_scene_saved_and_loaded_again_comes_back_the_same()
     {
         editor("504");
-        GameObject c = spawn<cube>(new Vector3(1, 0.5f, 2));
-        c.GetComponent<cube>().OnColorChanged(new Color32(200, 10, 20, 255));
-        GameObject x = spawn<text3d>(new Vector3(-2, 0, 3));
-        text3d tx = x.GetComponent<text3d>();
-        tx.IF.text = "Bonjour";
-        tx.settext();
-        tx.OnColorChanged(new Color32(0, 0, 255, 255));
-        GameObject s = spawn<sphere>(new Vector3(0, 1, -4));
+        spawn<cube>(new Vector3(1, 0.5f, 2));
+        paint("C80A14");
+        spawn<text3d>(new Vector3(-2, 0, 3));
+        app.run("click setiostab");
+        app.run("type thetext Bonjour");
+        paint("0000FF");
+        spawn<sphere>(new Vector3(0, 1, -4));
         Host.RunFrames(3);
         var before = systems().Select(m => (m.internalname, m.displayname, m.transform.position)).OrderBy(v => v.displayname).ToList();
         savescene("salle");
