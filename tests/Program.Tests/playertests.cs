@@ -410,7 +410,7 @@ public class playertests : IDisposable
             app.run("click Canvas/edittoolbox/setplayermode");
             Host.RunFrames(15);
             selectinplayer(m);
-            T.pythoneditor.pythonprog.text = "print('pupil')";
+            app.run("type pythonprog \"print('pupil')\"");
             xyz.phase22 = 0;
             press(T.playplaymode);
             Assert.True(app.until(() => xyz.phase22 == 3));
