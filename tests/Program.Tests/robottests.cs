@@ -128,13 +128,18 @@ public class robottests
 		app.run("type UI_ColorPicker/hex FF0000");
 		app.run("click UI_ColorPicker/ok");
 		Assert.Equal(Color.red, g.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>().material.GetColor("_Color"));
-		byte[] b = new byte[0];
-		Assert.True(r.save(ref b));
-		GameObject g2 = add("mBot");
-		Host.RunFrames(2);
-		int pos = 4;
-		Assert.True(g2.GetComponent<mbot>().load(ref b, ref pos));
-		Renderer body = g2.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>();
+		app.run("click stopsim");
+		foreach (string button in new[] { "save", "load" })   // the scene saved, then loaded again
+		{
+			app.settle();
+			app.run("click " + button);
+			Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
+			app.run("type FileBrowser/filename redmbot");
+			app.run("click FileBrowser/ok");
+		}
+		Assert.True(app.until(() => g == null && Object.FindObjectOfType<mbot>() is mbot n && n.GetComponent<msystem>().deferedload == null));
+		app.settle();
+		Renderer body = Object.FindObjectOfType<mbot>().transform.Find("(vup#1)mBot.a").GetComponent<Renderer>();
 		Assert.Equal(new Color32(255, 0, 0, 255), (Color32)body.material.GetColor("_Color"));
 	}
 
