@@ -139,8 +139,12 @@ public class robottests
 		}
 		Assert.True(app.until(() => g == null && Object.FindObjectOfType<mbot>() is mbot n && n.GetComponent<msystem>().deferedload == null));
 		app.settle();
-		Renderer body = Object.FindObjectOfType<mbot>().transform.Find("(vup#1)mBot.a").GetComponent<Renderer>();
-		Assert.Equal(new Color32(255, 0, 0, 255), (Color32)body.material.GetColor("_Color"));
+		app.select(Object.FindObjectOfType<mbot>().gameObject);   // then cloned through the editor's clone button
+		app.run("click cloneobject");
+		app.settle();
+		mbot[] two = Object.FindObjectsOfType<mbot>();
+		Assert.Equal(2, two.Length);
+		Assert.All(two, b => Assert.Equal(new Color32(255, 0, 0, 255), (Color32)b.transform.Find("(vup#1)mBot.a").GetComponent<Renderer>().material.GetColor("_Color")));
 	}
 
 	[Fact]
