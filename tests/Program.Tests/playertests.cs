@@ -402,9 +402,10 @@ public class playertests : IDisposable
             // the pupil (sub-user 11) plays scene 5: a robot that the player may program in Python
             open(0);
             msystem m = add("mBot");
-            m.playercanusescratch = false;
-            m.playercanusepython = true;
-            m.playercanselect = true;
+            app.select(m.gameObject);
+            app.run("click Canvas/panelobject/objecttoolbox/setplayermodetabtab/setplayermodetab");
+            app.run("click Canvas/panelobject/objecttoolbox/tab4/playercanusescratch");
+            Assert.False(m.playercanusescratch);
             talsaromain.lastsceneid = "5";
             talsaromainmenu.subuserid = "11";
             app.run("click Canvas/edittoolbox/setplayermode");
