@@ -221,14 +221,13 @@ public class devicetests
         List<GameObject> sensors = new List<GameObject>();
         foreach (string n in new[] { "sensordistance", "sensorline", "sensorcolor", "sensorproximity" })
             sensors.Add(add(b, n));
-        subbasicwheel wheel = w.GetComponent<subbasicwheel>();
-        wheel.usemotor = true;
-        wheel.maxspeed = 90;
-        w.GetComponent<msubsystem>().refresh();
-        subbasicrotation servo = s.GetComponent<subbasicrotation>();
-        servo.usespring = true;
-        servo.targetposition = 45;
-        s.GetComponent<msubsystem>().refresh();
+        select(w);
+        app.run("click " + prop("Motorisé") + "/value");
+        app.run("type " + prop("Vitesse maximale (degrés/s)") + "/value 90");
+        select(s);
+        app.run("click " + prop("Motorisé") + "/value");
+        app.run("type " + prop("Angle") + "/value 45");
+        Assert.True(s.GetComponent<subbasicrotation>().usespring);
 
         // an object in front: a red system that the sensors see
         GameObject target = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -279,9 +278,13 @@ public class devicetests
     public void job6_a_device_is_saved_listed_loaded_and_deleted_on_the_server()
     {
         GameObject b = body();
-        add(b, "basicwheel").GetComponent<misubdevice>().subdevicename = "left";
-        b.GetComponent<midevice>().catname = "cars";
-        subbasicbody.doloadvignette(png(new Color32(200, 100, 50, 255)), true, false, false, 0);
+        select(add(b, "basicwheel"));
+        app.run("type " + prop("Nom") + "/value left");
+        select(b);
+        app.run("type " + prop("Catégorie") + "/value cars");
+        app.run("click " + prop("Charger la vignette") + "/onbutton2");
+        app.run("type FileBrowser/filename " + png(new Color32(200, 100, 50, 255)));
+        app.run("click FileBrowser/ok");
         Assert.True(idle());
 
         app.run("click save");
@@ -388,10 +391,13 @@ public class devicetests
         Assert.Equal(50, (int)typeof(subbasicwheel).GetField("gm", hidden).GetValue(wheel.GetComponent<subbasicwheel>()));
 
         // manual and automatic modes from the device's panel
-        ss.setmanual();
+        app.settle();
+        app.select(ss.gameObject);
+        app.run("click setiostab");
+        app.run("click \"" + app.path(ss.autoimage) + "\"");
         Assert.True(ss.manual);
         Assert.True(ss.manualimage.activeSelf);
-        ss.setauto();
+        app.run("click \"" + app.path(ss.manualimage) + "\"");
         Assert.False(ss.manual);
         Assert.True(ss.autoimage.activeSelf);
     }
