@@ -164,11 +164,9 @@ namespace UnityEngine
             List<KeyValuePair<GameObject, string>> r = new List<KeyValuePair<GameObject, string>>();
             void add(List<GameObject> level, string parent)
             {
-                Dictionary<string, int> seen = new Dictionary<string, int>();
                 foreach (GameObject g in level)
                 {
-                    seen[g.name] = seen.TryGetValue(g.name, out int n) ? n + 1 : 1;
-                    string p = parent + g.name + (seen[g.name] > 1 ? "#" + seen[g.name] : "");
+                    string p = parent + Step(g, level);
                     r.Add(new KeyValuePair<GameObject, string>(g, p));
                     add(Children(g).ToList(), p + "/");
                 }
