@@ -89,6 +89,17 @@ public static class app
         run("release");
     }
 
+    // An object from the editor's library (its button clicked), once its loading message has closed
+    public static GameObject add(string name)
+    {
+        settle();
+        string said = run("click \"Canvas/edittoolbox/library/" + name + "\"");
+        settle();
+        GameObject g = UnityEngine.Object.FindObjectsOfType<msystem>().LastOrDefault(m => m.internalname == name)?.gameObject;
+        Assert.True(g != null, name + ": " + said);
+        return g;
+    }
+
     // A click on the sky at the top of the view: RLD's click-select clears the selection (a new object's fit to view then
     // leaves the camera where it is)
     public static void deselect()

@@ -275,7 +275,7 @@ public class blockstests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(app.until(() => !talsaromain.interactdisabled, 600));
-		GameObject g = robottests.add("mBot");
+		GameObject g = app.add("mBot");
 		Host.RunFrames(2);
 		mbot r = g.GetComponent<mbot>();
 		msystem m = g.GetComponent<msystem>();
@@ -283,7 +283,7 @@ public class blockstests
 		GameObject wall = new GameObject("wall");
 		wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
 		wall.transform.position = g.transform.position + new Vector3(0, 0.4f, 3);
-		GameObject line = robottests.add("strip");              // the library's strip, under the left line sensor only
+		GameObject line = app.add("strip");              // the library's strip, under the left line sensor only
 		line.transform.localScale = new Vector3(0.1f, 1, 0.5f);
 		line.transform.position = g.transform.position + new Vector3(-0.15f, 0.01f, 0.6f);
 		string[] green = { "", "0", "", "100", "", "0", "" }, red = { "", "100", "", "0", "", "0", "" };

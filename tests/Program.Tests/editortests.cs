@@ -28,9 +28,7 @@ public class editortests
     static msystem add(string name)
     {
         app.deselect();
-        app.run("click Canvas/edittoolbox/library/" + name);
-        settle();
-        return systems().Last(m => m.internalname == name);
+        return app.add(name).GetComponent<msystem>();
     }
 
     static void select(msystem m)

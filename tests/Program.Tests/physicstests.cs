@@ -11,9 +11,7 @@ public class physicstests
 	static GameObject add(string name, string axis = null, string metres = null)
 	{
 		app.deselect();
-		app.run("click \"Canvas/edittoolbox/library/" + name + "\"");
-		app.settle();
-		GameObject g = Object.FindObjectsOfType<msystem>().Last(m => m.internalname == name).gameObject;
+		GameObject g = app.add(name);
 		app.select(g);
 		Assert.Equal(g, Assert.Single(talsaromain.selectedObjects));
 		if (axis != null)

@@ -38,12 +38,7 @@ public class playertests : IDisposable
 
     static void settle() => app.settle();
 
-    static msystem add(string name)
-    {
-        app.run("click Canvas/edittoolbox/library/" + name);
-        settle();
-        return UnityEngine.Object.FindObjectsOfType<msystem>().Last(m => m.internalname == name);
-    }
+    static msystem add(string name) => app.add(name).GetComponent<msystem>();
 
     [Fact]
     public void the_player_opens_from_the_menu_in_mode_1()

@@ -14,21 +14,10 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject g = add(name);
+		GameObject g = app.add(name);
 		app.select(g);
 		Assert.True(g.GetComponent<msystem>().monitoredios);
 		app.run("click setiostab");
-		return g;
-	}
-
-	// An object from the editor's library (its button clicked), once its loading message has closed
-	internal static GameObject add(string name)
-	{
-		app.settle();
-		string said = app.run("click \"Canvas/edittoolbox/library/" + name + "\"");
-		app.settle();
-		GameObject g = Object.FindObjectsOfType<msystem>().LastOrDefault(m => m.internalname == name)?.gameObject;
-		Assert.True(g != null, name + ": " + said);
 		return g;
 	}
 
@@ -78,7 +67,7 @@ public class robottests
 		app.load(3);
 		foreach (string n in new[] { "mBot", "Codey Rocky", "Dash", "Tello", "Angel and Demon" })
 		{
-			GameObject g = add(n);
+			GameObject g = app.add(n);
 			Assert.Equal(n, g.GetComponent<msystem>().internalname);
 			Assert.NotNull(g.GetComponent<interpretor>());
 			Assert.NotNull(g.GetComponent<ipython>());
@@ -353,8 +342,8 @@ public class robottests
 	{
 		GameObject g = spawn("Angel and Demon");
 		angelanddemon r = g.GetComponent<angelanddemon>();
-		add("Angel and Demon").transform.position = new Vector3(0, 0, 3);
-		add("cube").transform.position = new Vector3(0, 0.5f, 5);
+		app.add("Angel and Demon").transform.position = new Vector3(0, 0, 3);
+		app.add("cube").transform.position = new Vector3(0, 0.5f, 5);
 		run();
 		string s = app.run("show");
 		Assert.Contains("textedistance text \"13 cm\"", s);    // from the sensor, 0.9 ahead, to the other's body, 0.8 before its middle
@@ -399,10 +388,10 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject m1 = add("mBot");
-		GameObject m2 = add("mBot");
-		GameObject d = add("Dash");
-		GameObject man = add("manager");
+		GameObject m1 = app.add("mBot");
+		GameObject m2 = app.add("mBot");
+		GameObject d = app.add("Dash");
+		GameObject man = app.add("manager");
 		Host.RunFrames(2);
 		System.Reflection.MethodInfo select = typeof(manager).GetMethod("selectsystems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		select.Invoke(man.GetComponent<manager>(), new object[] { "mBot" });
@@ -526,7 +515,7 @@ public class robottests
 		GameObject[] g = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			g[i] = add(names[i]);
+			g[i] = app.add(names[i]);
 			g[i].transform.position = new Vector3(i * 5, 0, 0);
 		}
 		Host.RunFrames(2);
@@ -559,10 +548,10 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject man = add("manager");
-		GameObject mb = add("mBot");
-		GameObject da = add("Dash");
-		GameObject tx = add("text3d");
+		GameObject man = app.add("manager");
+		GameObject mb = app.add("mBot");
+		GameObject da = app.add("Dash");
+		GameObject tx = app.add("text3d");
 		Host.RunFrames(2);
 		man.transform.position = Vector3.zero;
 		mb.transform.position = new Vector3(0, 0, -10);
@@ -600,7 +589,7 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject man = add("manager");
+		GameObject man = app.add("manager");
 		Host.RunFrames(2);
 		run();
 		python(man, "import manager\nmanager.setstepnumbers(1)\nmanager.endstep(1)\ntime.sleep(0.5)\n"
@@ -619,8 +608,8 @@ public class robottests
 		app.signedin("3");
 		app.load(3);
 		Assert.True(ready());
-		GameObject line = add("finishingline");
-		GameObject man = add("manager");
+		GameObject line = app.add("finishingline");
+		GameObject man = app.add("manager");
 		Host.RunFrames(2);
 		// each placed by its position in the object toolbox, in metres (before the mBot comes: it would hide the manager)
 		foreach ((GameObject o, string axis, string metres) in new[] { (line, "z", "0.2"), (man, "x", "1") })
@@ -628,7 +617,7 @@ public class robottests
 			app.select(o);
 			app.run("type Canvas/panelobject/objecttoolbox/tab0/position/" + axis + " " + metres);
 		}
-		GameObject mb = add("mBot");
+		GameObject mb = app.add("mBot");
 		Assert.Equal(2f, line.transform.position.z, 3);
 		finishingline f = line.GetComponent<finishingline>();
 		Vector3 p = f.cards[1].transform.position;
@@ -660,7 +649,7 @@ public class robottests
 		Assert.True(ready());
 		for (int i = 0; i < names.Length; i++)
 		{
-			GameObject g = add(names[i]);
+			GameObject g = app.add(names[i]);
 			g.transform.position = new Vector3(i * 5, 0, 0);
 			g.GetComponent<ipython>().prog = "# " + names[i] + "\n";
 		}
