@@ -1,6 +1,7 @@
 // Stand-in for RLD's RTObjectSelection (modified fork): the selected objects, Changed and ManipSessionEnd events,
-// click selection through Physics.Raycast, duplication, the world AABB, and the surface snap that Hotkeys.globalactivekey starts.
+// click selection of what is drawn through Physics.RaycastAll, duplication, the world AABB, and the surface snap that Hotkeys.globalactivekey starts.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace RLD
@@ -102,7 +103,10 @@ namespace RLD
             }
             if (Settings.CanClickSelect && RTObjectSelectionGizmos.Existing != null && RTObjectSelectionGizmos.Existing.BeginDrag(ray)) return;
             if (!Settings.CanClickSelect) return;
-            if (Physics.Raycast(ray.origin, ray.direction, out RaycastHit h, 1000f, ~0)) SetSelectedObjects(new List<GameObject> { h.collider.gameObject });
+            // RLD picks what is drawn: a collider with nothing drawn (the scene's floor) is clicked through
+            var drawn = Physics.RaycastAll(ray.origin, ray.direction, 1000f, ~0).OrderBy(h => h.distance)
+                .FirstOrDefault(h => h.collider.GetComponentInChildren<Renderer>() is Renderer r && r.enabled);
+            if (drawn.collider != null) SetSelectedObjects(new List<GameObject> { drawn.collider.gameObject });
             else ClearSelection();
         }
     }

@@ -100,11 +100,11 @@ public static class app
         return g;
     }
 
-    // A click on the sky at the top of the view: RLD's click-select clears the selection (a new object's fit to view then
+    // A click on the ground at the view's corner: RLD's click-select clears the selection (a new object's fit to view then
     // leaves the camera where it is)
     public static void deselect()
     {
-        run($"mouse {Screen.width / 2} {Screen.height - 5}");
+        run("mouse 5 5");
         run("press");
         run("release");
     }

@@ -266,6 +266,26 @@ public class editortests
         }
     }
 
+    // Issue 22: the floor under the ground (for the physics) has nothing drawn; a click on it clears the selection
+    [Fact]
+    public void a_click_on_the_ground_clears_the_selection_and_the_view_stays()
+    {
+        app.signedin("2");
+        app.load(2);
+        foreach (string c in new[] { "click onleveleditor", "wait 3", "click Canvas/edittoolbox/library/cube", "wait 0.5",
+            "mouse 960 493", "press", "release", "type " + tb + "tab0/position/x 0.3", "wait 0.3" })
+            app.run(c);
+        Assert.Contains("cube(Clone) 3d at 1241 493", app.run("show"));
+        foreach (string c in new[] { "mouse 5 5", "press", "release" })
+            app.run(c);
+        Assert.DoesNotContain(tb, app.run("show"));
+        foreach (string c in new[] { "click Canvas/edittoolbox/library/sphere", "wait 0.5" })
+            app.run(c);
+        string show = app.run("show");
+        Assert.Contains("cube(Clone) 3d at 1241 493", show);
+        Assert.Contains("sphere(Clone) 3d at 960 493", show);
+    }
+
     [Fact]
     public void clone_delete_snap_and_fit_to_view()
     {
