@@ -100,6 +100,14 @@ public static class app
         return g;
     }
 
+    // The file browser, once it shows: a name typed, then its button
+    public static void pick(string name, string button = "ok")
+    {
+        Assert.True(until(() => GameObject.Find("FileBrowser") != null));
+        run("type FileBrowser/filename " + name);
+        run("click FileBrowser/" + button);
+    }
+
     // A click on the ground at the view's corner: RLD's click-select clears the selection (a new object's fit to view then
     // leaves the camera where it is)
     public static void deselect()

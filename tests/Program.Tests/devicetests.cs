@@ -148,8 +148,7 @@ public class devicetests
         GameObject b = body();
         select(b);
         app.run("click " + prop("Charger la vignette") + "/onbutton2");
-        app.run("type FileBrowser/filename " + png(new Color32(10, 20, 30, 255)));
-        app.run("click FileBrowser/ok");
+        app.pick(png(new Color32(10, 20, 30, 255)));
         Assert.NotNull(subbasicbody.vignette);
         Assert.Equal((100, 100), (subbasicbody.vignette.width, subbasicbody.vignette.height));
         Assert.Equal(new Color32(10, 20, 30, 255), subbasicbody.vignette.GetPixels32()[5]);
@@ -159,8 +158,7 @@ public class devicetests
         int before = g.GetComponent<MeshFilter>().sharedMesh.vertexCount;
         select(g);
         app.run("click " + prop("Charger la géométrie") + "/onbutton");
-        app.run("type FileBrowser/filename " + glb());
-        app.run("click FileBrowser/ok");
+        app.pick(glb());
         Host.RunFrames(2);
         Assert.Equal(before + 3, g.GetComponent<MeshFilter>().sharedMesh.vertexCount);
     }
@@ -283,14 +281,11 @@ public class devicetests
         select(b);
         app.run("type " + prop("Catégorie") + "/value cars");
         app.run("click " + prop("Charger la vignette") + "/onbutton2");
-        app.run("type FileBrowser/filename " + png(new Color32(200, 100, 50, 255)));
-        app.run("click FileBrowser/ok");
+        app.pick(png(new Color32(200, 100, 50, 255)));
         Assert.True(idle());
 
         app.run("click save");
-        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
-        app.run("type FileBrowser/filename robot1");
-        app.run("click FileBrowser/ok");
+        app.pick("robot1");
         Assert.True(realtime(() => ed.msgs[1].activeSelf)); // saveok
         Assert.Equal("robot1", ed.filename2.text);
         Assert.True(idle());
@@ -339,8 +334,7 @@ public class devicetests
         app.run("type " + prop("Nom") + "/value \"My Robot\"");
         app.run("type " + prop("Catégorie") + "/value robots");
         app.run("click " + prop("Charger la vignette") + "/onbutton2");
-        app.run("type FileBrowser/filename " + png(new Color32(1, 2, 3, 255)));
-        app.run("click FileBrowser/ok");
+        app.pick(png(new Color32(1, 2, 3, 255)));
         select(w);
         app.run("click " + prop("Motorisé") + "/value");
         app.run("type " + prop("Nom") + "/value left");
@@ -348,9 +342,7 @@ public class devicetests
         app.run("type " + prop("Nom") + "/value front");
         Assert.True(idle());
         app.run("click save");
-        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
-        app.run("type FileBrowser/filename robot7");
-        app.run("click FileBrowser/ok");
+        app.pick("robot7");
         Assert.True(realtime(() => ed.msgs[1].activeSelf)); // saveok
 
         // the scene editor lists it (misystems.load/doload) in its category, with its icon

@@ -229,9 +229,7 @@ public class editortests
         talsarodeviceeditor ed = UnityEngine.Object.FindObjectOfType<talsarodeviceeditor>();
         Assert.True(realtime(() => ed.toolbox.activeInHierarchy));
         app.run("click save");
-        Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
-        app.run("type FileBrowser/filename robot17");
-        app.run("click FileBrowser/ok");
+        app.pick("robot17");
         Assert.True(realtime(() => ed.msgs[1].activeSelf));
         talsaromainmenu.mode = 0;
         app.load(3);

@@ -115,9 +115,7 @@ public class physicstests
 		talsarodeviceeditor ed = Object.FindObjectOfType<talsarodeviceeditor>();
 		Assert.True(robottests.realtime(() => ed.toolbox.activeInHierarchy, 8000));
 		app.run("click save");
-		Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
-		app.run("type FileBrowser/filename " + name);
-		app.run("click FileBrowser/ok");
+		app.pick(name);
 		Assert.True(robottests.realtime(() => ed.msgs[1].activeSelf, 8000)); // saveok
 	}
 

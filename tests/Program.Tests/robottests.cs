@@ -122,9 +122,7 @@ public class robottests
 		{
 			app.settle();
 			app.run("click " + button);
-			Assert.True(app.until(() => GameObject.Find("FileBrowser") != null));
-			app.run("type FileBrowser/filename redmbot");
-			app.run("click FileBrowser/ok");
+			app.pick("redmbot");
 		}
 		Assert.True(app.until(() => g == null && Object.FindObjectOfType<mbot>() is mbot n && n.GetComponent<msystem>().deferedload == null));
 		app.settle();

@@ -71,14 +71,6 @@ public class savingtests
     static bool browser() => app.until(() => GameObject.Find("FileBrowser") != null);
     static bool box() => app.until(() => GameObject.Find("EasyMessageBox") != null);
 
-    // The file browser: a name typed, then its button
-    static void pick(string name, string button = "ok")
-    {
-        Assert.True(browser());
-        app.run("type FileBrowser/filename " + name);
-        app.run("click FileBrowser/" + button);
-    }
-
     // ---- the props, from the editor's library ----
     static GameObject prefab<T>() where T : Component
     {
@@ -148,7 +140,7 @@ public class savingtests
     {
         idle(true);
         app.run("click save");
-        pick(name);
+        app.pick(name);
         if (box() && shown("Ecraser"))
             app.run("click Oui");
     }
@@ -222,7 +214,7 @@ public class savingtests
         app.run("click save");
         Assert.True(browser());
         Assert.True(shown("FileBrowser/entries/ancienne"));
-        pick("atelier");
+        app.pick("atelier");
         Assert.True(app.until(() => scenes("501").Contains("atelier")));
         Assert.False(talsaromain.scenechanged);
     }
@@ -233,7 +225,7 @@ public class savingtests
         editor("517");
         spawn<cube>(new Vector3(1, 0, 0));
         app.run("click save");
-        pick("atelier");
+        app.pick("atelier");
         DateTime end = DateTime.Now.AddSeconds(10);
         while (DateTime.Now < end && !t.msgs[1].activeSelf)
             Host.Frame();
@@ -252,7 +244,7 @@ public class savingtests
         spawn<sphere>(new Vector3(0, 2, 0));
         idle(true);
         app.run("click save");
-        pick("atelier");
+        app.pick("atelier");
         Assert.True(box() && shown("Ecraser atelier?"));
         app.run("click Non");
         app.until(() => false, 20);
@@ -271,7 +263,7 @@ public class savingtests
         {
             spawn<cube>(new Vector3(1, 0, 0));
             app.run("click save");
-            pick("deuxieme");
+            app.pick("deuxieme");
             Assert.True(box());
             Assert.True(shown("Votre quota de sauvegarde de scènes est dépassé"));
             Assert.DoesNotContain("deuxieme", scenes("503"));
@@ -301,7 +293,7 @@ public class savingtests
         idle(true);
         Assert.Empty(systems());
         app.run("click load");
-        pick("salle");
+        app.pick("salle");
         Assert.True(app.until(() => systems().Length == 3 && systems().All(m => m.deferedload == null)));
         Host.RunFrames(5);
         var after = systems().Select(m => (m.internalname, m.displayname, m.transform.position)).OrderBy(v => v.displayname).ToList();
@@ -331,7 +323,7 @@ public class savingtests
         answer(t.confirmerasecurrent, "Oui");
         Assert.True(browser());
         Assert.Empty(systems());
-        pick("vide");
+        app.pick("vide");
         app.until(() => false, 30);
         Assert.Empty(systems());
     }
@@ -343,7 +335,7 @@ public class savingtests
         editor("506");
         server("X*brouillon*00*506");
         app.run("click load");
-        pick("brouillon", "delete");
+        app.pick("brouillon", "delete");
         Assert.True(box() && shown("Supprimer brouillon?"));
         app.run("click Oui");
         Assert.True(app.until(() => !scenes("506").Contains("brouillon")));
@@ -357,7 +349,7 @@ public class savingtests
         app.run("click load");
         Assert.True(browser());
         Assert.True(shown("FileBrowser/entries/modele513"));
-        pick("modele513", "delete");
+        app.pick("modele513", "delete");
         Assert.True(box() && shown("Le fichier est en lecture seule"));
         app.run("click OK");
         Assert.Contains("modele513", scenes("0"));
@@ -373,12 +365,12 @@ public class savingtests
         string dev = g.GetComponent<msystem>().internalname;
         select(g);
         app.run("click saveprog");
-        pick("clignote");
+        app.pick("clignote");
         Assert.True(app.until(() => progs("507", dev).Contains("clignote")));
         g.GetComponent<ipython>().prog = "";
         idle(true);
         app.run("click loadprog");
-        pick("clignote");
+        app.pick("clignote");
         Assert.True(app.until(() => g.GetComponent<ipython>().prog != ""));
         Assert.Equal("while True:\n    print('bip')\n", g.GetComponent<ipython>().prog);
     }
@@ -392,7 +384,7 @@ public class savingtests
         server("x*vieux*00*508*" + dev);
         select(g);
         app.run("click loadprog");
-        pick("vieux", "delete");
+        app.pick("vieux", "delete");
         Assert.True(box() && shown("Supprimer vieux?"));
         app.run("click Oui");
         Assert.True(app.until(() => !progs("508", dev).Contains("vieux")));
@@ -540,7 +532,7 @@ public class savingtests
             app.load(3);
             idle(true);
             app.run("click playeronlyloadbutton");
-            pick("defi");
+            app.pick("defi");
             Assert.True(app.until(() => UnityEngine.Object.FindObjectOfType<ipython>() is ipython p && p.prog == "print('avant')", 600));
             Assert.Equal(id, talsaromain.lastsceneid);
 
