@@ -141,7 +141,7 @@ namespace AdvancedMergerToolkit
 				{
 					// Add LOD Renderers
 					// N.B. - If LOD Is Bigger Than LodGroup, Get Last One
-					for (int i = minimumLodLevel; i < lodGroup.lodCount; i++)
+					for (int i = Mathf.Min(minimumLodLevel, lodGroup.lodCount - 1); i < lodGroup.lodCount; i++)
 						AddNewObject_LodGroup(list, obj, lodGroup, matsToAvoid, minimumSize, i);
 				}
 				else
@@ -222,7 +222,7 @@ namespace AdvancedMergerToolkit
 				// Get Ordering
 				list.Sort(delegate(MergerObjectInfo x, MergerObjectInfo y)
 				{
-					return (GameObjectFunctions.GetSize_BoundsSurfaceArea(x.gameObject) > GameObjectFunctions.GetSize_BoundsSurfaceArea(y.gameObject)) ? -1 : 1;
+					return GameObjectFunctions.GetSize_BoundsSurfaceArea(y.gameObject).CompareTo(GameObjectFunctions.GetSize_BoundsSurfaceArea(x.gameObject));
 				});
 			}
 
