@@ -605,7 +605,7 @@ namespace AdvancedMergerToolkit
             }
             mesh.CombineMeshes(combineInstances, true);
 
-            combinedObject.transform.SetParent(parentObject);
+            combinedObject.transform.SetParent(parentObject, false);
             combinedObject.transform.position = parentObject.position;
             combinedObject.transform.rotation = parentObject.rotation;
         }
