@@ -127,7 +127,7 @@ public class processsensor : MonoBehaviour {
                     float total = dists[x - 1] - dists[x];
                     float cur = dists[x - 1] - distance;
                     cur = cur / total;
-                    float range = valirs[x+1] - valirs[x];
+                    float range = valirs[x] - valirs[x - 1];
                     range = range * cur;
                     valir = valirs[x - 1] + (uint)range;
 
