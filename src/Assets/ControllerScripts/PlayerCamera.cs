@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class PlayerCamera : MonoBehaviour {
 
-	private Camera cam = Camera.main;
+	private Camera cam;
 
 	void Start()
 	{
-		
+		cam = Camera.main;
 	}
 
 
