@@ -242,7 +242,7 @@ public class interpretor : MonoBehaviour
 
                         int idx = piS._iSis[i].pccvalues[1];
 
-                        if (ppc.remotenum == -1)
+                        if (!ppc || ppc.remotenum == -1)
                         {
                             if ((idx >= 0) && (keystats.keystat[idx] != 0))
                             {
@@ -270,7 +270,7 @@ public class interpretor : MonoBehaviour
                         break;
                     case 0x06000003:
                         idx = piS._iSis[i].pccvalues[1];
-                        if (ppc.remotenum == -1)
+                        if (!ppc || ppc.remotenum == -1)
                         {
                             if ((idx >= 0) && (keystats.keystat[idx] == 0))
                             {
@@ -547,7 +547,7 @@ public class interpretor : MonoBehaviour
             lastpfc = ltc;
             piS.cycles++;
         }
-        if (ppc.remotenum == -1)
+        if (!ppc || ppc.remotenum == -1)
         {
             for (i = 0; i < 41; i++)
             {
@@ -642,6 +642,8 @@ public class interpretor : MonoBehaviour
         {
             int s;
             int l = piS._iSis[i].values.Count;
+            piS._iSis[i].varindex.Clear();
+            piS._iSis[i].isnum.Clear();
             for (s = 0; s < l; s++)
             {
                 piS._iSis[i].varindex.Add(-1);
