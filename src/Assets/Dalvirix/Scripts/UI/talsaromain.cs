@@ -823,7 +823,7 @@ public partial class talsaromain : MonoBehaviour
                 Quaternion qtn = selectedObjects[0].transform.rotation;
 
                 // Affecte la rotation de façon temporaire a zéro pour calculer le twize de l'objet etant donné les système de quaternion
-                selectedObjects[0].transform.rotation = new Quaternion();
+                selectedObjects[0].transform.rotation = Quaternion.identity;
 
                 // Capture 
                 Vector3 orisz = r.bounds.size;
