@@ -1246,11 +1246,12 @@ public class display: MonoBehaviour {
 		int runing = INTER.myiS.runing;
 
 		uint maxy = 0;
+		uint palmaxy = 0;
 		Rectangle clientRectangle = display.ge.ClipRectangle;
 
 		screenrect = clientRectangle;
 		if ((iseditor.overpalette == 0) && (runing == 0)) {
-			if (0 != iscratch.iS_renderpalette(0, 0, iseditor.curcat, ref iscratch.iSis, 0, 0, (uint)palw(clientRectangle.Right), (uint)(((float)(clientRectangle.Bottom)) / (iseditor.palettescale)), iseditor.palettescale, ref iseditor.piPis, iseditor.curselectedpaletteitem, 1, ref iseditor.iUis, ref INTER.myiS, iseditor.forcepaletteupdate, ref maxy, iseditor.offsetscrollpalettey, 0)) {
+			if (0 != iscratch.iS_renderpalette(0, 0, iseditor.curcat, ref iscratch.iSis, 0, 0, (uint)palw(clientRectangle.Right), (uint)(((float)(clientRectangle.Bottom)) / (iseditor.palettescale)), iseditor.palettescale, ref iseditor.piPis, iseditor.curselectedpaletteitem, 1, ref iseditor.iUis, ref INTER.myiS, iseditor.forcepaletteupdate, ref palmaxy, iseditor.offsetscrollpalettey, 0)) {
 				pleaseinvalidate++;
 			}
 		}
@@ -1425,7 +1426,7 @@ public class display: MonoBehaviour {
 
 		if ((iseditor.overpalette != 0) && (runing == 0)) {
 
-			if (0 != iscratch.iS_renderpalette(0, 0, iseditor.curcat, ref iscratch.iSis, 0, 0, (uint)palw(clientRectangle.Right), (uint)(((float)(clientRectangle.Bottom)) / (iseditor.palettescale)), iseditor.palettescale, ref iseditor.piPis, iseditor.curselectedpaletteitem, 1, ref iseditor.iUis, ref INTER.myiS, iseditor.forcepaletteupdate, ref maxy, iseditor.offsetscrollpalettey, 0)) {
+			if (0 != iscratch.iS_renderpalette(0, 0, iseditor.curcat, ref iscratch.iSis, 0, 0, (uint)palw(clientRectangle.Right), (uint)(((float)(clientRectangle.Bottom)) / (iseditor.palettescale)), iseditor.palettescale, ref iseditor.piPis, iseditor.curselectedpaletteitem, 1, ref iseditor.iUis, ref INTER.myiS, iseditor.forcepaletteupdate, ref palmaxy, iseditor.offsetscrollpalettey, 0)) {
 				pleaseinvalidate++;
 			}
 		}
@@ -1496,7 +1497,7 @@ public class display: MonoBehaviour {
 
 		}
 
-		maxy = (uint)((float)maxy * (iseditor.palettescale));
+		maxy = (uint)((float)palmaxy * (iseditor.palettescale));
 
 		if (maxy > clientRectangle.Bottom) {
 			iseditor.canscrollpalettey = 1;
