@@ -77,6 +77,8 @@ public class finishingline : MonoBehaviour
             {
                 for (int i = 0; i < cards.Length; i++)
                 {
+                    if (!cards[i])
+                        continue;
                     if (talsaromain.isdiff(lastvcards[i], cards[i].transform.localPosition))
                     {
                         send = true;
