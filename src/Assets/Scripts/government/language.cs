@@ -2125,8 +2125,8 @@ regular#200#fff0001#Otvori konzolu#404040#808080
 regular#200#fff0002#Zatvori konzolu#404040#808080
 regular#200#fff0003#Prikaži {V}#404040#808080",
 cl = @"starter#6#6000001#A l'iniciar#006080#00bfff
-starter#6#6000002#Al pressionar tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra;a;b;c;d;e;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;i;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff
-starter#6#6000003#A l'alliberar la tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra; a;b;c;d;i;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;i;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff
+starter#6#6000002#Al pressionar tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra;a;b;c;d;e;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;y;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff
+starter#6#6000003#A l'alliberar la tecla {V[espai;fletxa amunt;fletxa avall;fletxa dreta;fletxa esquerra;a;b;c;d;e;f;g;h;i;j;k;l;m;n;o;p;q;r;s;t;u;v;w;x;y;z;0;1;2;3;4;5;6;7;8;9]:Espai}#006080#00bfff
 forever#7#7000002#Per sempre {2:^}#105080#19abff
 if#7#7000003#Si {B} llavors#105080#19abff
 ifelse#7#7000004#Si {B} llavors{2: si no}#105080#19abff
@@ -2180,8 +2180,8 @@ value#2#e000000#Us sensor distance in cm#706025#e6bf4c",
 cn = @"regular#2#e000008#右侧电机. {V:100}% & 左侧电机. {V:100}%#f06080#f0bfff
 regular#2#e000009#右侧指示灯 红{V:100}% 绿{V:0}% 蓝{V:0}%#f06080#f0bfff
 regular#2#e00000a#左侧指示灯 红{V:100}% 绿{V:0}% 蓝{V:0}%#f06080#f0bfff
-bvalue#2#e000001#左侧边线传感器#706025#e6bf4c
-bvalue#2#e000002#右侧边线传感器#706025#e6bf4c
+bvalue#2#e000001#右侧边线传感器#706025#e6bf4c
+bvalue#2#e000002#左侧边线传感器#706025#e6bf4c
 value#2#e000000#距离传感器（检测单位为厘米）#706025#e6bf4c",
 sp = @"regular#2#e000008#motor derecha {V: 100}% y motor izquierda{V: 100}%#f06080#f0bfff
 regular#2#e000009#Led derecha R {V: 100}% G {V: 0}% B {V: 0}%#f06080#f0bfff
@@ -2395,13 +2395,13 @@ value#2#e000007#jačina odbijene infracrvene svjetlosti#706025#e6bf4c
 value#2#e000008#{V[crvena;zelena;plava]:crvena} vrijednost boje prepoznata#706025#e6bf4c",
 cl = @"regular#2#e000000#Mostra {V: hola} fins que acabi#803350#ff6699
 regular#2#e000001#Esborrar pantalla#803350#ff6699
-regular#2#e000002#Configureu l'indicador {V[vermell;verd,blau]:vermell} amb valor de color {V:255}#803350#ff6699
+regular#2#e000002#Configureu l'indicador {V[vermell;verd;blau]:vermell} amb valor de color {V:255}#803350#ff6699
 regular#2#e000003#{V[Avançar;Retrocedir;Girar a la dreta;Gira a l'esquerra]:Avançar} a la potència {V: 50}%#805020#ff974c
 regular#2#e000004#Aturar el moviment#805020#ff974c
 regular#2#e000005#Potència roda esquerra {V: 50}% i potència roda dreta {V: 50}%#805020#ff974c
 value#2#e000006#Intensitat de llum reflectida#706025#e6bf4c
 value#2#e000007#Intensitat de llum infraroja reflectida#706025#e6bf4c
-value#2#e000008#Valor de color {V[vermell;verd,blau]:vermell} detectat#706025#e6bf4c",
+value#2#e000008#Valor de color {V[vermell;verd;blau]:vermell} detectat#706025#e6bf4c",
         },
         new langitem()
         {
@@ -2480,11 +2480,11 @@ regular#2#e000002#Aturar sistemes en {V[$syslist$]}#202020#c0c0c0
 regular#2#e000004#Seleccioneu sistemes en {V[$syslist$]}#202020#c0c0c0
 regular#2#e000005#Amaga sistemes en {V[$syslist$]}#202020#c0c0c0
 regular#2#e000006#Mostra sistemes en {V[$syslist$]}#202020#c0c0c0
-value#2#e000003#Nombre de sistemes en {V[$syslist$]} que van tenir una col·lisió amb {V[$Syslist$]}#202020#c0c0c0
+value#2#e000003#Nombre de sistemes en {V[$syslist$]} que van tenir una col·lisió amb {V[$syslist$]}#202020#c0c0c0
 regular#2#e000007#Establir el número de passos en {V: 1}#202020#c0c0c0
 regular#2#e000008#Establir el nivell {V: 1} com acabat#202020#c0c0c0
 regular#2#e000009#Definir el desafiament com perdut i mostri {V}#202020#c0c0c0
-value#2#e00000a#Propietat {V[posició X;posició I;posició Z]:posició I} per al sistema {V[$Syslist$]}#202020#c0c0c0",
+value#2#e00000a#Propietat {V[posició X;posició I;posició Z]:posició I} per al sistema {V[$syslist$]}#202020#c0c0c0",
         },
         new langitem() {
  
