@@ -689,10 +689,10 @@ public class mainscript : MonoBehaviour
 
                 phase1000 = 0;
                 string Code = "";
-                Code = answer1000.Substring(0, 4);
-                pleasefill = 10;
+                if (answer1000.Length >= 4) Code = answer1000.Substring(0, 4);
                 if (Code == "*OKI")
                 {
+                    pleasefill = 10;
                     string[] datas = answer1000.Substring(5).Split(new char[] { '§' });
                     RectTransform rx = content.GetComponent<RectTransform>();
 
@@ -793,6 +793,7 @@ public class mainscript : MonoBehaviour
                         }
                     }
                 }
+                else loading.SetActive(false);
             }
         }
     }
