@@ -40,24 +40,6 @@ public partial class talsaromain : MonoBehaviour
         float.TryParse(tooloboxtransformsif[7].text, NumberStyles.Float, customCulture, out newpos.y);
         float.TryParse(tooloboxtransformsif[8].text, NumberStyles.Float, customCulture, out newpos.z);
 
-        Vector3 envcubesize = new Vector3(0, 0, 0);
-
-        Renderer renderer = selectedObjects[0].GetComponent<Renderer>();
-
-        if (renderer)
-        {
-            Quaternion objectRotation = selectedObjects[0].transform.rotation;
-            selectedObjects[0].transform.rotation = new Quaternion();
-            
-            envcubesize = renderer.bounds.size;
-
-            selectedObjects[0].transform.rotation = objectRotation;
-        }
-
-        tooloboxtransformsif[9].text = todist(newpos.x).ToString("0.0000", customCulture);
-        tooloboxtransformsif[10].text = todist(newpos.y).ToString("0.0000", customCulture);
-        tooloboxtransformsif[11].text = todist(newpos.z).ToString("0.0000", customCulture);
-
         msystem xyz = selectedObjects[0].GetComponent<msystem>();
 
         if (xyz)
@@ -67,6 +49,24 @@ public partial class talsaromain : MonoBehaviour
                 selectedObjects[0].transform.localScale = newpos;
             }
         }
+
+        Vector3 envcubesize = new Vector3(0, 0, 0);
+
+        Renderer renderer = selectedObjects[0].GetComponent<Renderer>();
+
+        if (renderer)
+        {
+            Quaternion objectRotation = selectedObjects[0].transform.rotation;
+            selectedObjects[0].transform.rotation = Quaternion.identity;
+            
+            envcubesize = renderer.bounds.size;
+
+            selectedObjects[0].transform.rotation = objectRotation;
+        }
+
+        tooloboxtransformsif[9].text = todist(envcubesize.x).ToString("0.0000", customCulture);
+        tooloboxtransformsif[10].text = todist(envcubesize.y).ToString("0.0000", customCulture);
+        tooloboxtransformsif[11].text = todist(envcubesize.z).ToString("0.0000", customCulture);
 
         
         if (Physics.autoSimulation == false)
@@ -114,7 +114,7 @@ public partial class talsaromain : MonoBehaviour
         if (renderer)
         {
             Quaternion objectRotation = o.transform.rotation;
-            o.transform.rotation = new Quaternion();
+            o.transform.rotation = Quaternion.identity;
             envcubesize = renderer.bounds.size;
             o.transform.rotation = objectRotation;
         }
