@@ -550,6 +550,16 @@ public partial class talsaromain : MonoBehaviour
                     }
                 } 
             }
+            else if (version >= 6)
+            {
+                int tasksize = 0;
+
+                if (!pop(ref a, ref currindx, ref tasksize) || tasksize > a.Length - currindx)
+                {
+                    return -12;
+                }
+                currindx += tasksize;
+            }
         }
 
         return 0;
