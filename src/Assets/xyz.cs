@@ -213,7 +213,7 @@ public class xyz : MonoBehaviour
     ushort _crc16(string buff, uint len)
     {
         ushort crc = 0xffff;
-        ushort i = 0;
+        int i = 0;
         while (i < len)
         {
             crc ^= buff[i++];
@@ -1561,7 +1561,7 @@ public class xyz : MonoBehaviour
     //27
     public int getgrpprops(string userid, string grpname)
     {
-        phase26 = 0;
+        phase27 = 0;
         string x = "3*" + userid + "*" + grpname;
         string crypted = "";
         CryptString(x, ref crypted);
