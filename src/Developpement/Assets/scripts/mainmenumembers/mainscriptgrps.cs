@@ -551,8 +551,12 @@ public class mainscriptgrps : MonoBehaviour {
 				reset();
 				phase1004=0;
 				String all;
-				all=answer1004.Substring(0,4);
-				pleasefill=10;
+				all="";
+				if(answer1004.Length>=4)
+					all=answer1004.Substring(0,4);
+				pleasefill=all=="*OKI"?10:0;
+				if(pleasefill==0)
+					loading.SetActive(false);
 				if(all=="*OKI")
 				{
 					String[] lines;
