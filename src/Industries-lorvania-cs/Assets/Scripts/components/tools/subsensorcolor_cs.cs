@@ -629,6 +629,7 @@ public class subsensorcolor : MonoBehaviour, IFunction
 
         for (i = 0; i < incontact.Count; i++)
         {
+            if (incontact[i] == null) continue;
             if (!defined)
             {
                 dist = distances[i];
