@@ -276,7 +276,7 @@ namespace AdvancedMergerToolkit
             {
                 List<MergerObjectInfo> mergerObjectsLeftOver = new List<MergerObjectInfo>(objects.Count);
 
-                materialObjectLink = mergedData.bakedMaterialsLink;
+                materialObjectLink = new List<MergerMaterialObjectsLink>(mergedData.bakedMaterialsLink);
                 Dictionary<Material, MergerMaterialObjectsLink> linkedMaterialInfo = new Dictionary<Material, MergerMaterialObjectsLink>();
 
                 foreach (MergerMaterialObjectsLink m in materialObjectLink)
