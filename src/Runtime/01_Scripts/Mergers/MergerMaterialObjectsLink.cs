@@ -92,10 +92,10 @@ namespace AdvancedMergerToolkit
 
                 return (
 
-                    halfCenterTile.x >= outOfBoundsUvsMin.x ||
-                    fullTile.x <= outOfBoundsUvsMax.x ||
+                    halfCenterTile.x >= outOfBoundsUvsMin.x &&
+                    fullTile.x <= outOfBoundsUvsMax.x &&
 
-                    halfCenterTile.y >= outOfBoundsUvsMin.y ||
+                    halfCenterTile.y >= outOfBoundsUvsMin.y &&
                     fullTile.y <= outOfBoundsUvsMax.y
                 );
             }
