@@ -284,7 +284,7 @@ namespace AdvancedMergerToolkit
 				else if (index == 0)
 				{
 					newLod.lodPercentage = lods[index].lodPercentage;
-					lods[index].lodPercentage = (lods[index].lodPercentage + lods[index + 1].lodPercentage) / 2;
+					lods[index].lodPercentage = (lods[index].lodPercentage + (index + 1 < lods.Count ? lods[index + 1].lodPercentage : 0f)) / 2;
 				}
 			}
 
@@ -546,7 +546,7 @@ namespace AdvancedMergerToolkit
 			{
 				if (mergeSkinnedMeshes && !skinnedMeshesGenerateDuplicate)
 				{
-					DestroyNonGeneratedSkinnedObjects(combined, true);
+					DestroyNonGeneratedSkinnedObjects(skinnedTargetSkeletonTransform, true);
 				}
 				else
 				{
