@@ -282,10 +282,18 @@ public class talsaromainmenu : MonoBehaviour
                     {
                         sceneeditorpanel.SetActive(true);
                     }
+                    else
+                    {
+                        sceneeditorpanel.SetActive(false);
+                    }
                     subusercanusedeviceeditor = tokens[3];
                     if (subusercanusedeviceeditor == "1")
                     {
                             deviceeditorpanel.SetActive(true);
+                    }
+                    else
+                    {
+                        deviceeditorpanel.SetActive(false);
                     }
                 }
             }
