@@ -132,7 +132,7 @@ namespace AdvancedMergerToolkit
                             {
                                 Vector3 min = childToMerged.MultiplyPoint(meshBounds.min);
                                 Vector3 max = childToMerged.MultiplyPoint(meshBounds.max);
-                                localBounds = new Bounds(min + (max - min) / 2, (max - min) / 2);
+                                localBounds = new Bounds(min + (max - min) / 2, (max - min));
                                 globalBounds = renderer.bounds;
                                 lastLodGroupIsSame = true;
                             }
@@ -173,7 +173,7 @@ namespace AdvancedMergerToolkit
                                     {
                                         Vector3 min = childToMerged.MultiplyPoint(meshBounds.min);
                                         Vector3 max = childToMerged.MultiplyPoint(meshBounds.max);
-                                        localBounds = new Bounds(min + (max - min) / 2, (max - min) / 2);
+                                        localBounds = new Bounds(min + (max - min) / 2, (max - min));
                                         globalBounds = r.bounds;
                                         lastLodGroupIsSame = true;
                                     }
