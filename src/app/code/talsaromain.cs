@@ -245,7 +245,7 @@ public partial class talsaromain : MonoBehaviour
 			// maitre -> envoi update vers clients
 			xyz.phase31 = 0;
 			
-			if (xyz.answer31.Length >= 5 && xyz.answer31.Substring(0,5) != "*OKI*")
+			if (xyz.answer31.Length < 5 || xyz.answer31.Substring(0,5) != "*OKI*")
 			{
 				Debug.Log ("remote client update failed");
 			}
@@ -471,7 +471,7 @@ public partial class talsaromain : MonoBehaviour
 						// maitre - update des infos des clients
 						xyz.phase30 = 0;
 						
-						if (xyz.answer30.Length >=5 && xyz.answer30.Substring(0,5) != "*OKI*")
+						if (xyz.answer30.Length < 5 || xyz.answer30.Substring(0,5) != "*OKI*")
 						{
 							Debug.Log ("remote master update failed");
 						}
