@@ -331,10 +331,10 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
+                                                texturearray[destptr++] = (byte)255;
                                                 texturearray[destptr++] = bmparray[srcptr + 2];
                                                 texturearray[destptr++] = bmparray[srcptr + 1];
                                                 texturearray[destptr++] = bmparray[srcptr + 0];
-                                                texturearray[destptr++] = (byte)255;
                                                 srcptr += 3;
                                             }
                                         }
@@ -346,10 +346,10 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
+                                                texturearray[destptr++] = (byte)255;
                                                 texturearray[destptr++] = bmparray[srcptr + 2];
                                                 texturearray[destptr++] = bmparray[srcptr + 1];
                                                 texturearray[destptr++] = bmparray[srcptr + 0];
-                                                texturearray[destptr++] = (byte)255;
                                                 srcptr += 3;
                                             }
                                         }
@@ -447,7 +447,7 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
-                                                texturearray[destptr++] = new Color32((byte)bmparray[srcptr + 3], (byte)bmparray[srcptr + 2], (byte)bmparray[srcptr + 1], (byte)bmparray[srcptr + 0]);
+                                                texturearray[destptr++] = new Color32((byte)bmparray[srcptr + 2], (byte)bmparray[srcptr + 1], (byte)bmparray[srcptr + 0], (byte)bmparray[srcptr + 3]);
                                                 srcptr += 4;
                                             }
                                         }
@@ -459,7 +459,7 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
-                                                texturearray[destptr++] = new Color32((byte)bmparray[srcptr + 3], (byte)bmparray[srcptr + 2], (byte)bmparray[srcptr + 1], (byte)bmparray[srcptr + 0]);
+                                                texturearray[destptr++] = new Color32((byte)bmparray[srcptr + 2], (byte)bmparray[srcptr + 1], (byte)bmparray[srcptr + 0], (byte)bmparray[srcptr + 3]);
                                                 srcptr += 4;
                                             }
                                         }
@@ -482,7 +482,7 @@ namespace RendaVel.Runtime
                     {
                         for (int j = 0; j < width; j++)
                         {
-                            var px = src.GetPixel(j, i);
+                            var px = src.GetPixel(j, flip ? i : height - 1 - i);
                             texturearray[destptr++] = new Color32(px.R, px.G, px.B, px.A);
                         }
                     }
@@ -583,7 +583,7 @@ namespace RendaVel.Runtime
                                         }
                                     }
                                 }
-                                complete = true;
+                                complete = width == dstWidth && height == dstHeitght;
                                 break;
                             case TextureFormat.ARGB32:
                                 if (width == dstWidth && height == dstHeitght)
@@ -597,6 +597,7 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
+                                                destptr++;
                                                 bmparray[srcptr + 2] = texturearray[destptr++];
                                                 bmparray[srcptr + 1] = texturearray[destptr++];
                                                 bmparray[srcptr + 0] = texturearray[destptr++];
@@ -611,6 +612,7 @@ namespace RendaVel.Runtime
                                             int srcptr = x * pixelsize + (y + i) * stride;
                                             for (int j = 0; j < width; j++)
                                             {
+                                                destptr++;
                                                 bmparray[srcptr + 2] = texturearray[destptr++];
                                                 bmparray[srcptr + 1] = texturearray[destptr++];
                                                 bmparray[srcptr + 0] = texturearray[destptr++];
@@ -619,7 +621,7 @@ namespace RendaVel.Runtime
                                         }
                                     }
                                 }
-                                complete = true;
+                                complete = width == dstWidth && height == dstHeitght;
                                 break;
                         }
                         break;
@@ -664,7 +666,7 @@ namespace RendaVel.Runtime
                                         }
                                     }
                                 }
-                                complete = true;
+                                complete = width == dstWidth && height == dstHeitght;
                                 break;
                         }
                         break;
@@ -695,10 +697,16 @@ namespace RendaVel.Runtime
                                 for (int j = 0; j < width; j++)
                                 {
                                     Color32 px = texturearray[srcptr1 + j];
+                                    if (pixelsize == 1)
+                                    {
+                                        bmparray[srcptr++] = px.a;
+                                        continue;
+                                    }
                                     bmparray[srcptr++] = px.b;
                                     bmparray[srcptr++] = px.g;
                                     bmparray[srcptr++] = px.r;
-                                    bmparray[srcptr++] = px.a;
+                                    if (pixelsize > 3)
+                                        bmparray[srcptr++] = px.a;
                                 }
                             }
                         }
@@ -711,10 +719,16 @@ namespace RendaVel.Runtime
                                 for (int j = 0; j < width; j++)
                                 {
                                     Color32 px = texturearray[srcptr1 + j];
+                                    if (pixelsize == 1)
+                                    {
+                                        bmparray[srcptr++] = px.a;
+                                        continue;
+                                    }
                                     bmparray[srcptr++] = px.b;
                                     bmparray[srcptr++] = px.g;
                                     bmparray[srcptr++] = px.r;
-                                    bmparray[srcptr++] = px.a;
+                                    if (pixelsize > 3)
+                                        bmparray[srcptr++] = px.a;
                                 }
                             }
                         }
