@@ -270,7 +270,7 @@ public partial class talsaromain : MonoBehaviour
             }
         }
         MonoSingleton<RLD.RTObjectSelection>.Get.SetSelectedObjects(objectSelectionDuplicationResult.DuplicateParents, false);
-        msubsystem component7 = objectSelectionDuplicationResult.DuplicateParents[0].GetComponent<msubsystem>();
+        msubsystem component7 = (objectSelectionDuplicationResult.DuplicateParents.Count > 0) ? objectSelectionDuplicationResult.DuplicateParents[0].GetComponent<msubsystem>() : null;
         if (component7)
         {
             component7.coldstart();
@@ -739,7 +739,7 @@ public partial class talsaromain : MonoBehaviour
         int i = 0;
         while (i < sddoptions.Count)
         {
-            if (sddoptions[i] == filename.text)
+            if (sddoptions[i] == filename.text || sddoptions[i].StartsWith(filename.text + "\t", StringComparison.Ordinal))
             {
                 break;
             }
