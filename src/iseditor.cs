@@ -481,8 +481,9 @@ static void setmode(int m){
 	}
 	
 	void closeedit(int validate){
+		int wasedit=editable;
 		editable=0;
-		if(validate==0){
+		if(validate==0 && wasedit==1){
 			if(editableitem<iscratch.iSis.Count && iscratch.iSis[editableitem].values.Count>editableitemvaluepos){
 				iscratch.iSis[editableitem].values[editableitemvaluepos]=iseditor.editsavevalue;
 				display.pleaseinvalidate++;
