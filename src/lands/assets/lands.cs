@@ -896,7 +896,9 @@ public class lands : MonoBehaviour {
             string s = fi[d].Name;
             for(int dd = 0; dd < _fieldstobesaved.Length; dd++)
              if(_fieldstobesaved[dd].fieldname.Equals(s, StringComparison.OrdinalIgnoreCase) && _fieldstobesaved[dd].type == fi[d].ReflectedType) {
-                    numprops++;
+                    if(fi[d].GetValue(C) != null && canbeserializedw(fi[d].FieldType, fi[d].Name)) {
+                        numprops++;
+                    }
                     break;
                 }
         }
@@ -904,7 +906,7 @@ public class lands : MonoBehaviour {
             string s = pi[d].Name;
             for(int dd = 0; dd < _fieldstobesaved.Length; dd++)
              if(_fieldstobesaved[dd].fieldname.Equals(s, StringComparison.OrdinalIgnoreCase) && _fieldstobesaved[dd].type == pi[d].ReflectedType) {
-                    if(canbeserializedw(pi[d].PropertyType, pi[d].Name)) {
+                    if(canbeserializedw(pi[d].PropertyType, pi[d].Name) && pi[d].GetValue(C) != null) {
                         numprops++;
                     }
                     break;
@@ -1062,6 +1064,8 @@ public class lands : MonoBehaviour {
                 }
                 if(dj2 == pi2.Length) {
                     Debug.LogError("deserialize error, can't find property: " + fieldstobesaved[index].fieldname);
+                    Type skiptype = null;
+                    vardeserialize(ref skiptype);
                     continue;
                 }
 
@@ -1170,8 +1174,9 @@ public class lands : MonoBehaviour {
             string componentname = (string) deserialize();
             Type typec = typefromstring(componentname);
             int numcomp = (int) deserialize();
+            Component[] existing = ret.GetComponents(typec);
             for(int x = 0; x < numcomp; x++) {
-                Component COMP = ret.GetComponent(typec);
+                Component COMP = x < existing.Length ? existing[x] : null;
 
                 if(COMP == null) {
                     COMP = ret.AddComponent(typec);
