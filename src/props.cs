@@ -152,8 +152,8 @@ public class props : MonoBehaviour
                                             Renderer re = currentprops[i].go.GetComponent<Renderer>();
                                             if (re == null)
                                             {
-                                                inrefresh--; //risky but simple and always used before going out of the calling function
-                                                return;
+                                                currentprops[i].go.transform.rotation = qbad;
+                                                break;
                                             }
                                             v = re.bounds.size;
                                             currentprops[i].go.transform.rotation = qbad;
@@ -248,8 +248,8 @@ public class props : MonoBehaviour
                                                 Renderer re = currentprops[i].go.GetComponent<Renderer>();
                                                 if (re == null)
                                                 {
-                                                    inrefresh--; //risky but simple and always used before going out of the calling function
-                                                    return;
+                                                    currentprops[i].go.transform.rotation = qbad;
+                                                    break;
                                                 }
                                                 v = re.bounds.size;
                                                 currentprops[i].go.transform.rotation = qbad;
@@ -588,6 +588,7 @@ public class props : MonoBehaviour
                                         case "Vector3":
                                             {                                                                                           
                                                 Vector3 v;
+                                                if (needrot && rend == null) break;
                                                 if (needrot)
                                                 {//can't use rotation while working with non zero rotation, boo
                                                     Quaternion orot = currentprops[prop].go.transform.rotation;
@@ -743,6 +744,7 @@ public class props : MonoBehaviour
                                             case "Vector3":
                                                 {
                                                     Vector3 v;
+                                                    if (needrot && rend == null) break;
                                                     if (needrot)
                                                     {//can't use rotation while working with non zero rotation, boo
                                                         Quaternion orot = currentprops[prop].go.transform.rotation;
