@@ -142,7 +142,7 @@ public static partial class scenebuilders
 
 	static Sprite sprite(string name)
 	{
-		Sprite s = Sprite.Create(null, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+		Sprite s = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
 		s.name = name;
 		return s;
 	}
