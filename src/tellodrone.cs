@@ -293,6 +293,10 @@ public class tellodrone : MonoBehaviour, IFunction
 			float v2=(float)this.INTER.computevalue(ref piS,(uint)count,5);
 			int mtoused=piS._iSis[count].pccvalues[7];
 			DM.navigatetomp(mtoused,v0/10,v1/10,v2/10);
+			if(next!=-1)tobeactivated=next;
+			iscratch._iSi iSi10=piS._iSis[count];
+			INTER.setstat(ref iSi10.stat,0);
+			piS._iSis[count]=iSi10;
 			break;
 		}
 	}
