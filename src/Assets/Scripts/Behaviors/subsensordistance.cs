@@ -320,6 +320,7 @@ public class subsensordistance : MonoBehaviour, PythonSharp.Language.IFunction
         dist = 1e13f;
         for (i = 0; i < incontact.Count; i++)
         {
+            if (incontact[i] == null) continue;
             if (found == false)
             {
                 dist = distances[i];
