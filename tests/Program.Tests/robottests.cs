@@ -377,6 +377,9 @@ public class robottests
 		Assert.Equal(0u, r.psensor.valcolg);
 		Assert.True(r.psensor.valir > 60);
 		Assert.Contains("tr text \"255/255\"", app.run("show"));
+		red.transform.position += new Vector3(0, 0, 0.475f);   // 5.75 cm, halfway between the marks 6.5 (20) and 5 (30)
+		Host.RunFrames(2);
+		Assert.InRange(r.psensor.valir, 24u, 26u);
 	}
 
 	// manager.select and the other manager functions pick the systems whose name starts with the given prefix
@@ -494,6 +497,18 @@ public class robottests
 			l.Add(b(own[i].id, iscratch.bt.regular, own[i].v, i + 2));
 		l.Add(b(0x07000001, iscratch.bt.regular, new[] { "", "10", "" }, -1));
 		return new iscratch._iS { _iSis = l, _iVis = new List<iscratch._iVi>() };
+	}
+
+	// Tello's block "go to the mission pad" hands on to the next block, as its other blocks do
+	[Fact]
+	public void tello_takes_off_after_its_go_to_the_mission_pad_block()
+	{
+		GameObject g = spawn("Tello");
+		dronemanage d = g.GetComponent<dronemanage>();
+		g.GetComponent<interpretor>().myiS = blocks((0xE00000Bu, new[] { "", "50", "", "50", "", "50", "", "m1", "" }),   // mission pad
+			(0xE000000u, new[] { "" }));                                                                                  // Décoller
+		app.run("click runsim");
+		Assert.True(realtime(() => d.fly_takeoff == 1));
 	}
 
 	// Job 1 to 4 by blocks: each robot's own blocks (ids from its getblockdef) run with the editor's run button
