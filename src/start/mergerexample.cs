@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using AdvancedMergerToolkit;
 
-// Issue 11's example: the host's part for the AdvancedMergerToolkit (nothing else in the program calls it).
+// An example: the host's part for the AdvancedMergerToolkit (nothing else in the program calls it).
 // A Merger with a few objects under its raw object, two LODs (the second merges the materials into an atlas),
 // the merge, then what came out. The helpers also serve the tests.
 public static class mergerexample

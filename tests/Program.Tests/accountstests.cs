@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Scenes 2, 5, 6, 7 (issue 3): main menu, setup and sharing, sub-users, groups
+// Scenes 2, 5, 6, 7: main menu, setup and sharing, sub-users, groups
 public class accountstests
 {
     // Signed in (app.signedin) as a user of our own, so that each test has its own rows on the server
@@ -70,7 +70,7 @@ public class accountstests
         return ok;
     }
 
-    // ---- job 1: main menu ----
+    // ---- main menu ----
     [Fact]
     public void the_menu_shows_the_licence_and_its_end_date()
     {
@@ -181,7 +181,7 @@ public class accountstests
         Assert.Equal(1, scene);
     }
 
-    // ---- job 2: setup ----
+    // ---- setup ----
     [Fact]
     public void setup_opens_users_groups_and_home()
     {
@@ -279,7 +279,7 @@ public class accountstests
         Assert.Contains("alice", server("T*61", serverhost.Start(folder)));
     }
 
-    // ---- job 3: sub-users ----
+    // ---- sub-users ----
     [Fact]
     public void sub_users_are_added_edited_and_deleted()
     {
@@ -407,7 +407,7 @@ public class accountstests
         Assert.Equal(3, scene);
     }
 
-    // ---- job 4: groups ----
+    // ---- groups ----
     static mainscriptgrps grps => UnityEngine.Object.FindObjectOfType<mainscriptgrps>();
     static bool grplisted() => app.until(() => grps.GOS != null && GameObject.Find("Canvas/loading") == null);
 

@@ -32,7 +32,7 @@ static class programeditor
 	}
 }
 
-// Issue 6: block programs edited with the mouse in the block editor, saved and loaded with the object, run on the mBot
+// Block programs edited with the mouse in the block editor, saved and loaded with the object, run on the mBot
 public class blockstests
 {
 

@@ -5,7 +5,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: the device editor (scene 4, Premium) and custom devices in the scene editor
+// The device editor (scene 4, Premium) and custom devices in the scene editor
 public class devicetests
 {
     static talsarodeviceeditor ed => Object.FindObjectOfType<talsarodeviceeditor>();
@@ -41,7 +41,7 @@ public class devicetests
     static readonly string[] all = { "basicwheel", "basicrotation", "ledrgb", "ledonecolor", "sensordistance", "sensorline", "sensorcolor", "sensorproximity", "basicsphere" };
 
     [Fact]
-    public void job1_a_device_is_built_from_the_library_and_the_tree_shows_its_parts()
+    public void a_device_is_built_from_the_library_and_the_tree_shows_its_parts()
     {
         GameObject b = body();
         foreach (string p in all)
@@ -63,7 +63,7 @@ public class devicetests
     }
 
     [Fact]
-    public void job2_the_inspector_edits_a_parts_properties()
+    public void the_inspector_edits_a_parts_properties()
     {
         GameObject b = body();
         GameObject w = add(b, "basicwheel");
@@ -143,7 +143,7 @@ public class devicetests
     }
 
     [Fact]
-    public void job3_a_vignette_and_a_geometry_are_loaded_from_files()
+    public void a_vignette_and_a_geometry_are_loaded_from_files()
     {
         GameObject b = body();
         select(b);
@@ -164,7 +164,7 @@ public class devicetests
     }
 
     [Fact]
-    public void job4_normalize_duplicate_merge_delete_clear_and_fit_to_view()
+    public void normalize_duplicate_merge_delete_clear_and_fit_to_view()
     {
         GameObject b = body();
         GameObject w = add(b, "basicwheel");
@@ -211,7 +211,7 @@ public class devicetests
     }
 
     [Fact]
-    public void job5_the_device_simulates_in_the_editor_and_stop_restores_it()
+    public void the_device_simulates_in_the_editor_and_stop_restores_it()
     {
         GameObject b = body();
         GameObject w = add(b, "basicwheel");
@@ -273,7 +273,7 @@ public class devicetests
         && (Object)typeof(talsarodeviceeditor).GetField("msg", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ed) == null);
 
     [Fact]
-    public void job6_a_device_is_saved_listed_loaded_and_deleted_on_the_server()
+    public void a_device_is_saved_listed_loaded_and_deleted_on_the_server()
     {
         GameObject b = body();
         select(add(b, "basicwheel"));
@@ -325,7 +325,7 @@ public class devicetests
     static readonly System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 
     [Fact]
-    public void job7_the_custom_device_is_in_the_scene_editors_library_spawns_and_answers_programs()
+    public void the_custom_device_is_in_the_scene_editors_library_spawns_and_answers_programs()
     {
         GameObject b = body();
         GameObject w = add(b, "basicwheel");

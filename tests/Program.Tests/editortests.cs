@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Scene 3, the scene editor (issue 4): behind the licence check, a Standard status
+// Scene 3, the scene editor: behind the licence check, a Standard status
 public class editortests
 {
     static talsaromain T => UnityEngine.Object.FindObjectOfType<talsaromain>();
@@ -125,7 +125,7 @@ public class editortests
     static string field(string row, string axis) => app.run("show").Split('\n').First(l => l.StartsWith(tb + "tab0/" + row + "/" + axis + " "));
 
     [Fact]
-    public void job1_the_gizmo_that_is_on_drags_the_selection_and_the_inspector_follows()
+    public void the_gizmo_that_is_on_drags_the_selection_and_the_inspector_follows()
     {
         open();
         msystem m = add("cube");
@@ -154,7 +154,7 @@ public class editortests
     }
 
     [Fact]
-    public void job2_the_editors_toolboxes_go_with_their_editors()
+    public void the_editors_toolboxes_go_with_their_editors()
     {
         programeditor.open(2);
         Host.RunFrames(12);
@@ -180,7 +180,7 @@ public class editortests
     }
 
     [Fact]
-    public void job3_the_program_controls_show_only_for_a_programmable_object()
+    public void the_program_controls_show_only_for_a_programmable_object()
     {
         open();
         select(add("cube"));
@@ -195,7 +195,7 @@ public class editortests
     }
 
     [Fact]
-    public void job4_the_toolbox_is_out_of_use_while_an_editor_is_open()
+    public void the_toolbox_is_out_of_use_while_an_editor_is_open()
     {
         GameObject g = openblocks();
         Assert.DoesNotContain("toolbox/deleteobject", app.run("show"));
@@ -208,7 +208,7 @@ public class editortests
     }
 
     [Fact]
-    public void job5_one_unit_stays_on()
+    public void one_unit_stays_on()
     {
         open();
         app.run("click selectm");
@@ -221,7 +221,7 @@ public class editortests
     }
 
     [Fact]
-    public void job7_a_device_saved_in_the_device_editor_is_added_from_the_scene_editors_library()
+    public void a_device_saved_in_the_device_editor_is_added_from_the_scene_editors_library()
     {
         app.signedin("2");
         app.load(4);
@@ -252,7 +252,7 @@ public class editortests
     }
 
     [Fact]
-    public void job9_nothing_stray_on_the_screens()
+    public void nothing_stray_on_the_screens()
     {
         open();
         Assert.Single(UnityEngine.Object.FindObjectsOfType<keystats>());
@@ -264,7 +264,7 @@ public class editortests
         }
     }
 
-    // Issue 22: the floor under the ground (for the physics) has nothing drawn; a click on it clears the selection
+    // The floor under the ground (for the physics) has nothing drawn; a click on it clears the selection
     [Fact]
     public void a_click_on_the_ground_clears_the_selection_and_the_view_stays()
     {

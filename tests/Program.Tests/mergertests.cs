@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using Xunit;
 
-// AdvancedMergerToolkit (issue 11): one test per job, with the example's helpers (src/start/mergerexample.cs)
+// AdvancedMergerToolkit, tested with the example's helpers (src/start/mergerexample.cs)
 public class mergertests
 {
     static readonly Material red = mergerexample.material("red", Color.red), green = mergerexample.material("green", Color.green);

@@ -4,7 +4,7 @@ using RendaVel.Runtime.Drawing;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: RendaVel's UnityHelper (internal to the program, reached by reflection) copies pixels between Bitmap and Texture2D
+// RendaVel's UnityHelper (internal to the program, reached by reflection) copies pixels between Bitmap and Texture2D
 public class misctests
 {
 	static object call(string name, params object[] args)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 16: plain physics in the stand-in: bodies fall and rest on the floor, wheels roll their robot, a drone's motors lift it
+// Plain physics in the stand-in: bodies fall and rest on the floor, wheels roll their robot, a drone's motors lift it
 public class physicstests
 {
 	const string tb = "Canvas/panelobject/objecttoolbox/";
@@ -28,7 +28,7 @@ public class physicstests
 	}
 
 	[Fact]
-	public void job1_a_raised_cube_falls_and_rests_on_the_floor_and_reset_puts_it_back()
+	public void a_raised_cube_falls_and_rests_on_the_floor_and_reset_puts_it_back()
 	{
 		editor();
 		GameObject c = add("cube", "y", "0.3");
@@ -45,7 +45,7 @@ public class physicstests
 
 	// 100%: 200°/s on wheels of radius 0.3, 1.05 units (10.5 cm) a second; 1.3 between the wheels
 	[Fact]
-	public void job2_an_mbot_drives_by_hand_turns_from_python_and_drives_to_a_cube_from_blocks()
+	public void an_mbot_drives_by_hand_turns_from_python_and_drives_to_a_cube_from_blocks()
 	{
 		editor();
 		add("cube", "z", "0.5");
@@ -120,7 +120,7 @@ public class physicstests
 	}
 
 	[Fact]
-	public void job3_dash_angel_and_demon_and_a_custom_device_drive_forward_from_their_programs()
+	public void dash_angel_and_demon_and_a_custom_device_drive_forward_from_their_programs()
 	{
 		car("car16");
 		editor();
@@ -147,7 +147,7 @@ public class physicstests
 
 	// Tello's altitude 1 m is 10 units above its resting level; it starts 1 m to the left of the manager's zone, where it lands
 	[Fact]
-	public void job4_tello_takes_off_turns_moves_and_lands_in_the_managers_zone()
+	public void tello_takes_off_turns_moves_and_lands_in_the_managers_zone()
 	{
 		editor();
 		GameObject g = add("Tello", "x", "-1");

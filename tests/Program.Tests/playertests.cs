@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Scene 3's player (issue 9): player mode, and multi-user sessions against the stand-in servers on loopback
+// Scene 3's player: player mode, and multi-user sessions against the stand-in servers on loopback
 public class playertests : IDisposable
 {
     // Leaves the statics as the player's quit would (seteditmode, donewscene), for the tests after these
@@ -93,7 +93,7 @@ public class playertests : IDisposable
     }
 
     [Fact]
-    public void job8_the_manual_mode_shows_the_robots_controls()
+    public void the_manual_mode_shows_the_robots_controls()
     {
         open(0);
         msystem m = add("mBot");

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: Python programs written in the editor for the selected mBot and run on it (the PythonSharp adapter over IronPython)
+// Python programs written in the editor for the selected mBot and run on it (the PythonSharp adapter over IronPython)
 public class pythontests
 {
 	// The scene editor, an mBot from the library selected, its Python editor opened (Programmer with "Python")
@@ -69,7 +69,7 @@ public class pythontests
 		Assert.True(app.until(() => console().Contains("no mbot module imported"), 100), console());
 	}
 
-	// Issue 18, job 7: a runtime error comes once in the console, without the stand-in's stack
+	// A runtime error comes once in the console, without the stand-in's stack
 	[Fact]
 	public void a_runtime_error_is_printed_once()
 	{

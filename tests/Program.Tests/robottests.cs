@@ -4,7 +4,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 8 (and issue 6's mBot): the robots of the editor's library (scene 3), spawned, selected, run and driven by hand
+// The robots of the editor's library (scene 3), spawned, selected, run and driven by hand
 // through their ios panel; the rules they rest on (a PID's output, the drone's forces on takeoff and landing).
 public class robottests
 {
@@ -305,7 +305,7 @@ public class robottests
 		Assert.Contains("textnedistance text \"" + r.sne.distance + " cm\"", app.run("show"));
 	}
 
-	// Issue 18, job 1: the speeds that Codey Rocky writes into values reach its wheels: its sliders and its program drive it
+	// The speeds that Codey Rocky writes into values reach its wheels: its sliders and its program drive it
 	[Fact]
 	public void codey_rocky_drives_by_hand_and_from_its_program()
 	{
@@ -323,7 +323,7 @@ public class robottests
 		Assert.True(Quaternion.Angle(g.transform.rotation, Quaternion.identity) > 10);
 	}
 
-	// Issue 18, job 2: the sensor-rotation radial slider turns the sensor cylinder (348° at 0, 180° less at 100)
+	// The sensor-rotation radial slider turns the sensor cylinder (348° at 0, 180° less at 100)
 	[Fact]
 	public void codey_rocky_turns_its_sensors_with_the_radial_slider()
 	{
@@ -333,7 +333,7 @@ public class robottests
 		Assert.InRange(Quaternion.Angle(cyl.localRotation, Quaternion.Euler(258, 0, 0)), 0, 0.1f);
 	}
 
-	// Issue 18, job 3: Angel and Demon reads another Angel and Demon ahead and a cube behind it, drives straight on equal
+	// Angel and Demon reads another Angel and Demon ahead and a cube behind it, drives straight on equal
 	// motors, and its catapult throws forward
 	[Fact]
 	public void angel_and_demon_sees_an_enemy_and_a_cube_drives_straight_and_throws_forward()
@@ -511,7 +511,7 @@ public class robottests
 		Assert.True(realtime(() => d.fly_takeoff == 1));
 	}
 
-	// Job 1 to 4 by blocks: each robot's own blocks (ids from its getblockdef) run with the editor's run button
+	// By blocks: each robot's own blocks (ids from its getblockdef) run with the editor's run button
 	[Fact]
 	public void codey_dash_tello_and_angel_and_demon_run_their_own_blocks()
 	{
@@ -553,7 +553,7 @@ public class robottests
 		Assert.True(realtime(() => a.projectilesparents.transform.childCount == 1));
 	}
 
-	// Job 5: a manager's Python program starts, selects, hides and counts systems by name prefix, reads a property,
+	// A manager's Python program starts, selects, hides and counts systems by name prefix, reads a property,
 	// counts what entered its zone (contactmanager) and keeps the challenge's steps (challengehandle)
 	[Fact]
 	public void the_manager_runs_a_challenge_over_the_systems_of_the_scene()
@@ -595,7 +595,7 @@ public class robottests
 		Assert.True(tx.GetComponent<text3d>().TM.gameObject.activeSelf);
 	}
 
-	// Issue 18, job 6: the challenge shows its steps, its end and its loss with the abort message in a message panel
+	// The challenge shows its steps, its end and its loss with the abort message in a message panel
 	[Fact]
 	public void the_challenge_shows_its_state_on_the_screen()
 	{
@@ -613,7 +613,7 @@ public class robottests
 		Assert.DoesNotContain("terminé", s);
 	}
 
-	// Issue 18, job 4: an mBot driven across the finishing line knocks its cards over and is counted by the line's
+	// An mBot driven across the finishing line knocks its cards over and is counted by the line's
 	// contact manager (a manager's program ends its challenge on it); reset stands the cards again
 	[Fact]
 	public void a_robot_crossing_the_finishing_line_is_counted_and_reset_stands_the_cards_again()
@@ -651,7 +651,7 @@ public class robottests
 		Assert.Equal(q, f.cards[1].transform.rotation);
 	}
 
-	// Job 7: the five robots with their extension data (Codey's sensor angle, the mBot's colour) and programs, in a scene
+	// The five robots with their extension data (Codey's sensor angle, the mBot's colour) and programs, in a scene
 	// saved and loaded again, then cloned
 	[Fact]
 	public void the_robots_come_back_from_a_saved_scene_and_are_cloned_with_their_data()

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Scene 3 (issue 5): saving, loading and deleting scenes, programs and solutions through the server stand-in
+// Scene 3: saving, loading and deleting scenes, programs and solutions through the server stand-in
 public class savingtests
 {
     static talsaromain t => UnityEngine.Object.FindObjectOfType<talsaromain>();
@@ -204,7 +204,7 @@ public class savingtests
         Assert.Equal(sol, x.data24);
     }
 
-    // ---- job 1: save the scene ----
+    // ---- save the scene ----
     [Fact]
     public void a_scene_is_saved_through_the_cloud_file_browser()
     {
@@ -220,7 +220,7 @@ public class savingtests
     }
 
     [Fact]
-    public void job6_the_messages_say_what_happened()
+    public void the_messages_say_what_happened()
     {
         editor("517");
         spawn<cube>(new Vector3(1, 0, 0));
@@ -271,7 +271,7 @@ public class savingtests
         finally { serverhost.MaxScenes = int.MaxValue; }
     }
 
-    // ---- job 2: load a scene (the round trip) ----
+    // ---- load a scene (the round trip) ----
     [Fact]
     public void a_scene_saved_and_loaded_again_comes_back_the_same()
     {
@@ -328,7 +328,7 @@ public class savingtests
         Assert.Empty(systems());
     }
 
-    // ---- job 3: delete a scene ----
+    // ---- delete a scene ----
     [Fact]
     public void a_scene_is_deleted_from_the_file_browser()
     {
@@ -356,7 +356,7 @@ public class savingtests
         server("D*modele513*0"); // global scenes are listed to every user: leave none to the other tests
     }
 
-    // ---- job 4: the selected object's program ----
+    // ---- the selected object's program ----
     [Fact]
     public void a_program_saved_and_loaded_again_is_the_same()
     {
@@ -390,7 +390,7 @@ public class savingtests
         Assert.True(app.until(() => !progs("508", dev).Contains("vieux")));
     }
 
-    // ---- job 5: the panels' own path (filemode), scenes and programs ----
+    // ---- the panels' own path (filemode), scenes and programs ----
     [Fact]
     public void the_save_and_load_panels_save_overwrite_load_and_delete()
     {
@@ -482,7 +482,7 @@ public class savingtests
         app.run("click loadcancel");
     }
 
-    // ---- job 6: a pupil's solution ----
+    // ---- a pupil's solution ----
     [Fact]
     public void a_pupils_solution_is_saved_and_opened_again_by_the_teacher()
     {

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using UnityEngine;
 using Xunit;
 
-// Scenes 0 and 1 (issue 2): language, start, login refused by the licence check, login options
+// Scenes 0 and 1: language, start, login refused by the licence check, login options
 public class starttests
 {
     [Fact]
