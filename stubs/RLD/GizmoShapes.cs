@@ -1,4 +1,4 @@
-// Stand-in for the parts of RLD (modified fork) that the three gizmo border controllers in src/TorvaLix use: their controller
+// Stand-in for the parts of RLD (modified fork) that the three gizmo border controllers in src/RLD use: their controller
 // interfaces and data, a handle's shape visibility, and the 3D box and quad shapes with their maths (nothing is drawn).
 using System.Collections.Generic;
 using UnityEngine;
