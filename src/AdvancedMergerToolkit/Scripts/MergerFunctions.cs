@@ -246,10 +246,10 @@ namespace AdvancedMergerToolkit
 		{
 			if (lodGroup != null && lodGroup.lodCount > 0)
 			{
-				var meow = obj.GetComponent<MergerObject>();
+				var mergerObject = obj.GetComponent<MergerObject>();
 
 				// Don't Add Level If Don't Include After Last Lod & Odbject Has Less Than lodLevel Lods
-				if (meow != null && meow.dontIncludeAfterLastLod && lodGroup.lodCount <= minimumLodLevel)
+				if (mergerObject != null && mergerObject.dontIncludeAfterLastLod && lodGroup.lodCount <= minimumLodLevel)
 					return false;
 
 				return true;
