@@ -464,7 +464,7 @@ public class dashanddot : MonoBehaviour,IFunction
 					sce.value=(float)ge/7.0f;
 					sce.enabled=false;
 					sch.enabled=true;
-					sch.value=1-(0.5f-(float)gah/180.0f);
+					sch.value=1-(0.5f-gah/180.0f);
 					sch.enabled=false;
 				}
 			}

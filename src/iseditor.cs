@@ -1594,7 +1594,7 @@ painting:
 						addavariable.SetActive(true);
 					}
 					if(iUis[curselectedui].id>4096){
-						editvariablename.text=INTER.myiS._iVis[(int)iUis[curselectedui].id-4096-1].name;
+						editvariablename.text=INTER.myiS._iVis[iUis[curselectedui].id-4096-1].name;
 						oldvariablename.text=editvariablename.text;
 						editavariableokbutton.SetActive(false);
 						editavariable.SetActive(true);

@@ -103,7 +103,7 @@ public class subledonecolor : MonoBehaviour, IFunction
             if(next!=-1) tobeactivated=next;
             stat=true;
             iscratch._iSi _iSi=piS._iSis[count];
-            INTER.setstat(ref _iSi.stat,(int)0);
+            INTER.setstat(ref _iSi.stat,0);
             piS._iSis[count]=_iSi;
         }
         if(id==(scratchblockid+1))
@@ -111,7 +111,7 @@ public class subledonecolor : MonoBehaviour, IFunction
             if(next!=-1) tobeactivated=next;
             stat=false;
             iscratch._iSi _iSi=piS._iSis[count];
-            INTER.setstat(ref _iSi.stat,(int)0);
+            INTER.setstat(ref _iSi.stat,0);
             piS._iSis[count]=_iSi;
         }
     }

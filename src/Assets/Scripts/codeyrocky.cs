@@ -255,7 +255,7 @@ public class codeyrocky : MonoBehaviour,IFunction
                 {
                     displaystr = ((int)arguments[0]).ToString();
                 }
-                else displaystr = (string)(arguments[0].ToString());
+                else displaystr = arguments[0].ToString();
 
                 waitdisplaystrdone=0;
                 break;

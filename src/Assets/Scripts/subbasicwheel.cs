@@ -407,7 +407,7 @@ HingeJoint rb=GetComponent<HingeJoint>();
 
   if(rb)
   {
-    if(!(maxspeed==0)) scm.value=1-(0.5f-(float)rb.motor.targetVelocity/(maxspeed*2));
+    if(!(maxspeed==0)) scm.value=1-(0.5f-rb.motor.targetVelocity/(maxspeed*2));
   }
   scm.enabled=false;
 }

@@ -673,7 +673,7 @@ public class mbot:MonoBehaviour,IFunction
 	
 	public bool save(ref byte[]buff)
 	{
-		talsaromain.push(ref buff,(int)(4)); //version
+		talsaromain.push(ref buff,4); //version
 		Color32 c=getbodycolor();
 		talsaromain.push(ref buff,c);
 		

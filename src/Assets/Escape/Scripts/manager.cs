@@ -250,7 +250,7 @@ public class manager : MonoBehaviour, IFunction
                 v = (double)getobjectsthathaveacollision(INTER.computestrvalue(ref piS, pos, 1),INTER.computestrvalue(ref piS,pos,3));
                 break;
             case (uint)defs.ids.MANAGER_GET_SYSTEM_PROPERTY:
-                v =(double)getobjectsproperty(INTER.computestrvalue(ref piS, pos, 3),(int)piS._iSis[(int)pos].pccvalues[1]);
+                v =getobjectsproperty(INTER.computestrvalue(ref piS, pos, 3),piS._iSis[(int)pos].pccvalues[1]);
                 break;
         }
     }
@@ -346,7 +346,7 @@ public class manager : MonoBehaviour, IFunction
     {
         if (importloaded[0]==0)
         {
-            throw new TypeError((string)("no manager module imported"));
+            throw new TypeError("no manager module imported");
         }
         switch (name)
         {
@@ -354,76 +354,76 @@ public class manager : MonoBehaviour, IFunction
             case "manager_abort":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.abort expect 1 argument"));
+                    throw new TypeError("manager.abort expect 1 argument");
                 }
                 challengehandle.abort((string)arguments[0]);
                 break;
             case "manager_setstepnumbers":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.setstepnumbers expect 1 argument"));
+                    throw new TypeError("manager.setstepnumbers expect 1 argument");
                 }
                 challengehandle.initialize((int)arguments[0]);
                 break;
             case "manager_endstep":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.endstep expect 1 argument"));
+                    throw new TypeError("manager.endstep expect 1 argument");
                 }
                 challengehandle.endstep((int)arguments[0]-1);
                 break;
             case "manager_startedsystems":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.startedsystems expect 1 argument"));
+                    throw new TypeError("manager.startedsystems expect 1 argument");
                 }
-                return getstartedobjects((string)arguments[0].ToString());
+                return getstartedobjects(arguments[0].ToString());
             case "manager_numberofobjectscomeintocontact":
                 if (arguments == null || arguments.Count != 2 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.numberofobjectscomeintocontact expect 2 arguments"));
+                    throw new TypeError("manager.numberofobjectscomeintocontact expect 2 arguments");
                 }
                 return getobjectsthathaveacollision(arguments[0].ToString(), arguments[1].ToString());
             case "manager_systemproperty":
                 if (arguments == null || arguments.Count != 2 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.numberofobjectscomeintocontact expect 2 arguments"));
+                    throw new TypeError("manager.numberofobjectscomeintocontact expect 2 arguments");
                 }
                 return getobjectsproperty(arguments[1].ToString(),(int)arguments[0]);
             case "manager_startsystems":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.startsystems expect 1 argument"));
+                    throw new TypeError("manager.startsystems expect 1 argument");
                 }
-                setsystemsmode((string)arguments[0].ToString(),true);
+                setsystemsmode(arguments[0].ToString(),true);
                 break;
             case "manager_stopsystems":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.stopsystems expect 1 argument"));
+                    throw new TypeError("manager.stopsystems expect 1 argument");
                 }
-                setsystemsmode((string)arguments[0].ToString(), false);
+                setsystemsmode(arguments[0].ToString(), false);
                 break;
             case "manager_selectsystems":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.selectsystems expect 1 argument"));
+                    throw new TypeError("manager.selectsystems expect 1 argument");
                 }
-                selectsystems((string)arguments[0].ToString());
+                selectsystems(arguments[0].ToString());
                 break;
             case "manager_showsystems":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.showsystems expect 1 argument"));
+                    throw new TypeError("manager.showsystems expect 1 argument");
                 }
-                showsystems((string)arguments[0].ToString(), true);
+                showsystems(arguments[0].ToString(), true);
                 break;
             case "manager_hidesystems":
                 if (arguments == null || arguments.Count != 1 || namedArguments != null && namedArguments.Count != 0)
                 {
-                    throw new TypeError((string)("manager.hidesystems expect 1 argument"));
+                    throw new TypeError("manager.hidesystems expect 1 argument");
                 }
-                showsystems((string)arguments[0].ToString(), false);
+                showsystems(arguments[0].ToString(), false);
                 break;
         }
         return null;

@@ -326,7 +326,7 @@ public class display: MonoBehaviour {
 		for (int i = 0; i < iSis[(int)pos].valuesblock.Count; i++) {
 			int v = iSis[(int)pos].valuesblock[i];
 			if (v == -1) continue;
-			uint p = (uint)(1 + computemaxdeepvalue((uint)v, ref iSis));
+			uint p = 1 + computemaxdeepvalue((uint)v, ref iSis);
 			max = System.Math.Max(max, p);
 		}
 		return max;
@@ -594,7 +594,7 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, 15, -15);
 
 			addpart(0, 0, 0, (float)(nxcx - 35 - 30), 0);
-			addpart(0, 0, 0, 0, (float)(nxcy));
+			addpart(0, 0, 0, 0, nxcy);
 			addpart(0, 0, 0, -(nxcx - 35 - 30 - 30), 0);
 			addpart(0, 0, 0, -15, 15);
 			addpart(0, 0, 0, -35, 0);
@@ -612,7 +612,7 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, 35, 0);
 			addpart(0, 0, 0, 15, -15);
 			addpart(0, 0, 0, (float)(nxcx - 35 - 30 - 30), 0);
-			addpart(0, 0, 0, 0, (float)(nxcy));
+			addpart(0, 0, 0, 0, nxcy);
 			addpart(0, 0, 0, -(nxcx - 35 - 30), 0);
 			addpart(0, 0, 0, -15, 15);
 			addpart(0, 0, 0, -35, 0);
@@ -654,14 +654,14 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, 15, -15);
 
 			addpart(0, 0, 0, (float)(nxcx - 35 - 30), 0);
-			addpart(0, 0, 0, 0, (float)(nxcy));
+			addpart(0, 0, 0, 0, nxcy);
 			addpart(0, 0, 0, -(nxcx - 35 - 30 - 30), 0);
 			addpart(0, 0, 0, -15, 15);
 			addpart(0, 0, 0, -35, 0);
 			addpart(0, 0, 0, -15, -15);
 			addpart(0, 0, 0, -60, 0);
 			height_2 = (int)(nxcy + y1 + maxarea2);
-			width_2 = (int)(x1 + nxcx - 12);
+			width_2 = x1 + nxcx - 12;
 			getarea2y = (int)(nxcy) + y1;
 			addpart(0, 0, 0, 0, (float)(maxarea2));
 			addpart(0, 0, 0, 60, 0);
@@ -669,11 +669,11 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, 35, 0);
 			addpart(0, 0, 0, 15, -15);
 			addpart(0, 0, 0, (float)(nxcx - 35 - 30 - 30), 0);
-			addpart(0, 0, 0, 0, (float)(nxcy));
+			addpart(0, 0, 0, 0, nxcy);
 
 			if (type == 7) {
 				addpart(0, 0, 0, -nxcx - 60, 0);
-				addpart(0, 0, 0, 0, -((float)nxcy) / 2);
+				addpart(0, 0, 0, 0, -(nxcy) / 2);
 
 			} else {
 
@@ -683,7 +683,7 @@ public class display: MonoBehaviour {
 				addpart(0, 0, 0, -15, -15);
 				addpart(0, 0, 0, -60, 0);
 
-				addpart(0, 0, 0, 0, -((float)nxcy) / 2);
+				addpart(0, 0, 0, 0, -(nxcy) / 2);
 
 			}
 			P.Y = (float)y1;
@@ -739,7 +739,7 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, 15, -15);
 
 			addpart(0, 0, 0, (float)(nxcx - 35 - 30), 0);
-			addpart(0, 0, 0, 0, (float)(nxcy));
+			addpart(0, 0, 0, 0, nxcy);
 
 			addpart(0, 0, 0, -(nxcx - 35 - 30 - 30), 0);
 			addpart(0, 0, 0, -15, 15);
@@ -757,7 +757,7 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, 35, 0);
 			addpart(0, 0, 0, 15, -15);
 			addpart(0, 0, 0, (float)(nxcx - 35 - 30 - 30), 0);
-			addpart(0, 0, 0, 0, (float)(nxcy));
+			addpart(0, 0, 0, 0, nxcy);
 
 			addpart(0, 0, 0, -(nxcx - 35 - 30 - 30), 0);
 			addpart(0, 0, 0, -15, 15);
@@ -765,7 +765,7 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, -15, -15);
 
 			height_2 = (int)(nxcy + y1 + maxarea2);
-			width_2 = (int)(x1);
+			width_2 = x1;
 			getarea3y = (int)(nxcy * 2 + y1 + maxarea2);
 
 			addpart(0, 0, 0, -60, 0);
@@ -775,7 +775,7 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, 35, 0);
 			addpart(0, 0, 0, 15, -15);
 			addpart(0, 0, 0, (float)(nxcx - 35 - 30 - 30), 0);
-			addpart(0, 0, 0, 0, (float)(nxcy));
+			addpart(0, 0, 0, 0, nxcy);
 
 			addpart(0, 0, 0, -(nxcx - 35 - 30), 0);
 			addpart(0, 0, 0, -15, 15);
@@ -783,7 +783,7 @@ public class display: MonoBehaviour {
 			addpart(0, 0, 0, -15, -15);
 			addpart(0, 0, 0, -60, 0);
 
-			addpart(0, 0, 0, 0, -((float)nxcy) / 2);
+			addpart(0, 0, 0, 0, -(nxcy) / 2);
 			P.Y = (float)y1;
 
 
@@ -851,8 +851,8 @@ public class display: MonoBehaviour {
 				uint gcx = (uint)((float)cx * 0.2857);
 				uint cy = iSu[ii].height;
 				iscratch._iSu psu = iSu[ii];
-				psu.x = (uint)((uint)x1 + 10 + gcx / 2 + pcx);
-				psu.y = (uint)((uint)y1 + 10 + cy / 2);
+				psu.x = (uint)x1 + 10 + gcx / 2 + pcx;
+				psu.y = (uint)y1 + 10 + cy / 2;
 				iSu[ii] = psu;
 
 				float rx = x1 + 5;
@@ -916,8 +916,8 @@ public class display: MonoBehaviour {
 				uint cx = iSu[ii].width;
 				uint cy = iSu[ii].height;
 				iscratch._iSu psu = iSu[ii];
-				psu.x = (uint)((uint)x1 - 20 + cx / 2);
-				psu.y = (uint)((uint)y1 - 10 + cy / 2);
+				psu.x = (uint)x1 - 20 + cx / 2;
+				psu.y = (uint)y1 - 10 + cy / 2;
 
 				float rx = x1 + 5;
 				float ry = y1;
@@ -1095,7 +1095,7 @@ public class display: MonoBehaviour {
 		m_path = new GraphicsPath();
 		m_path.AddEllipse(x + 16, y + 40 - 10, 25, 25);
 		m_path.FillMode = FillMode.Alternate;
-		ge.Graphics.FillPath(Color.FromArgb(255, (byte)r0, (byte)g0, (byte)b0), m_path);
+		ge.Graphics.FillPath(Color.FromArgb(255, r0, g0, b0), m_path);
 
 
 

@@ -43,7 +43,7 @@ public class strip : MonoBehaviour
 
     public bool save(ref byte[] buff)
     {
-        talsaromain.push(ref buff, (int)4);
+        talsaromain.push(ref buff, 4);
         Color32 col = getbodycolor();
         talsaromain.push(ref buff, col);
         return true;
