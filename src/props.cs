@@ -38,8 +38,7 @@ public class props : MonoBehaviour
 
     string topos(float f)
     {
-        string s = (f /10.0f).ToString("0.0000", customCulture);
-        return s;
+        return (f /10.0f).ToString("0.0000", customCulture);
     }
     float frompos(string s)
     {
@@ -71,8 +70,7 @@ public class props : MonoBehaviour
     }
     string to(float f)
     {
-        string s = f.ToString("0.0000", customCulture);
-        return s;
+        return f.ToString("0.0000", customCulture);
     }
     //should be called when the inspector shapes change
     public void refresh()
