@@ -365,13 +365,13 @@ public class display: MonoBehaviour {
 		int height_2 = 0;
 		int width_2 = 0;
 		for (ii = 0; ii < iSu.Count; ii++) {
-			if (iSu[ii].type == 1) {
+			if (iSu[ii].type == iscratch.su.String) {
 				SizeF msize = measurestring(iSu[ii].str, font);
 				iscratch._iSu setsu = iSu[ii];
 				setsu.width = (uint)msize.Width;
 				iSu[ii] = setsu;
 				width += iSu[ii].width;
-			} else if (iSu[ii].type == 4) {
+			} else if (iSu[ii].type == iscratch.su.Bvalue) {
 				iscratch._iSu setsu = iSu[ii];
 				setsu.width = 70;
 				setsu.height = 50;
@@ -389,7 +389,7 @@ public class display: MonoBehaviour {
 				}
 				width += iSu[ii].width;
 
-			} else if (iSu[ii].type == 3) {
+			} else if (iSu[ii].type == iscratch.su.Value) {
 				iscratch._iSu setsu = iSu[ii];
 				setsu.width = 70;
 				setsu.height = 50;
@@ -844,7 +844,7 @@ public class display: MonoBehaviour {
 			P.Y += 7;
 		}
 		for (ii = 0; ii < iSu.Count; ii++) {
-			if (iSu[ii].type == 4) {
+			if (iSu[ii].type == iscratch.su.Bvalue) {
 
 				uint cx = iSu[ii].width;
 				uint pcx = (uint)((float)cx * 0.357);
@@ -908,7 +908,7 @@ public class display: MonoBehaviour {
 
 				}
 				x1 += (int)iSu[ii].width;
-			} else if (iSu[ii].type == 3) {
+			} else if (iSu[ii].type == iscratch.su.Value) {
 				RendaVel.Runtime.Drawing.Pen cpen = new RendaVel.Runtime.Drawing.Pen(RendaVel.Runtime.Drawing.Color.FromArgb(255, (0), (0), (0)), 1.0f);
 				RendaVel.Runtime.Drawing.Brush cbrush = RendaVel.Runtime.Drawing.Brushes.GetSolidBrush(RendaVel.Runtime.Drawing.Color.FromArgb(255, (255), (255), (255)));
 
@@ -995,7 +995,7 @@ public class display: MonoBehaviour {
 					}
 				}
 				x1 += (int)iSu[ii].width;
-			} else if (iSu[ii].type == 1) {
+			} else if (iSu[ii].type == iscratch.su.String) {
 				iscratch._iSu psu = iSu[ii];
 				psu.x = (uint)x1;
 				psu.y = (uint)P.Y;
@@ -1009,7 +1009,7 @@ public class display: MonoBehaviour {
 
 				}
 				x1 += (int)iSu[ii].width;
-			} else if (iSu[ii].type == 2) {
+			} else if (iSu[ii].type == iscratch.su.String2) {
 				iscratch._iSu psu = iSu[ii];
 				psu.x = (uint)width_2;
 				psu.y = (uint)height_2;
