@@ -684,7 +684,7 @@ static void setmode(int m){
 			j=start+1;
 		}
 		for(;i<j;i++){
-			if(level>0 || (INTER.myiS._iSis[i].before==-1 && INTER.myiS._iSis[i].valueof==-1 && INTER.myiS._iSis[i].type==1)){
+			if(level>0 || (INTER.myiS._iSis[i].before==-1 && INTER.myiS._iSis[i].valueof==-1 && INTER.myiS._iSis[i].type==iscratch.bt.starter)){
 				int u=i;
 				do{
 					if(s.Length>0){
@@ -699,7 +699,7 @@ static void setmode(int m){
 						s+="\n";
 						s+=topython(level+1,INTER.myiS._iSis[u].after2);
 					}
-					if(INTER.myiS._iSis[u].type==6){
+					if(INTER.myiS._iSis[u].type==iscratch.bt.ifelse){
 						s+="\n";
 						for(v=0;v<level;v++){
 							s+="\t";
@@ -1091,13 +1091,13 @@ static void setmode(int m){
 			curselectedpalettecat=-1;
 			curselectedui=-1;
 			if(dragingitem!=-1){
-				if(iscratch.iSis[dragingitem].type==3){
+				if(iscratch.iSis[dragingitem].type==iscratch.bt.value){
 					int j=iPisP.Count;
 					for(int i=0;i<j;i++){
 						uint index=iPisP[i].index;
 						int k=iPisP[i].iSus.Count;
 						for(int l=0;l<k;l++){
-							if(iPisP[i].iSus[l].type==3 && iPisP[i].iSus[l].options.Length==0
+							if(iPisP[i].iSus[l].type==iscratch.su.Value && iPisP[i].iSus[l].options.Length==0
 							&& INTER.myiS._iSis[(int)index].valuesblock.Count>l
 							&& INTER.myiS._iSis[(int)index].valuesblock[l]==-1
 							){
@@ -1117,13 +1117,13 @@ static void setmode(int m){
 						}
 					}
 				}
-				if(iscratch.iSis[dragingitem].type==4){
+				if(iscratch.iSis[dragingitem].type==iscratch.bt.bvalue){
 					int j=iPisP.Count;
 					for(int i=0;i<j;i++){
 						uint index=iPisP[i].index;
 						int k=iPisP[i].iSus.Count;
 						for(int l=0;l<k;l++){
-							if(iPisP[i].iSus[l].type==4 
+							if(iPisP[i].iSus[l].type==iscratch.su.Bvalue 
 							&& INTER.myiS._iSis[(int)index].valuesblock.Count>l
 							&& INTER.myiS._iSis[(int)index].valuesblock[l]==-1
 							){
@@ -1143,17 +1143,17 @@ static void setmode(int m){
 						}
 					}
 				}
-				if(   iscratch.iSis[dragingitem].type==2 
-				   || iscratch.iSis[dragingitem].type==5 
-				   || iscratch.iSis[dragingitem].type==6
-				   || iscratch.iSis[dragingitem].type==7
-				   || iscratch.iSis[dragingitem].type==8
+				if(   iscratch.iSis[dragingitem].type==iscratch.bt.regular 
+				   || iscratch.iSis[dragingitem].type==iscratch.bt.If 
+				   || iscratch.iSis[dragingitem].type==iscratch.bt.ifelse
+				   || iscratch.iSis[dragingitem].type==iscratch.bt.forever
+				   || iscratch.iSis[dragingitem].type==iscratch.bt.loop
 				){
 					Rectangle rect=display.screenrect;
 					int j=iPisP.Count;
 					for(int i=0;i<j;i++){
 						uint index=iPisP[i].index;
-						if(INTER.myiS._iSis[(int)index].type==6){
+						if(INTER.myiS._iSis[(int)index].type==iscratch.bt.ifelse){
 							if(INTER.myiS._iSis[(int)index].after3==-1){
 								{
 									int ix=iPisP[i].x;
@@ -1170,11 +1170,11 @@ static void setmode(int m){
 								}
 							}
 						}
-						if(   INTER.myiS._iSis[(int)index].type==1
-							|| INTER.myiS._iSis[(int)index].type==2
-							|| INTER.myiS._iSis[(int)index].type==8
-							|| INTER.myiS._iSis[(int)index].type==5
-							|| INTER.myiS._iSis[(int)index].type==6){
+						if(   INTER.myiS._iSis[(int)index].type==iscratch.bt.starter
+							|| INTER.myiS._iSis[(int)index].type==iscratch.bt.regular
+							|| INTER.myiS._iSis[(int)index].type==iscratch.bt.loop
+							|| INTER.myiS._iSis[(int)index].type==iscratch.bt.If
+							|| INTER.myiS._iSis[(int)index].type==iscratch.bt.ifelse){
 							if(INTER.myiS._iSis[(int)index].after==-1){
 								int ix=iPisP[i].x;
 								int iy=iPisP[i].y + iPisP[i].cy - 17;
@@ -1189,10 +1189,10 @@ static void setmode(int m){
 								}
 							}
 						}
-						if(   INTER.myiS._iSis[(int)index].type==5
-							|| INTER.myiS._iSis[(int)index].type==6
-							|| INTER.myiS._iSis[(int)index].type==7
-							|| INTER.myiS._iSis[(int)index].type==8){
+						if(   INTER.myiS._iSis[(int)index].type==iscratch.bt.If
+							|| INTER.myiS._iSis[(int)index].type==iscratch.bt.ifelse
+							|| INTER.myiS._iSis[(int)index].type==iscratch.bt.forever
+							|| INTER.myiS._iSis[(int)index].type==iscratch.bt.loop){
 							if(INTER.myiS._iSis[(int)index].after2==-1){
 								int ix=iPisP[i].x;
 								int iy=iPisP[i].area2y;
@@ -1219,7 +1219,7 @@ static void setmode(int m){
 			}
 			else if(movingitem!=-1){
 				
-				if(INTER.myiS._iSis[movingitem].type==3){
+				if(INTER.myiS._iSis[movingitem].type==iscratch.bt.value){
 					Rectangle rect=display.screenrect;
 					int j=iPisP.Count;
 					for(int i=0;i<j;i++){
@@ -1227,7 +1227,7 @@ static void setmode(int m){
 						if(movingitem!=index){
 						int k=iPisP[i].iSus.Count;
 						for(int l=0;l<k;l++){
-							if(iPisP[i].iSus[l].type==3 && iPisP[i].iSus[l].options.Length==0
+							if(iPisP[i].iSus[l].type==iscratch.su.Value && iPisP[i].iSus[l].options.Length==0
 							&& INTER.myiS._iSis[(int)index].valuesblock.Count>l
 							&& INTER.myiS._iSis[(int)index].valuesblock[l]==-1
 							){
@@ -1248,7 +1248,7 @@ static void setmode(int m){
 						}
 					}
 				}
-				if(INTER.myiS._iSis[movingitem].type==4){
+				if(INTER.myiS._iSis[movingitem].type==iscratch.bt.bvalue){
 					Rectangle rect=display.screenrect;
 					int j=iPisP.Count;
 					for(int i=0;i<j;i++){
@@ -1256,7 +1256,7 @@ static void setmode(int m){
 						if(movingitem!=index){
 						int k=iPisP[i].iSus.Count;
 						for(int l=0;l<k;l++){
-							if(iPisP[i].iSus[l].type==4 
+							if(iPisP[i].iSus[l].type==iscratch.su.Bvalue 
 							&& INTER.myiS._iSis[(int)index].valuesblock.Count>l
 							&& INTER.myiS._iSis[(int)index].valuesblock[l]==-1
 							){
@@ -1277,21 +1277,21 @@ static void setmode(int m){
 						}
 					}
 				}
-				if(   INTER.myiS._iSis[movingitem].type==2 
-					   || INTER.myiS._iSis[movingitem].type==5 
-					   || INTER.myiS._iSis[movingitem].type==6
-					   || INTER.myiS._iSis[movingitem].type==7
-					   || INTER.myiS._iSis[movingitem].type==8
+				if(   INTER.myiS._iSis[movingitem].type==iscratch.bt.regular 
+					   || INTER.myiS._iSis[movingitem].type==iscratch.bt.If 
+					   || INTER.myiS._iSis[movingitem].type==iscratch.bt.ifelse
+					   || INTER.myiS._iSis[movingitem].type==iscratch.bt.forever
+					   || INTER.myiS._iSis[movingitem].type==iscratch.bt.loop
 				){
 					int j=iPisP.Count;
 					for(int i=0;i<j;i++){
 						uint index=iPisP[i].index;
 						if(!issamefamily(movingitem,(int)index)){
-						if(		 INTER.myiS._iSis[(int)index].type==1
-							  || INTER.myiS._iSis[(int)index].type==2
-							  || INTER.myiS._iSis[(int)index].type==8
-							  || INTER.myiS._iSis[(int)index].type==5
-							  || INTER.myiS._iSis[(int)index].type==6){
+						if(		 INTER.myiS._iSis[(int)index].type==iscratch.bt.starter
+							  || INTER.myiS._iSis[(int)index].type==iscratch.bt.regular
+							  || INTER.myiS._iSis[(int)index].type==iscratch.bt.loop
+							  || INTER.myiS._iSis[(int)index].type==iscratch.bt.If
+							  || INTER.myiS._iSis[(int)index].type==iscratch.bt.ifelse){
 							if(INTER.myiS._iSis[(int)index].after==-1 || INTER.myiS._iSis[(int)index].after==movingitem){
 								int ix=iPisP[i].x + (int)(offsetscrollprogx/progscale);
 								int iy=iPisP[i].y + iPisP[i].cy - 17 + (int)(offsetscrollprogy/progscale);
@@ -1306,10 +1306,10 @@ static void setmode(int m){
 								}
 							}
 						}
-						if(		 INTER.myiS._iSis[(int)index].type==5
-							  || INTER.myiS._iSis[(int)index].type==6
-							  || INTER.myiS._iSis[(int)index].type==7
-							  || INTER.myiS._iSis[(int)index].type==8){
+						if(		 INTER.myiS._iSis[(int)index].type==iscratch.bt.If
+							  || INTER.myiS._iSis[(int)index].type==iscratch.bt.ifelse
+							  || INTER.myiS._iSis[(int)index].type==iscratch.bt.forever
+							  || INTER.myiS._iSis[(int)index].type==iscratch.bt.loop){
 							if(INTER.myiS._iSis[(int)index].after2==-1 || INTER.myiS._iSis[(int)index].after2==movingitem){
 								int ix=iPisP[i].x + (int)(offsetscrollprogx/progscale);
 								int iy=iPisP[i].area2y + (int)(offsetscrollprogy/progscale);
@@ -1324,7 +1324,7 @@ static void setmode(int m){
 								}
 							}
 						}
-						if(INTER.myiS._iSis[(int)index].type==6){
+						if(INTER.myiS._iSis[(int)index].type==iscratch.bt.ifelse){
 							if(INTER.myiS._iSis[(int)index].after3==-1 || INTER.myiS._iSis[(int)index].after3==movingitem){
 								int ix=iPisP[i].x + (int)(offsetscrollprogx/progscale);
 								int iy=iPisP[i].area3y + (int)(offsetscrollprogy/progscale);
@@ -1407,7 +1407,7 @@ static void setmode(int m){
 					int ey=piPis[i].iSus[k].edity;
 					int ecx=(int)piPis[i].iSus[k].editcx;
 					int ecy=(int)piPis[i].iSus[k].editcy;
-					if(piPis[i].iSus[k].type==3){
+					if(piPis[i].iSus[k].type==iscratch.su.Value){
 						if(x>=ex && x<=ex+ecx && y>=ey && y<=ey+ecy){
 							iseditor.editablex=(int)(ex*palettescale);
 							iseditor.editabley=(int)(ey*palettescale);
@@ -1461,7 +1461,7 @@ static void setmode(int m){
 							int ey=iPisP[i].iSus[k].edity;
 							int ecx=(int)iPisP[i].iSus[k].editcx;
 							int ecy=(int)iPisP[i].iSus[k].editcy;
-							if(iPisP[i].iSus[k].type==3 && INTER.myiS._iSis[idx].valuesblock.Count>k && INTER.myiS._iSis[idx].valuesblock[k]==-1){
+							if(iPisP[i].iSus[k].type==iscratch.su.Value && INTER.myiS._iSis[idx].valuesblock.Count>k && INTER.myiS._iSis[idx].valuesblock[k]==-1){
 								if(x+display.palw(r.Right)>=ex && x+display.palw(r.Right)<=ex+ecx && (y>=ey && y<=ey+ecy)){
 									editablex=(int)(ex*progscale);
 									editabley=(int)(ey*progscale);
