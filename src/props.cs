@@ -145,14 +145,13 @@ public class props : MonoBehaviour
                                         if (needrot)
                                         {
                                             //if we want the bounds, we are obliged to set rotation to zero and recalculate mesh bounds
-                                            Quaternion qbad = currentprops[i].go.transform.rotation;
-                                            currentprops[i].go.transform.rotation = new Quaternion();
                                             Renderer re = currentprops[i].go.GetComponent<Renderer>();
                                             if (re == null)
                                             {
-                                                currentprops[i].go.transform.rotation = qbad;
                                                 break;
                                             }
+                                            Quaternion qbad = currentprops[i].go.transform.rotation;
+                                            currentprops[i].go.transform.rotation = new Quaternion();
                                             v = re.bounds.size;
                                             currentprops[i].go.transform.rotation = qbad;
                                         }
@@ -241,14 +240,13 @@ public class props : MonoBehaviour
                                             if (needrot)
                                             {
                                                 //if we want the bounds, we are obliged to set rotation to zero and recalculate mesh bounds
-                                                Quaternion qbad = currentprops[i].go.transform.rotation;
-                                                currentprops[i].go.transform.rotation = new Quaternion();
                                                 Renderer re = currentprops[i].go.GetComponent<Renderer>();
                                                 if (re == null)
                                                 {
-                                                    currentprops[i].go.transform.rotation = qbad;
                                                     break;
                                                 }
+                                                Quaternion qbad = currentprops[i].go.transform.rotation;
+                                                currentprops[i].go.transform.rotation = new Quaternion();
                                                 v = re.bounds.size;
                                                 currentprops[i].go.transform.rotation = qbad;
                                             }
