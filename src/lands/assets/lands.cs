@@ -57,7 +57,12 @@ public class lands : MonoBehaviour {
   typeof(Vector2),
   typeof(MaterialGlobalIlluminationFlags),
   typeof(MeshCollider),
-  typeof(FixedJoint)
+  typeof(FixedJoint),
+  typeof(JointMotor),
+  typeof(JointSpring),
+  typeof(Matrix4x4),
+  typeof(BoneWeight),
+  typeof(subledonecolor)
 
  };
     static string[] sclass = new string[] { "midevice",
@@ -88,7 +93,12 @@ public class lands : MonoBehaviour {
    "UnityEngine.Vector2",
    "UnityEngine.MaterialGlobalIlluminationFlags",
    "UnityEngine.MeshCollider",
-   "UnityEngine.FixedJoint"
+   "UnityEngine.FixedJoint",
+   "UnityEngine.JointMotor",
+   "UnityEngine.JointSpring",
+   "UnityEngine.Matrix4x4",
+   "UnityEngine.BoneWeight",
+   "subledonecolor"
  };
 
     static lands.fieldtobesaved[] fieldstobesaved = new lands.fieldtobesaved[]{
@@ -143,6 +153,7 @@ public class lands : MonoBehaviour {
              return tclass[a];
             }
         Type T = Type.GetType(s);
+        if(Array.IndexOf(tclass, T) < 0) T = null;
         if(T == null) Debug.LogError("typefromstring error "+s);
         return T;
     }
