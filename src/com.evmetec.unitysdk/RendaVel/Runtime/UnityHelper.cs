@@ -753,7 +753,7 @@ namespace RendaVel.Runtime
                     ((IGraphics)g).DrawImage(b);
                 }
             }
-            if (!complete)
+            if (!complete && texture.format != TextureFormat.ARGB32)
             {
                 var tex = new Texture2D(texture.width, texture.height, ToTextureFormat(RendaVel.Runtime.Drawing.Imaging.PixelFormat.Format32bppArgb), false);
                 try
