@@ -473,14 +473,15 @@ public class accountstests
         user("53");
         app.load(7);
         string f = Path.Combine(app.data, "grps.txt");
-        File.WriteAllText(f, "grpB;x\ngrpC;y\n");
+        File.WriteAllText(f, "grpB;x\ngrpC\n");
         app.run("click onimport");
         Assert.True(shown("Chargement d'un fichier texte"));
         app.run("type filename " + f);
         app.run("click ok");
         Assert.Null(GameObject.Find("Canvas/FileBrowser"));
         Assert.True(app.until(() => server("6*53").Contains("grpC")));
-        Assert.Equal("*OKI$x$0$0", server("3*53*grpB"));
+        Assert.Equal("*OKI$$0$0", server("3*53*grpB"));   // a name file: no password or random string as the scene list
+        Assert.Equal("*OKI$$0$0", server("3*53*grpC"));
         Assert.True(app.until(() => GameObject.Find("Canvas/Immporting") == null));
         app.run("click quit");
         Assert.Equal(5, scene);

@@ -355,7 +355,7 @@ public class mainscriptgrps : MonoBehaviour {
 				addinprogress=1;
 				Immporting.gameObject.SetActive(true);
 				Immporting.text=addids[0];
-				addgrp(addids[0],addpasswords[0],false,false);
+				addgrp(addids[0],"",false,false);
 			}
 
 			if(pleasefill>0)
