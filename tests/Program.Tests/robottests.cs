@@ -424,7 +424,7 @@ public class robottests
 		codeyrocky r = g.GetComponent<codeyrocky>();
 		Assert.Contains("#e000000#Afficher {V:hello}", g.GetComponent<msystem>().getblockdef());
 		run();
-		python(g, "import codey\nimport rocky\ncodey.show(\"Hi\")\ncodey.setred(255)\ncodey.setblue(128)\nrocky.drive(50,-20)\n"
+		python(g, "import codey\nimport rocky\ncodey.show(\"Hi\")\ncodey.setred(255)\ncodey.setblue(128.6)\nrocky.drive(50.5,-20)\n"
 			+ "time.sleep(0.3)\ncodey.clear()\ncodey.led.show(0,255,0)\n");
 		Assert.Equal("Hi", r.ledmat.curstring);
 		Assert.Equal(new Color(1, 0, 128 / 255f), r.led.LineColor);

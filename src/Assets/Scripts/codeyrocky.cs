@@ -162,18 +162,18 @@ public class codeyrocky : MonoBehaviour,IFunction
             case "rocky_drive":
                 if (_importloaded[1]==0) throw new TypeError("no rocky module imported");
                 if ((arguments == null || arguments.Count != 2) || (namedArguments!=null && namedArguments.Count!=0)) throw new TypeError("rocky.drive expect 2 argument");
-                int cvl = 0;
-                int.TryParse(arguments[0].ToString(),out cvl);
+                float cvl = 0;
+                float.TryParse(arguments[0].ToString(),out cvl);
                 if(cvl<-100) cvl=-100;
                 if(cvl>100) cvl=100;
                 
-                int cvr = 0;
-                int.TryParse(arguments[1].ToString(),out cvr);
+                float cvr = 0;
+                float.TryParse(arguments[1].ToString(),out cvr);
                 if(cvr<-100) cvr= -100;
                 if(cvr>100) cvr=100; 
                 
-                motor2=10*cvl;
-                motor1=10*cvr;
+                motor2=10*(int)cvl;
+                motor1=10*(int)cvr;
 
                 break;
 
@@ -182,23 +182,23 @@ public class codeyrocky : MonoBehaviour,IFunction
                 if (_importloaded[0]==0) throw new TypeError("no codey module imported");
                 if ((arguments == null || arguments.Count != 3) || (namedArguments!=null && namedArguments.Count!=0)) throw new TypeError("codey.led.show expect 3 arguments");
                 
-                var cr = 0;
-                int.TryParse(arguments[0].ToString(),out cr);
+                float cr = 0;
+                float.TryParse(arguments[0].ToString(),out cr);
 	            if (cr < 0) cr = 0;
 	            if (cr > 255) cr = 255;
-	            ledr = cr;
+	            ledr = (int)cr;
 
-                var cg = 0;
-                int.TryParse(arguments[1].ToString(),out cg);
+                float cg = 0;
+                float.TryParse(arguments[1].ToString(),out cg);
 	            if (cg < 0) cg = 0;
 	            if (cg > 255) cg = 255;
-	            ledg = cg;
+	            ledg = (int)cg;
                 
-                var cb = 0;
-                int.TryParse(arguments[2].ToString(),out cb);
+                float cb = 0;
+                float.TryParse(arguments[2].ToString(),out cb);
 	            if (cb < 0) cb = 0;
 	            if (cb > 255) cb = 255;
-	            ledb = cb;
+	            ledb = (int)cb;
 
                 break;
 
@@ -206,11 +206,11 @@ public class codeyrocky : MonoBehaviour,IFunction
                 if (_importloaded[0]==0) throw new TypeError("no codey module imported");
                 if ((arguments == null || arguments.Count != 1) || (namedArguments!=null && namedArguments.Count!=0)) throw new TypeError("codey.setred expect 1 argument");
                 
-                int crr = 0;
-                int.TryParse(arguments[0].ToString(),out crr);
+                float crr = 0;
+                float.TryParse(arguments[0].ToString(),out crr);
 	            if (crr < 0) crr = 0;
 	            if (crr > 255) crr = 255;
-	            ledr = crr;
+	            ledr = (int)crr;
 
                 break;
 
@@ -220,11 +220,11 @@ public class codeyrocky : MonoBehaviour,IFunction
                 if (_importloaded[0]==0) throw new TypeError("no codey module imported");
                 if ((arguments == null || arguments.Count != 1) || (namedArguments!=null && namedArguments.Count!=0)) throw new TypeError("codey.setgreen expect 1 argument");
                 
-                int crg = 0;
-                int.TryParse(arguments[0].ToString(),out crg);
+                float crg = 0;
+                float.TryParse(arguments[0].ToString(),out crg);
 	            if (crg < 0) crg = 0;
 	            if (crg > 255) crg = 255;
-	            ledg = crg;
+	            ledg = (int)crg;
 
                 break;
 
@@ -232,11 +232,11 @@ public class codeyrocky : MonoBehaviour,IFunction
                 if (_importloaded[0]==0) throw new TypeError("no codey module imported");
                 if ((arguments == null || arguments.Count != 1) || (namedArguments!=null && namedArguments.Count!=0)) throw new TypeError("codey.setblue expect 1 argument");
                 
-                int crb = 0;
-                int.TryParse(arguments[0].ToString(),out crb);
+                float crb = 0;
+                float.TryParse(arguments[0].ToString(),out crb);
 	            if (crb < 0) crb = 0;
 	            if (crb > 255) crb = 255;
-	            ledb = crb;
+	            ledb = (int)crb;
 
                 break;
 
