@@ -800,8 +800,8 @@ public class iscratch : MonoBehaviour
                     uipi.cy = K.HEIGHT;
                     piUis.Add(uipi);
                 }
+                y += (int)_cy + 10;
             }
-            y += (int)_cy + 10;
         }
         maxcy = (uint)y;
         if ((cat == catcount) && _iScs.Count > 0 && _iScs[(cat) - 1].id == 4096)

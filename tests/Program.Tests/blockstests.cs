@@ -90,6 +90,7 @@ public class blockstests
 		Assert.Contains("\"Quand le programme démarre\"", s);
 		clickat("mBot");
 		Assert.Contains("\"Led droite R\"", app.run("show"));
+		Assert.InRange(Screen.height - at("Mot. droit").y, 0, 30);   // the category's first block at the palette's top
 	}
 
 	[Fact]
